@@ -1,0 +1,11 @@
+using System;
+
+namespace JalbeVia.Attributes
+{
+    /// <summary>
+    /// Marker attribute with no behaviour; nothing here enforces it.
+    /// </summary>
+    public class NotThreadSafe : Attribute
+    {
+    }
+}

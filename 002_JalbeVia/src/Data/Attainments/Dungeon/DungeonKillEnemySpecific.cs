@@ -1,0 +1,21 @@
+namespace JalbeVia.Data.Attainments.Dungeon
+{
+    using JalbeVia.Tools;
+    using DarzaInternalNet.Attainments;
+    using System.Xml.Linq;
+
+    public class DungeonKillEnemySpecific : AttainmentClass
+    {
+        public string Dungeon;
+
+        public override AttainmentType Attainment => AttainmentType.DungeonKillEnemySpecific;
+
+        public override void Parse(XElement e)
+        {
+            base.Parse(e);
+
+            // The dungeon name is stored unchecked.
+            this.Dungeon = XmlUtils.String(e, "Dungeon", true);
+        }
+    }
+}

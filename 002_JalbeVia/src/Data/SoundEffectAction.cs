@@ -1,0 +1,15 @@
+namespace JalbeVia.Data
+{
+    /// <summary>
+    /// Implicit values from 0; appending keeps the existing numbers.
+    /// </summary>
+    public enum SoundEffectAction
+    {
+        Default,
+        Shoot,
+        Use,
+        Hit,
+        Death,
+        Spawn
+    }
+}

@@ -1,0 +1,11 @@
+namespace JalbeVia.Maps.Dungeon
+{
+    /// <summary>
+    /// Implicit values from 0.
+    /// </summary>
+    public enum BrushShape
+    {
+        Square,
+        Circle
+    }
+}

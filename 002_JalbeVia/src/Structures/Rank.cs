@@ -1,0 +1,14 @@
+namespace JalbeVia.Structures
+{
+    /// <summary>
+    /// Implicit and ascending, so comparisons such as rank &gt;= Admin depend on this order.
+    /// </summary>
+    public enum Rank
+    {
+        Player,
+        Hero,
+        Admin,
+        Developer,
+        Owner
+    }
+}

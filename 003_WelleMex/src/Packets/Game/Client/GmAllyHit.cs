@@ -1,0 +1,31 @@
+using JalbeVia.Tools;
+
+namespace WelleMex.Packets.Game.Client
+{
+    /// <summary>
+    /// Client report of a projectile hitting an ally.
+    /// </summary>
+    public class GmAllyHit : GmPacket
+    {
+        public int Time;
+        public int ProjectileId;
+        public int ObjectId;
+
+        public override GmPacketType Type => GmPacketType.AllyHit;
+
+        public override void Write(ByteWriter wtr)
+        {
+            // Time, projectile id and object id must be read in this same order.
+            wtr.WriteVarint(Time);
+            wtr.WriteVarint(ProjectileId);
+            wtr.WriteVarint(ObjectId);
+        }
+
+        public override void Read(ByteReader reader)
+        {
+            Time = reader.ReadVarint();
+            ProjectileId = reader.ReadVarint();
+            ObjectId = reader.ReadVarint();
+        }
+    }
+}

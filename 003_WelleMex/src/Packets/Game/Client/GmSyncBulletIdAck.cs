@@ -1,0 +1,8 @@
+using JalbeVia.Tools;
+
+namespace WelleMex.Packets.Game.Client
+{
+    internal class GmSyncBulletIdAck
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace FensaLia
+{
+    /// <summary>
+    /// Parameterless callback.
+    /// </summary>
+    public delegate void Callback();
+}

@@ -1,0 +1,75 @@
+namespace FensaLia.Data;
+
+/// <summary>
+/// Implicit values run 0 to 61 in declared order; new options belong at the end so existing numbers
+/// stay put.
+/// </summary>
+public enum Options
+{
+    DrawTileBlend,
+    DrawShadows,
+    DrawAllyBullets,
+    DrawJoysticks,
+    DrawGuidance,
+    DrawObjectNames,
+    ButtonSize,
+    UiSize,
+    DefaultCameraAngle,
+    VSync,
+    MusicVolume,
+    SFXVolume,
+    WeaponSFXVolume,
+    CapFPS,
+    FixedFPS,
+    BackgroundFPS,
+    MiniMapScale,
+    AutoScaleWorld,
+    WorldScale,
+    HidePlayers,
+    HiddenOpacity,
+    SmoothPopin,
+    AllyProjectileOpacity,
+    Outline,
+    OutlineCorners,
+    Glow,
+    GlowDistance,
+    MouseCursor,
+    FullScreen,
+    FullScreenType,
+    JoystickScale,
+    UIOffsetRight,
+    UIOffsetLeft,
+    NexusOnInterruption,
+    CloseMenusOnDamage,
+    ShowTradeRequests,
+    ShowBiomeDisplays,
+    DrawChatBoxes,
+    DrawPublicChat,
+    DrawGuildChat,
+    DrawPrivateChat,
+    CensorChat,
+    ShowAllyDamage,
+    ShowAllyTexts,
+    ChatScale,
+    MuteGame,
+    DrawQuestArrow,
+    QuestArrowScale,
+    /// <summary>
+    /// QuickMessage1 to QuickMessage4 are consecutive (48 to 51), so message n is QuickMessage1 +
+    /// (n - 1).
+    /// </summary>
+    QuickMessage1,
+    QuickMessage2,
+    QuickMessage3,
+    QuickMessage4,
+    DisplayDebugData,
+    ScrollSensitivity,
+    GlowStrength,
+    VignetteStrength,
+    FastGraphics,
+    CameraSensitivity,
+    RenderResolution,
+    ShowHitEffect,
+    ShowSplashEffect,
+    ShowWeather
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace FensaLia
+{
+
+
+
+public class GetIpInfo
+{
+
+    public Action<string> callback;
+}
+
+}

@@ -1,0 +1,7 @@
+namespace FensaLia.Main.Engine
+{
+    /// <summary>
+    /// Parameterless block of work.
+    /// </summary>
+    public delegate void QueueBlock();
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace FensaLia.Networking.Packets.Servers
+{
+    /// <summary>
+    /// Stored as a byte, numbered from zero in this order.
+    /// </summary>
+    public enum DataType : byte
+    {
+        Byte,
+        Short,
+        Int,
+        String,
+        Item,
+    }
+}

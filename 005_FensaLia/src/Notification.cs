@@ -1,0 +1,11 @@
+using System;
+using FensaLia.Main.Engine;
+using FensaLia.Main.Engine.Nodes;
+
+namespace FensaLia
+{
+    /// <summary>
+    /// Receives an arbitrary state object and returns a Boolean.
+    /// </summary>
+    public delegate Boolean Notification(object state);
+}
