@@ -33,7 +33,7 @@ namespace FensaLia
         /// Channels are scaled as 0..1 floats and alpha is passed through, so amount 0.1 turns R
         /// 200 into about 0.078, roughly 20 of 255.
         /// </summary>
-        public static Color DarkenColor(Color color, float amount = 0.1f)
+        public static Color DarkenColor(this Color color, float amount = 0.1f)
         {
             return new Color(
                 (color.R / 255f) * amount,

@@ -1,6 +1,4 @@
 using System;
-using FensaLia.Main.Engine;
-using FensaLia.Main.Engine.Nodes;
 
 namespace FensaLia
 {

@@ -14,5 +14,9 @@ public enum RenderState
     Palette,
     Generic,
     AoeCircle,
-    AoeRectangle
+    AoeRectangle,
+    /// <summary>
+    /// The plain batch that Begin starts; another name for Basic.
+    /// </summary>
+    Normal = Basic
 }

@@ -1,4 +1,6 @@
+using JalbeVia.Structures;
 using JalbeVia.Tools;
+using FensaLia.Nodes.Actions;
 using Microsoft.Xna.Framework;
 using System;
 
@@ -48,6 +50,14 @@ namespace FensaLia
         public static bool Equals(Vector2 a, Vector2 b)
         {
             return Utils.Equals(a.X, b.X) && Utils.Equals(a.Y, b.Y);
+        }
+
+        /// <summary>
+        /// Eases a 0 to 1 step by the modifier's curve, the same curve node actions use.
+        /// </summary>
+        public static float ModifyStep(float step, StepModifier modifier)
+        {
+            return NodeAction.ModifyStep(step, modifier);
         }
     }
 }

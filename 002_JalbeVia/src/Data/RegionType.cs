@@ -136,5 +136,9 @@ namespace JalbeVia.Data
         EnemyPath18,
         EnemyPath19,
         EnemyPath20,
+        /// <summary>
+        /// No region set for a cell.
+        /// </summary>
+        Empty,
     }
 }

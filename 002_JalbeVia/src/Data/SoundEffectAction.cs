@@ -10,6 +10,10 @@ namespace JalbeVia.Data
         Use,
         Hit,
         Death,
-        Spawn
+        Spawn,
+
+        // Other names for Shoot, as the client code writes them.
+        SHOOT = Shoot,
+        Attack = Shoot
     }
 }

@@ -12,6 +12,8 @@ namespace JalbeVia.Geometry
         public const float Degrees_To_Radian = 0.017453292f;
 
         public const float Radian_To_Degrees = 57.295776f;
+
+        public const float Float_PI_Half = PI / 2f;
         #endregion
 
         #region Members
@@ -60,6 +62,13 @@ namespace JalbeVia.Geometry
             // Every constructed Angle is wrapped into the range 0 to two pi. Operations that build
             // a new Angle inherit this.
             Radians = Normalize(Radians);
+        }
+
+        /// <summary>
+        /// Takes an angle in degrees.
+        /// </summary>
+        public Angle(float degrees) : this(degrees, false)
+        {
         }
 
         public Angle(GamePoint point)

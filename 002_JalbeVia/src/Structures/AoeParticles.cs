@@ -11,6 +11,7 @@ namespace JalbeVia.Structures
     public enum AoeParticles
     {
         [EnumMember(Value = "None")] None,
-        [EnumMember(Value = "Healing")] Healing
+        [EnumMember(Value = "Healing")] Healing,
+        [EnumMember(Value = "Circle")] Circle
     }
 }

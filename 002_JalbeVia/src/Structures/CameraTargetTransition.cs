@@ -6,6 +6,10 @@ namespace JalbeVia.Structures
     public enum CameraTargetTransition
     {
         Pan,
-        Fade
+        Fade,
+        /// <summary>
+        /// The camera moves to the new target at once.
+        /// </summary>
+        None
     }
 }

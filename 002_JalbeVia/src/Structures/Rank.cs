@@ -9,6 +9,11 @@ namespace JalbeVia.Structures
         Hero,
         Admin,
         Developer,
-        Owner
+        Owner,
+        /// <summary>
+        /// Staff ranks above Owner; each wears a fixed hat.
+        /// </summary>
+        Creator,
+        Celestial
     }
 }

@@ -1,7 +1,7 @@
 namespace JalbeVia.Structures
 {
     /// <summary>
-    /// Implicit values from 0.
+    /// Implicit values from 0 for the ten curves; the names after them are aliases of those values.
     /// </summary>
     public enum StepModifier
     {
@@ -14,6 +14,64 @@ namespace JalbeVia.Structures
         EaseInSquare,
         EaseInCubic,
         EaseOutSquare,
-        EaseOutCubic
+        EaseOutCubic,
+
+        // Other names for the curves above, as the client code writes them. They share the
+        // values, so they add no new curves and nothing new is sent.
+        NONE = Linear,
+        LinearIn = Linear,
+        Step = Linear,
+        Step1 = Linear,
+        Step2 = Linear,
+        Fast = Linear,
+        Slow = Linear,
+        Type1 = Linear,
+        Type2 = Linear,
+        EaseIn = EaseInSin,
+        SineIn = EaseInSin,
+        FadeIn = EaseInSin,
+        EaseOut = EaseOutSin,
+        EASE_OUT = EaseOutSin,
+        SineOut = EaseOutSin,
+        FadeOut = EaseOutSin,
+        CircOut = EaseOutSin,
+        SmoothStop = EaseOutSin,
+        EaseInOut = EaseInEaseOut,
+        InOut = EaseInEaseOut,
+        Both = EaseInEaseOut,
+        Ease = EaseInEaseOut,
+        Smooth = EaseInEaseOut,
+        Pulse = EaseInEaseOut,
+        CosEaseInOut = EaseInEaseOut,
+        QuadInOut = EaseInEaseOut,
+        EaseInOutDoubled = EaseInEaseOut,
+        EaseInOutCubed = EaseInEaseOut,
+        BounceIn = BounceEaseIn,
+        EaseInBounce = BounceEaseIn,
+        BounceOut = BounceEaseOut,
+        EaseOutBounce = BounceEaseOut,
+        Overshoot = BounceEaseOut,
+        EaseOutBack = BounceEaseOut,
+        EaseSquared = EaseInSquare,
+        EaseInQuad = EaseInSquare,
+        Quadratic = EaseInSquare,
+        QuadraticIn = EaseInSquare,
+        EaseInSlow = EaseInSquare,
+        SlowStart = EaseInSquare,
+        SlowFast = EaseInSquare,
+        Accelerate = EaseInSquare,
+        EaseCubed = EaseInCubic,
+        Exponential = EaseInCubic,
+        EaseOutSquared = EaseOutSquare,
+        EaseOutQuad = EaseOutSquare,
+        QuadOut = EaseOutSquare,
+        QuadraticOut = EaseOutSquare,
+        EaseOutSlow = EaseOutSquare,
+        SlowFinish = EaseOutSquare,
+        Decelerate = EaseOutSquare,
+        EaseOutCubed = EaseOutCubic,
+        OutCubic = EaseOutCubic,
+        ExpoOut = EaseOutCubic,
+        InverseExponential = EaseOutCubic
     }
 }

@@ -78,6 +78,22 @@ namespace JalbeVia.Tools
         }
         
         /// <summary>
+        /// Name of the first member declared with this value. Where an enum gives one value
+        /// several names (aliases declared after the main name), ToString may return any of
+        /// them; this returns the main one. A value with no member gives the number as text.
+        /// </summary>
+        public static string GetDeclaredName(this Enum value)
+        {
+            var type = value.GetType();
+            foreach (var field in type.GetFields(BindingFlags.Public | BindingFlags.Static))
+            {
+                if (Equals(field.GetValue(null), value))
+                    return field.Name;
+            }
+            return value.ToString("D");
+        }
+
+        /// <summary>
         /// Unlisted effects fall back to their enum name.
         /// </summary>
         public static string GetStatusEffectName(StatusEffect effect)

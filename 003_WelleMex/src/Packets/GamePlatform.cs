@@ -9,6 +9,15 @@ namespace WelleMex.Packets
         Android,
         Windows,
         Mac,
-        Linux
+        Linux,
+        PC,
+        Web,
+        DesktopGl,
+        WebGl,
+
+        // Other spellings of iOS used by the client; Mobile means the App Store build.
+        Ios = iOS,
+        IOS = iOS,
+        Mobile = iOS
     }
 }

@@ -9,6 +9,7 @@ namespace WelleMex.Structures
         Orange,
         Yellow,
         Green,
-        Blue
+        Blue,
+        Purple
     }
 }

@@ -17,6 +17,14 @@ namespace WelleMex.Structures
         AOEWarning,
         GemConsume,
         GemBoof,
-        Enraged
+        Enraged,
+
+        // Names the client's effect switch uses for the effects above; aliases, not new effects.
+        BombEffect = Bomb,
+        TeleportLines = Tether,
+        CoinToss = Coin,
+        AreaOfEffectWarning = AOEWarning,
+        SoulArchery = SAO,
+        GemBreak = GemConsume
     }
 }

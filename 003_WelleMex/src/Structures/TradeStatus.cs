@@ -8,6 +8,11 @@ namespace WelleMex.Structures
         Canceled,
         Changed,
         Accepted,
-        Confirmed
+        Confirmed,
+
+        // Names the trade menu sends: Finished when it cancels the trade, Selected when the
+        // offered items change.
+        Finished = Canceled,
+        Selected = Changed
     }
 }

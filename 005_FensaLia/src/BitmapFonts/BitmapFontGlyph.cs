@@ -1,6 +1,7 @@
 namespace FensaLia.BitmapFonts;
 
 using Microsoft.Xna.Framework;
+using MonoGame.Extended.BitmapFonts;
 
 public struct BitmapFontGlyph
 {

@@ -65,7 +65,7 @@ namespace FensaLia.Data
         /// No type check is done: a key stored as another type gives null here, and the int, bool
         /// and float getters throw InvalidCastException on a mismatch.
         /// </summary>
-        public static string getString(string key, string def)
+        public static string getString(string key, string def = null)
         {
             if (_currentData.TryGetValue(key, out SavableData data))
             {
@@ -75,7 +75,7 @@ namespace FensaLia.Data
             return def;
         }
 
-        public static int getInt(string key, int def)
+        public static int getInt(string key, int def = 0)
         {
             if (_currentData.TryGetValue(key, out SavableData data))
             {
@@ -85,7 +85,7 @@ namespace FensaLia.Data
             return def;
         }
 
-        public static bool getBool(string key, bool def)
+        public static bool getBool(string key, bool def = false)
         {
             if (_currentData.TryGetValue(key, out SavableData data))
             {
@@ -95,7 +95,7 @@ namespace FensaLia.Data
             return def;
         }
 
-        public static float getFloat(string key, float def)
+        public static float getFloat(string key, float def = 0f)
         {
             if (_currentData.TryGetValue(key, out SavableData data))
             {

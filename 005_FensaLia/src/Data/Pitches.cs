@@ -1,6 +1,5 @@
 using JalbeVia.Tools;
 using FensaLia.Graphics;
-using FensaLia.Nodes.Entities;
 
 namespace FensaLia.Data
 {

@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using WelleMex.Common.Data;
 using FensaLia.Darza.Game.UI.Alerts;
-using FensaLia.Darza.Game.UI.Menus.OptionMenu.Components.HotKeyOption;
+using static FensaLia.Darza.Game.UI.Menus.OptionMenu.Components.HotKeyOption;
 using FensaLia.Graphics;
 using Microsoft.Xna.Framework.Input;
 

@@ -35,5 +35,9 @@ public enum SlotTypeSprites
     PlayerToggle,
     CameraOffset,
     Autofire,
-    ShowBagContents
+    ShowBagContents,
+    /// <summary>
+    /// The way back to the nexus (The Beyond) shows the Beyond cell.
+    /// </summary>
+    BackToNexus = Beyond
 }

@@ -18,7 +18,7 @@ namespace FensaLia.Data {
 		private static readonly Dictionary<Rectangle, Color[]> ColorsCache = new Dictionary<Rectangle, Color[]>();
         public GameTexture Texture;
 
-        public Sprite(Rectangle coords, GameTexture texture, bool large) {
+        public Sprite(Rectangle coords, GameTexture texture, bool large = false) {
             Coords = coords;
             Texture = texture;
             Large = large;

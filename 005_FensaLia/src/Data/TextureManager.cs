@@ -7,15 +7,11 @@ using JalbeVia.Data.Entities;
 using JalbeVia.Data.Items;
 using JalbeVia.Data.Map;
 using JalbeVia.Structures;
-using JalbeVia.Structures.ClientPackets;
-using JalbeVia.Structures.Other;
 using JalbeVia.Tools;
 using WelleMex.Packets;
 using WelleMex.Structures;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
-using FensaLia.Nodes.EditorNodes;
-using FensaLia.Tools;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -786,7 +782,7 @@ namespace FensaLia.Data
         /// <summary>
         /// Raw coordinates on the tile sheet, with no grid mapping and no colour caching.
         /// </summary>
-        public static Rectangle GetTileWidthCoords(short x, short y, short width, short height)
+        public static Rectangle GetTileWidthCoords(int x, int y, int width, int height)
         {
             var tile = new Rectangle(x, y, width, height);
             return tile;
@@ -846,7 +842,7 @@ namespace FensaLia.Data
         /// no clipping or offset trimming. With tiles set they are absolute coordinates on the tile
         /// sheet.
         /// </summary>
-        public static Sprite GetSpriteWithCoords(string file, short x, short y, short width, short height, bool tiles = false)
+        public static Sprite GetSpriteWithCoords(string file, int x, int y, int width, int height, bool tiles = false)
         {
             if (tiles)
             {
@@ -891,7 +887,7 @@ namespace FensaLia.Data
         /// Same block layout as GetCharacterSprites, but returns only frame number sprite, counted
         /// row by row from 0. Values outside 0–14 return null.
         /// </summary>
-        public static Sprite GetCharacterSprite(string file, int index, int sprite)
+        public static Sprite GetCharacterSprite(string file, int index, int sprite = 0)
         {
             var area = new Point(index % 3 * 6, index / 3 * 3);
             var n = 0;
@@ -1236,7 +1232,7 @@ namespace FensaLia.Data
                 throw new Exception("Object not found: " + id);
 
             string file = obj.File;
-            short index = obj.Index;
+            int index = obj.Index;
 
             if (obj is CharacterData || obj is SkinData)
                 return GetCharacterSprites(file, index)[0];
@@ -1279,7 +1275,7 @@ namespace FensaLia.Data
                 throw new Exception("Object not found: " + type.ToString("X4"));
 
             string file = obj.File;
-            short index = obj.Index;
+            int index = obj.Index;
 
             if (obj is CharacterData || obj is SkinData)
                 return GetCharacterSprites(file, index)[0];
@@ -1507,7 +1503,7 @@ namespace FensaLia.Data
         /// <summary>
         /// Pressed and unpressed states sit 10 pixels apart vertically, at y 1736 and y 1726.
         /// </summary>
-        public static Sprite GetInfo(bool pressed)
+        public static Sprite GetInfo(bool pressed = false)
         {
             var pos = pressed ? 1736 : 1726;
             return new Sprite(new Rectangle(10, pos, 10, 10),

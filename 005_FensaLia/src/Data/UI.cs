@@ -25,5 +25,9 @@ public enum UI
     PingGreen,
     Wiki,
     You,
-    TP
+    TP,
+    /// <summary>
+    /// The muted-audio icon, the same cell as NoAudio.
+    /// </summary>
+    AudioMute = NoAudio
 }

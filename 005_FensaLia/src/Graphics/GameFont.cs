@@ -1,5 +1,5 @@
 using Microsoft.Xna.Framework.Content;
-using FensaLia.BitmapFonts;
+using MonoGame.Extended.BitmapFonts;
 using FensaLia.Data;
 
 namespace FensaLia.Graphics

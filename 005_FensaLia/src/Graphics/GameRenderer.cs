@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using ClientCore;
 using JalbeVia.Geometry;
 using FensaLia.Data;
-using FensaLia.Entities;
 using FensaLia.Graphics.Data;
 using FensaLia.Graphics.Vertices;
 using FensaLia.Graphics.Vertices.Aoes;
@@ -494,7 +492,7 @@ namespace FensaLia.Graphics
         /// rotated by (cos, sin) around position.
         /// </summary>
         public void Draw(GameTexture texture, Rectangle coords, Vector3 position, Vector2 origin, Vector2 size,
-            float sin, float cos, Color color, bool flipX, float bottomDarkening, SampleStates sample, bool mask = false)
+            float sin, float cos, Color color, bool flipX, float bottomDarkening, SampleStates sampleState, bool mask = false)
         {
             ShouldFlush(texture);
 
@@ -694,8 +692,8 @@ namespace FensaLia.Graphics
         /// +1 for glow (full path only), +1 for color override. 3D faces use 0.
         /// </summary>
         public void DrawGameObject(GameTexture texture, Rectangle coords, Vector3 position, Vector2 origin, Vector2 size,
-            float sin, float cos, Color color, Color glowColor, bool flipX, float bottomDarkening, int mask1, int mask2,
-            SampleStates sample, float rectCrop = 0, Vector2? o = null, bool alphaOutline = false, bool colorOverride = false, bool renderGlow = true)
+            float sin, float cos, Color color, Color glowColor, bool flipX = false, float bottomDarkening = 0f, int mask1 = -1, int mask2 = -1,
+            SampleStates sampleState = SampleStates.Linear, float rectCrop = 0, Vector2? o = null, bool alphaOutline = false, bool colorOverride = false, bool renderGlow = true)
         {
             // The flush runs before the transparency test, so an invisible object can still end
             // the batch when its texture differs.

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using CustomRenderer;
-using FensaLia.Darza.Game.Forge.AbilityForge;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -1,4 +1,3 @@
-using CustomRenderer;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using RenderState = CustomRenderer.RenderState;
+using RenderState = global::RenderState;
 
 namespace FensaLia.Graphics
 {

@@ -35,7 +35,7 @@ namespace FensaLia.Nodes
         private string _placeholder;
         private bool _secureText;
 
-        public TextFieldNode(GameTexture texture, Rectangle coords, Rectangle centerRect, Vector2 size, float lineHeight, bool multiline) : base(texture, coords, centerRect)
+        public TextFieldNode(GameTexture texture, Rectangle coords, Rectangle centerRect, Vector2 size, float lineHeight, bool multiline = false) : base(texture, coords, centerRect)
         {
             Size = size;
             _multiline = multiline;

@@ -1,4 +1,4 @@
-using FensaLia.BitmapFonts;
+using MonoGame.Extended.BitmapFonts;
 using FensaLia.Graphics;
 using FensaLia.Nodes.Actions;
 using JalbeVia.Structures;
@@ -197,8 +197,7 @@ namespace FensaLia.Nodes
                     Parent is GameObjectLayer || Parent is ObjectMessage || Parent is EssenceNode)
                 {
                     renderer.DrawGameObject(t.Region.Texture, t.Region.Coords, ExactPosition, Vec2((orig + line) * _exactScale), size, _sin, _cos, c * droootnalpha, GlowColor * droootnalpha, false, 0f, -1, -1,
-                        sampleState: SampleState,
-                        toProjectionMatrix: true
+                        sampleState: SampleState
                     );
                 }
                 else

@@ -31,6 +31,43 @@ namespace JalbeVia.Data.Attainments
         [StringValue("NShieldone")]
         Shield,
         [StringValue("Event")]
-        Event
+        Event,
+        /// <summary>
+        /// Hidden attainments, shown with a gold egg.
+        /// </summary>
+        [StringValue("GoldEgg")]
+        GoldEgg = 12,
+
+        // Other names for the categories above, as the client code writes them. They carry no
+        // StringValue, so look-ups by text still find only the names above. Top to DailyGold are
+        // the screen places of categories 1 to 11 in order.
+        Top = Account,
+        TopCenter = Gems,
+        TopRight = Enemies,
+        Left = Items,
+        Center = Unique,
+        Right = Relics,
+        Bot = Dungeons,
+        BotCenter = Glory,
+        BotRight = Crafting,
+        TutorialsCategory = Shield,
+        DailyGold = Event,
+        Gem = Gems,
+        Enemy = Enemies,
+        Item = Items,
+        Relic = Relics,
+        Dungeon = Dungeons,
+        Mage = Account,
+        DexterityGem = Gems,
+        ApexDarza = Enemies,
+        NormalBag = Items,
+        UTBag = Unique,
+        RelicBag = Relics,
+        FrostCavern = Dungeons,
+        WeaponCrate = Crafting,
+        // Start pages that this version does not have: the menu opens on the overview.
+        Bosses = None,
+        Milestones = None,
+        Chapter01 = None
     }
 }

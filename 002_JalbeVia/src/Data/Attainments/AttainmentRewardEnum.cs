@@ -11,6 +11,12 @@ namespace JalbeVia.Data.Attainments
         Item,
         VaultSlot,
         CharSlot,
-        ClassUnlock
+        ClassUnlock,
+
+        // Other names for the kinds above, as the client code writes them.
+        EXP = Experience,
+        VaultDividerUnlock = VaultSlot,
+        CharacterDividerUnlock = CharSlot,
+        CharacterSkin = ClassUnlock
     }
 }

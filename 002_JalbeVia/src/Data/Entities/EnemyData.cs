@@ -22,6 +22,10 @@ namespace JalbeVia.Data.Entities
         public string Difficulty;
         public bool Reforge;
         public bool EasterCounter;
+        /// <summary>
+        /// The enemy is not drawn on the minimap.
+        /// </summary>
+        public bool NoMinimap;
 
         /// <summary>
         /// Exp attributes are read only when an Exp element exists. Otherwise Exp, GrantExp,
@@ -68,6 +72,7 @@ namespace JalbeVia.Data.Entities
             HealthScale = ElementValue(element, "HealthScale", Quest ? "All" : "Nearby");
             Reforge = ElementExists(element, "Reforge");
             EasterCounter = ElementExists(element, "EasterCounter");
+            NoMinimap = ElementExists(element, "NoMinimap");
         }
     }
 }

@@ -64,6 +64,11 @@ namespace JalbeVia.Data.Items
         public short Spawns;
         public short SpawnsMax;
         public double ConsumeCooldown;
+        /// <summary>
+        /// Second line under the item name in tooltips, drawn in Color; empty for none.
+        /// </summary>
+        public string SubDesc;
+        public GameColor Color;
 
         public override void Parse(XElement element)
         {
@@ -176,6 +181,8 @@ namespace JalbeVia.Data.Items
                     StringUtils.ParseShort(AttributeValue(element.Element("Spawns"), "max", "-1"));
             }
             ConsumeCooldown = double.Parse(ElementValue(element, "ConsumeCooldown", "0.0"));
+            SubDesc = ElementValue(element, "SubDesc", "");
+            Color = ColorParser.Parse(AttributeValue(element.Element("SubDesc"), "color", "FFFFFF"));
         }
     }
 }

@@ -13,6 +13,7 @@ namespace JalbeVia.Maps.Dungeon
         Clamp,
         Repeat,
         Scale,
+        None,
     }
 
     

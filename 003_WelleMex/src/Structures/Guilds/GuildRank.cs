@@ -9,6 +9,15 @@ namespace WelleMex.Structures.Guilds
         Member,
         Officer,
         Leader,
-        Founder
+        Founder,
+        /// <summary>
+        /// Client-side rank the menu resets to on logout; not a rank the server sends.
+        /// </summary>
+        Emperor,
+
+        /// <summary>
+        /// The lowest rank, with none below it: another name for Recruit.
+        /// </summary>
+        Guest = Recruit
     }
 }

@@ -88,7 +88,7 @@ namespace FensaLia.Darza.Game
         /// Pads the count to the next row start; when already there it does nothing, so no extra
         /// row is added.
         /// </summary>
-        public void IncreaseOptionCountUntilNewLine(float size)
+        public void IncreaseOptionCountUntilNewLine(float size = 0)
         {
             var cols = MobileColumns;
 

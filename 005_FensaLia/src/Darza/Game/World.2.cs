@@ -1,15 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JalbeVia.Network;
 using WelleMex.Packets;
 using WelleMex.Packets.Game;
 using WelleMex.Packets.Game.Client;
-using WelleMex.Packets.Game.Server;
+using WelleMex.Packets.Game.GameServer;
 using WelleMex.Packets.Queue;
-using FensaLia.Darza.Entities;
-using FensaLia.Darza.Events;
-using FensaLia.Darza.Exceptions;
 using FensaLia.Darza.Game.UI;
 using FensaLia.Darza.Game.UI.Alerts;
 using FensaLia.Darza.Networking;
@@ -17,7 +13,6 @@ using FensaLia.Darza.Scenes;
 using FensaLia.Data;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
-using FensaLia.UI;
 
 namespace FensaLia.Darza.Game
 {

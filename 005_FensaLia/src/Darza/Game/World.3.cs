@@ -3,16 +3,12 @@ using System.Collections.Generic;
 using JalbeVia.Data;
 using JalbeVia.Geometry;
 using JalbeVia.Structures;
-using JalbeVia.Structures.Interfaces;
 using JalbeVia.Tools;
-using WelleMex.Bundles;
-using WelleMex.Info;
 using WelleMex.Packets;
 using WelleMex.Packets.Game;
 using WelleMex.Packets.Game.Client;
 using WelleMex.Packets.Game.GameServer;
-using FensaLia.Audio;
-using FensaLia.Darza.Game.Caches;
+using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.Objects.Entities;
 using FensaLia.Darza.Game.ParticleSystems.Weather;
 using FensaLia.Darza.Game.UI;
@@ -21,7 +17,6 @@ using FensaLia.Data;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using FensaLia.Nodes.Actions;
-using FensaLia.Utils;
 
 namespace FensaLia.Darza.Game
 {

@@ -10,32 +10,24 @@ using JalbeVia.Structures;
 using WelleMex;
 using WelleMex.Packets.Game.Client;
 using WelleMex.Packets.Game.GameServer;
-using WelleMex.Packets.Game.SharedPackets;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.Objects.Components;
 using FensaLia.Darza.Game.Objects.Containers;
 using FensaLia.Darza.Game.Objects.Entities;
 using FensaLia.Darza.Game.Objects.Map;
 using FensaLia.Darza.Game.Objects.Map.Activatable;
-using FensaLia.Darza.Game.ParticleSystems.Companions;
-using FensaLia.Darza.Game.ParticleSystems.Particles;
 using FensaLia.Darza.Game.ParticleSystems.Weather;
 using FensaLia.Darza.Game.UI;
-using FensaLia.Darza.Game.UI.Common;
 using FensaLia.Darza.Game.UI.Desktop;
 using FensaLia.Darza.Game.UI.Mobile;
 using FensaLia.Darza.Networking;
-using FensaLia.Darza.Networking.Packet_Handlers.Game;
 using FensaLia.Data;
 using FensaLia.Graphics;
-using FensaLia.Graphics.DarzaWindow;
-using FensaLia.GUIComponents;
+using static FensaLia.Graphics.DarzaWindow;
 using FensaLia.Nodes;
 using FensaLia.Nodes.Actions;
-using FensaLia.Nodes.Primitives;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
-using static JalbeVia.Data.RealmCons;
 using Rectangle = Microsoft.Xna.Framework.Rectangle;
 
 namespace FensaLia.Darza.Game
@@ -229,11 +221,11 @@ namespace FensaLia.Darza.Game
                             {
                                 Vector3 worldPixelPos = Shared.ScreenToWorldPoint(new Vector3(Scene.GetMousePosition(), 0));
                                 GamePoint gp = new GamePoint(worldPixelPos.X, worldPixelPos.Y);
-                                Player.ShootBomb(ClientTime, it, gp, true);
+                                Player.ShootBomb(ClientTime, it, gp);
                             }
                             else
                             {
-                                Player.Shoot(shootAngle.Radians, ClientTime, autoShot: false);
+                                Player.Shoot(shootAngle.Radians, ClientTime);
                             }
                         }
                     }
@@ -383,8 +375,8 @@ namespace FensaLia.Darza.Game
 
             Broker.UpdateWorld(mapInfo.Name, mapInfo.Image);
             
-            DarzaTime.RealTime = mapInfo.GameTime;
-            DarzaTime.DayNightCycle = mapInfo.DayNightCycle;
+            DarzaWindow.DarzaTime.RealTime = mapInfo.GameTime;
+            DarzaWindow.DarzaTime.DayNightCycle = mapInfo.DayNightCycle;
 
             MapInfo = mapInfo;
 
@@ -421,7 +413,7 @@ namespace FensaLia.Darza.Game
             // is used.
             if (mapInfo.GameTime > 0)
             {
-                PostProcessing.SetAmbientLight(DarzaTime.GetColor());
+                PostProcessing.SetAmbientLight(DarzaWindow.DarzaTime.GetColor());
             }
             else if (Name == "The Beyond")
             {

@@ -4,9 +4,7 @@ using Microsoft.Xna.Framework.Input.Touch;
 using System;
 using System.Collections.Generic;
 using JalbeVia.Data;
-using JalbeVia.Enums;
 using JalbeVia.Geometry;
-using JalbeVia.PlayerEnums;
 using JalbeVia.Structures;
 using JalbeVia.Tools;
 using WelleMex.Packets.Game.Client;
@@ -19,7 +17,6 @@ using FensaLia.Darza.Game.Objects.Entities;
 using FensaLia.Darza.Game.ParticleSystems.Effects;
 using FensaLia.Darza.Game.UI;
 using FensaLia.Darza.Game.UI.Alerts;
-using FensaLia.Darza.Game.UI.Combat;
 using FensaLia.Darza.Game.UI.Desktop.Tooltips;
 using FensaLia.Darza.Game.UI.Mobile.Tooltips;
 using FensaLia.Darza.Networking;
@@ -577,7 +574,7 @@ namespace FensaLia.Darza.Game
 
         #region Create Effects
 
-        public void CreateHitEffect(GameObject go, Projectile proj)
+        public void CreateHitEffect(GameObject go, Projectile proj = null)
         {
             // Hit effects are skipped when disabled in preferences or when the object is not in
             // sight.

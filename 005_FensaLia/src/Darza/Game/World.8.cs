@@ -1,17 +1,11 @@
-using FensaLia.Network;
 using JalbeVia.Structures;
 using Microsoft.Xna.Framework;
-using JalbeVia.Extensions.Types;
 using System.Net.Http;
 using System.Collections.Concurrent;
-using PacketHandler = FensaLia.Network.PacketHandler;
 using FensaLia.Data;
 using JalbeVia.Networking;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.Objects.Entities;
-using FensaLia.Darza.Game.UI.Dialog;
-using FensaLia.Darza.Game.UI.Launcher_Screens.Background_Customization.Customization;
-using FensaLia.Darza.Game.UI.Server_List;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using Microsoft.Xna.Framework.Content;
@@ -19,9 +13,7 @@ using Microsoft.Xna.Framework.Graphics;
 using System.Security.Cryptography;
 using Microsoft.Xna.Framework.Input.Touch;
 using FensaLia.Darza.Game.UI.Desktop;
-using FensaLia.Darza.Game.UI.Launcher_Screens;
 using RestSharp;
-using FensaLia.Data.Other;
 using FensaLia.Darza.Game.UI;
 using JalbeVia.Data;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
-using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
 
@@ -10,37 +9,28 @@ using Microsoft.Xna.Framework;
 using Color = Microsoft.Xna.Framework.Color;
 
 using FensaLia.Graphics;
-using FensaLia.Graphics.Shapes;
 using FensaLia.Data;
 using FensaLia.Nodes;
-using FensaLia.Net;
 using FensaLia.Darza.Scenes;
 using FensaLia.Darza.Game.UI;
 using FensaLia.Darza.Game.UI.Menus;
 using FensaLia.Darza.Game.Objects.Components;
 using FensaLia.Darza.Game.Objects.Map;
 using FensaLia.Darza.Game.Objects.Map.Activatable;
-using FensaLia.Darza.Game.Objects.Map.Walls;
-using FensaLia.Darza.Game.Objects.Map.Lights;
-using FensaLia.Darza.Game.Objects.Map.Traps;
 using FensaLia.Darza.Game.Objects.Containers;
 using FensaLia.Darza.Game.Objects.Entities;
 using FensaLia.Darza.Game.ParticleSystems.Effects;
+using FensaLia.Darza.Game.ParticleSystems;
 using FensaLia.Darza.Game.ParticleSystems.Weather;
-using FensaLia.Darza.Game.ParticleSystems.Singles;
-using FensaLia.Darza.Game.ParticleSystems.Singles.Spells;
 using FensaLia.Darza.Game.UI.Alerts;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.Objects.Aoes;
-using FensaLia.Darza.Game.Objects.Map.Containers;
 using JalbeVia.Structures;
 using JalbeVia.Data.Map;
 using JalbeVia.Geometry;
-using JalbeVia.Effects;
 using WelleMex.Packets;
 using WelleMex.Packets.Game.GameServer;
-using WelleMex.Packets.Game.GameClient;
-using WelleMex.Packets.Lobby;
+using WelleMex.Packets.Game.Client;
 using JalbeVia.Maps;
 using JalbeVia.Tools;
 
@@ -616,7 +606,7 @@ namespace FensaLia.Darza.Game
     			previous.OnClosestMouseExit();
     	}
     	
-    	public void SetCameraTarget(GameObject go, CameraTargetTransition transition, float time, float buffer, float rotation) {
+    	public void SetCameraTarget(GameObject go, CameraTargetTransition transition, float time, float buffer, float rotation = -1) {
     		if(Scene == null)
     			return;
     		// Camera targeting only applies in a GameScene. Editor-style scenes are ignored.

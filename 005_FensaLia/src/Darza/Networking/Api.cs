@@ -8,17 +8,13 @@ using Newtonsoft.Json;
 using System.Collections.Generic;
 using FensaLia.Darza.Crypto;
 using FensaLia.Data;
-using FensaLia.Darza.Game.UI.Menus.Dialogs;
 using FensaLia.Graphics;
-using FensaLia.Network;
 using JalbeVia.Tools;
-using FensaLia.Darza.Managers;
 using WelleMex.Attributes;
 using WelleMex.Packets;
 using WelleMex.Packets.WebServer;
 using WelleMex.Structures;
 using WelleMex.Structures.Guilds;
-using WelleMex.Structures.Prompts;
 using WelleMex.WebResponses;
 using WelleMex.WebResponses.Purchasing;
 
@@ -58,7 +54,7 @@ namespace FensaLia.Darza.Networking
             _rest = new RestClient(new RestClientOptions(Url + "/api/v1")
             {
                 ThrowOnAnyError = true,
-                MaxTimeout = (int)TimeSpan.FromSeconds(30).TotalMilliseconds
+                Timeout = TimeSpan.FromSeconds(30)
             });
         }
 

@@ -202,7 +202,11 @@ public class Client
         _shared?.Send(packet, callback);
     }
 
-    public static void Disconnect(string from, bool signalDisconnect)
+    /// <summary>
+    /// Unless told otherwise the disconnect is signalled, which sends the player back to the main
+    /// menu.
+    /// </summary>
+    public static void Disconnect(string from, bool signalDisconnect = true)
     {
         _shared?.Dispose(from, signalDisconnect);
         _shared = null;

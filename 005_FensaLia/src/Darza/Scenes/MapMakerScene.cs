@@ -29,6 +29,11 @@ namespace FensaLia.Darza.Scenes
         #region Constants
 
         public const int Max_Map_Size = 4096;
+        /// <summary>
+        /// The editable grid is always Max_Map_Size square; these are its bounds in tiles.
+        /// </summary>
+        public const int Width = Max_Map_Size;
+        public const int Height = Max_Map_Size;
         private const float Rotation_Speed = (float)Math.PI;
         private const float Pan_Speed = 50f;
 

@@ -1,10 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
-using WelleMex.Structures.Prompts;
-using FensaLia.Darza.Managers;
 using FensaLia.Darza.Game.UI.Menus.Emotes;
 using FensaLia.Graphics;
-using FensaLia.Input;
 using FensaLia.Nodes;
 
 namespace FensaLia.Darza.Scenes

@@ -197,12 +197,17 @@ namespace FensaLia.Nodes.Actions
             { Name = "LerpToColorArray" };
         }
 
-        public static NodeAction FadeIn(float duration, StepModifier modifier, float value = 1)
+        public static NodeAction FadeIn(float duration = 0.4f, StepModifier modifier = StepModifier.Linear, float value = 1)
         {
             return new NodeAction(duration, modifier, (step, node) => node.Alpha = step * value) { Name = "FadeIn" };
         }
 
-        public static NodeAction FadeOut(float duration, StepModifier modifier, float value = 1)
+        /// <summary>
+        /// Linear fade from 0 up to alpha value over duration seconds.
+        /// </summary>
+        public static NodeAction FadeIn(float value, float duration) => FadeIn(duration, StepModifier.Linear, value);
+
+        public static NodeAction FadeOut(float duration, StepModifier modifier = StepModifier.Linear, float value = 1)
         {
             return new NodeAction(duration, modifier, (step, node) => node.Alpha = (1 - step) * value) { Name = "FadeOut" };
         }
@@ -376,6 +381,11 @@ namespace FensaLia.Nodes.Actions
             { Name = "ScaleToCallback" };
         }
 
+        /// <summary>
+        /// Linear ScaleTo.
+        /// </summary>
+        public static NodeAction ScaleTo(float scale, float duration) => ScaleTo(scale, StepModifier.Linear, duration);
+
         public static NodeAction ScaleTo(float scale, StepModifier modifer, float duration)
         {
             Vector3? dif = null;
@@ -417,6 +427,11 @@ namespace FensaLia.Nodes.Actions
             }, () => { dif = -1f; start = 0; })
             { Name = "MoveXTo" };
         }
+
+        /// <summary>
+        /// Linear MoveYTo.
+        /// </summary>
+        public static NodeAction MoveYTo(float y, float duration) => MoveYTo(y, StepModifier.Linear, duration);
 
         public static NodeAction MoveYTo(float y, StepModifier modifer, float duration)
         {

@@ -16,5 +16,10 @@ public enum AnimationState
 {
     Still,
     Move,
-    Attack
+    Attack,
+    /// <summary>
+    /// Another name for Still, the resting state; its value 0 also indexes an object's first
+    /// animation.
+    /// </summary>
+    Idle = Still
 };

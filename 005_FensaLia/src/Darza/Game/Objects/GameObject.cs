@@ -15,23 +15,16 @@ using FensaLia.Darza.Game.Objects.Map.Activatable;
 using FensaLia.Darza.Game.ParticleSystems;
 using FensaLia.Darza.Game.ParticleSystems.Effects;
 using FensaLia.Darza.Game.UI;
-using FensaLia.Darza.World.Tasks;
 using FensaLia.Graphics;
-using FensaLia.Graphics.Native;
-using FensaLia.Graphics.PostProcessing;
 using FensaLia.Nodes;
 using FensaLia.Nodes.Actions;
 using WelleMex.Packets;
 using WelleMex.Packets.Stats;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using FensaLia.Darza.Game.Appearance;
-using FensaLia.Darza.Models.Lod;
 using FensaLia.Darza.Scenes;
 using PoolSharp;
 using Color = Microsoft.Xna.Framework.Color;
-using SpriteBatch = FensaLia.Graphics.Native.SpriteBatch;
-using TaskSystem;
 
 namespace FensaLia.Darza.Game.Objects
 {
@@ -537,7 +530,7 @@ namespace FensaLia.Darza.Game.Objects
                 ScaledParagraphWidth = 500,
                 Text = text
             };
-            Label.ScaleTo(0.4f);
+            ((LabelNode)Label).ScaleTo(0.4f);
             Label.Origin = new Vector2(0.5f, 1);
             Label.LockRotation = true;
             if (World != null)

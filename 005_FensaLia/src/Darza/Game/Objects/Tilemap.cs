@@ -14,7 +14,7 @@ using FensaLia.Graphics;
 using FensaLia.Nodes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Animation = FensaLia.Data.Animation;
+using Animation = FensaLia.Darza.Game.Objects.Animation;
 
 #endregion
 

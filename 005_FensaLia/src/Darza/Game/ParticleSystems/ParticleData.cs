@@ -1,4 +1,3 @@
-using FensaLia.Darza.Game.Skins;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using Microsoft.Xna.Framework;

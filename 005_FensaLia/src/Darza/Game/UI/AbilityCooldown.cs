@@ -1,10 +1,6 @@
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.Objects.Entities;
 using FensaLia.Darza.Game.UI.Desktop;
-using FensaLia.Darza.Game.UI.Dialog;
-using FensaLia.Darza.Game.UI.Game;
-using FensaLia.Darza.Game.UI.GamePad;
-using FensaLia.Darza.Game.UI.Launcher_Screens.Background_Customization.Presets.BossFights;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using FensaLia.Nodes.Actions;

@@ -2,8 +2,6 @@ using JalbeVia.Structures;
 using FensaLia.Data;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.UI.Desktop;
-using FensaLia.Darza.Game.UI.Desktop.UIList;
-using FensaLia.Darza.Game.UI.Dialog;
 using FensaLia.Darza.Game.UI.Products;
 using FensaLia.Graphics;
 using FensaLia.Nodes;

@@ -8,8 +8,6 @@ namespace FensaLia.Darza.Game.UI
     using FensaLia.Darza.Game.Objects;
     using FensaLia.Darza.Game.Objects.Components;
     using FensaLia.Darza.Game.Objects.Entities;
-    using FensaLia.Darza.Game.Objects.Entities.Interactive;
-    using FensaLia.Darza.Game.Objects.Tiles;
     using JalbeVia.Data;
     using JalbeVia.Structures;
     using Microsoft.Xna.Framework;

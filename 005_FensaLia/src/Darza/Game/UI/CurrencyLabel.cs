@@ -45,14 +45,14 @@ namespace FensaLia.Darza.Game.UI
             AddChild(_label);
 
             // Gold is the fallback icon for every currency other than glory and platinum.
-            var u = UI.Gold;
+            var u = FensaLia.Data.UI.Gold;
             switch (currency)
             {
                 case Currency.Glory:
-                    u = UI.Glory;
+                    u = FensaLia.Data.UI.Glory;
                     break;
                 case Currency.Platinum:
-                    u = UI.Platinum;
+                    u = FensaLia.Data.UI.Platinum;
                     break;
             }
             _sprite = new SpriteNode(TextureManager.GetUI(u));

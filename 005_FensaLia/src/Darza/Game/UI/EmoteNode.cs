@@ -1,7 +1,6 @@
 using JalbeVia.Data;
 using JalbeVia.Data.Items;
 using FensaLia.Darza.Game.Objects;
-using FensaLia.Darza.Game.Screens;
 using FensaLia.Data;
 using FensaLia.Graphics;
 using FensaLia.Nodes;

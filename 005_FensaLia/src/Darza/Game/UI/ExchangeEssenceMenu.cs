@@ -6,6 +6,7 @@ using WelleMex.Packets.Game.GameServer;
 using FensaLia.Darza.Game.UI.Alerts;
 using FensaLia.Darza.Networking;
 using FensaLia.Darza.Scenes;
+using FensaLia.Data;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using Microsoft.Xna.Framework;

@@ -4,10 +4,8 @@ using System.Runtime.CompilerServices;
 using JalbeVia.Data;
 using JalbeVia.Data.Entities;
 using JalbeVia.Structures;
-using FensaLia.Darza.Game.Chat;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.Objects.Entities;
-using FensaLia.Darza.Game.Parties;
 using FensaLia.Darza.Game.UI.Menus.Requests;
 using FensaLia.Darza.Networking;
 using FensaLia.Data;
@@ -20,16 +18,8 @@ using JalbeVia.Tools;
 using WelleMex.Packets.Game.Client;
 using WelleMex.Packets.Game.GameServer;
 using Microsoft.Xna.Framework.Input;
-using FensaLia.Darza.Game.Chat.Commands;
-using FensaLia.Darza.Game.Objects.Entities.Players;
-using FensaLia.Darza.Ailments;
 using System.Linq;
 using FensaLia.Nodes.Actions;
-using FensaLia.Managers;
-using FensaLia.Data.Settings.Options;
-using FensaLia.Sounds;
-using FensaLia.Graphics.Particles;
-using JalbeVia.AssetLoading;
 using Microsoft.Xna.Framework.Input.Touch;
 
 namespace FensaLia.Darza.Game.UI

@@ -24,7 +24,7 @@ namespace FensaLia.Darza.Game.UI
             var displayHeight = height;
 
             // Glory
-            glorySprite = new SpriteNode(TextureManager.GetUI(UI.Glory));
+            glorySprite = new SpriteNode(TextureManager.GetUI(FensaLia.Data.UI.Glory));
             glorySprite.ParentAnchor = new Vector2(0, 0.5f);
             glorySprite.Origin = new Vector2(0, 0.5f);
             glorySprite.SampleState = SampleStates.Point;

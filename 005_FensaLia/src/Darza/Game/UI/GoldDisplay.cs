@@ -21,7 +21,7 @@ namespace FensaLia.Darza.Game.UI
             var displayHeight = height;
 
             // gold
-            var goldSprite = new SpriteNode(TextureManager.GetUI(UI.Gold));
+            var goldSprite = new SpriteNode(TextureManager.GetUI(FensaLia.Data.UI.Gold));
             goldSprite.ParentAnchor = new Vector2(0, 0.5f);
             goldSprite.Origin = new Vector2(0, 0.5f);
             goldSprite.SampleState = SampleStates.Point;

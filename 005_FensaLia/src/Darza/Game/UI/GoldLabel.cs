@@ -4,9 +4,7 @@ using FensaLia.Graphics;
 using FensaLia.Nodes;
 using Microsoft.Xna.Framework;
 using FensaLia.Nodes.Actions;
-using JalbeVia.Assets;
 using JalbeVia.Geometry;
-using JalbeVia.AssetLoading;
 using FensaLia.Data;
 using JalbeVia.Structures;
 
@@ -56,7 +54,7 @@ namespace FensaLia.Darza.Game.UI
             // Starts above the owner by 2.5 times its size.
             _startPos = new Vector3(0, 0, owner.ObjSize * 2.5f);
             // A quarter turn gives a unit vector at 90 degrees, which sets the drift direction.
-            var angle = new Angle(MathF.TWO_PI * 0.25f, true);
+            var angle = new Angle(MathHelper.TwoPi * 0.25f, true);
             _moveVec = new Vector3(angle.Position.X, angle.Position.Y, 0);
 
             Size = new Vector2(_label.Position.X + _label.ScaledSize.X, Math.Max(_goldSprite.ScaledSize.Y, _label.ScaledSize.Y));

@@ -29,7 +29,7 @@ namespace FensaLia.Darza.Game.UI
         private int previousRank;
         private bool hasGuild = true;
 
-        public GuildDisplay(float height, string name, int rank, int level) : base()
+        public GuildDisplay(float height, string name = "", int rank = 0, int level = 1) : base()
         {
             displayHeight = height;
             previousRank = rank;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using FensaLia.Data;
-using FensaLia.WelleMex;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.Objects.Components;
 using FensaLia.Darza.Game.Objects.Entities;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using FensaLia.Data;
-using FensaLia.WelleMex;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using FensaLia.Nodes.Actions;

@@ -1,9 +1,9 @@
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.Objects.Entities;
-using FensaLia.Darza.Game.Objects.Entities.Components;
 using JalbeVia.Data.Entities;
 
 using FensaLia.Darza.Game.Objects.Map.Activatable;
+using FensaLia.Cyvatro.Game.Objects.Map.Activatable;
 using FensaLia.Data;
 using FensaLia.Graphics;
 using FensaLia.Nodes;

@@ -11,7 +11,6 @@ using FensaLia.Nodes.Actions;
 using FensaLia.Darza.Scenes;
 
 using JalbeVia.Data;
-using JalbeVia.Data.Counters;
 
 using Microsoft.Xna.Framework;
 namespace FensaLia.Darza.Game.UI {

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using FensaLia.Darza.Game.Objects.Entities;
 using FensaLia.Darza.Game.Objects.Map.Activatable;
+using FensaLia.Cyvatro.Game.Objects.Map.Activatable;
 using FensaLia.Darza.Scenes;
 using FensaLia.Data;
-using FensaLia.Data.Maps;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using Microsoft.Xna.Framework;

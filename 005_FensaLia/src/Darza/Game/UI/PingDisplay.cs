@@ -8,7 +8,7 @@ namespace FensaLia.Darza.Game.UI;
 
 public class PingDisplay : SpriteNode {
 
-	public PingDisplay(float height) : base(TextureManager.GetUI(UI.PingGreen)) {
+	public PingDisplay(float height) : base(TextureManager.GetUI(FensaLia.Data.UI.PingGreen)) {
 		Touchable = true;
 		SampleState = SampleStates.Point;
 		ScaleAspectHeight(height);
@@ -35,17 +35,17 @@ public class PingDisplay : SpriteNode {
 	public Sprite GetSprite(int ping) {
 		if (ping > 400) {
 			HoverText = string.Format("<c#827f80>{0}ms<c/>", (int) Client.Ping);
-			return TextureManager.GetUI(UI.PingEmpty);
+			return TextureManager.GetUI(FensaLia.Data.UI.PingEmpty);
 		}
 		if (ping > 300) {
 			HoverText = string.Format("<c#aa1939>{0}ms<c/>", (int) Client.Ping);
-			return TextureManager.GetUI(UI.PingRed);
+			return TextureManager.GetUI(FensaLia.Data.UI.PingRed);
 		}
 		if (ping > 100) {
 			HoverText = string.Format("<c#edd126>{0}ms<c/>", (int) Client.Ping);
-			return TextureManager.GetUI(UI.PingYellow);
+			return TextureManager.GetUI(FensaLia.Data.UI.PingYellow);
 		}
 		HoverText = string.Format("<c#4aa828>{0}ms<c/>", (int) Client.Ping);
-		return TextureManager.GetUI(UI.PingGreen);
+		return TextureManager.GetUI(FensaLia.Data.UI.PingGreen);
 	}		
 }

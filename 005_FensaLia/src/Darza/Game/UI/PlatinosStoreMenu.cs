@@ -1,13 +1,10 @@
 using FensaLia.Data;
-using FensaLia.WelleMex.Packets.Client;
 using FensaLia.Darza.Game.Objects.Entities;
 using FensaLia.Darza.Game.UI.Components;
 using FensaLia.Darza.Game.UI.Desktop.Tooltips;
 using FensaLia.Darza.Game.UI.Menus.Packages;
 using FensaLia.Darza.Game.UI.Menus.GamePackages;
 using FensaLia.Graphics;
-using FensaLia.IO;
-using FensaLia.Logging;
 using FensaLia.Nodes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;

@@ -13,7 +13,7 @@ public class PlatinumDisplay : Node {
 	private readonly GameObjectLayer gol = new();
 
 	public PlatinumDisplay(float height, Node labelParent) {
-		SpriteNode platinumSprite = new SpriteNode(TextureManager.GetUI(UI.Platinum));
+		SpriteNode platinumSprite = new SpriteNode(TextureManager.GetUI(FensaLia.Data.UI.Platinum));
 		platinumSprite.ParentAnchor = new Vector2(0f, 0.5f);
 		platinumSprite.Origin = new Vector2(0f, 0.5f);
 		platinumSprite.SampleState = SampleStates.Point;

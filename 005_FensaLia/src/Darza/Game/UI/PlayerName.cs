@@ -21,7 +21,7 @@ public class PlayerName : Node {
 	/// <summary>
 	/// A shieldTier of -1 means no badge is created at all, and _shield stays null.
 	/// </summary>
-	public PlayerName(string name, int shieldTier, float height, bool admin) {
+	public PlayerName(string name, int shieldTier, float height, bool admin = false) {
 		_height = height;
 		_lastName = name;
 		_shieldTier = shieldTier;

@@ -8,7 +8,6 @@ using FensaLia.Darza.Game.Objects;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using FensaLia.Nodes.Actions;
-using FensaLia.Nodes.Primitives;
 using Microsoft.Xna.Framework;
 
 namespace FensaLia.Darza.Game.UI;

@@ -5,7 +5,7 @@ using FensaLia.Graphics;
 using FensaLia.Nodes;
 using FensaLia.Nodes.Actions;
 using System.Collections.Generic;
-using JalbeVia.Data.GameData;
+using static JalbeVia.Data.GameData;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 

@@ -14,7 +14,6 @@ using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.Objects.Components;
 using FensaLia.Darza.Game.Objects.Containers;
 using FensaLia.Darza.Game.Objects.Entities;
-using FensaLia.Darza.Game.Objects.Entities.Npcs;
 using FensaLia.Darza.Game.ParticleSystems;
 using FensaLia.Darza.Game.UI.Alerts;
 using FensaLia.Darza.Game.UI.Mobile;

@@ -1,6 +1,5 @@
 using System;
 using JalbeVia.Data.Items;
-using JalbeVia.Data.Texts;
 using JalbeVia.Structures;
 using JalbeVia.Tools;
 using WelleMex.Packets.Game.Client;
@@ -13,7 +12,6 @@ using FensaLia.Graphics;
 using FensaLia.Nodes;
 using FensaLia.Nodes.Actions;
 using JalbeVia.Data;
-using JalbeVia.Structures.Timing;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using FensaLia;

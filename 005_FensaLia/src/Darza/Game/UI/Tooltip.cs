@@ -3,24 +3,15 @@ using FensaLia.Graphics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using JalbeVia;
-using JalbeVia.Data.GameData;
 using JalbeVia.Tools;
-using JalbeVia.Data.Abilities;
 using FensaLia.Darza.Game.Objects;
 using JalbeVia.Data.Entities;
 using JalbeVia.Data.Items;
-using FensaLia.Darza.Game.Player;
-using FensaLia.Darza.Game.UI.TextKit;
 using FensaLia.Darza.Scenes;
-using FensaLia.Darza.UI.Nodes;
 using FensaLia.Data;
 using FensaLia.Nodes;
 using FensaLia.Nodes.Actions;
-using JalbeVia.Data.BronzeBook;
-using JalbeVia.Structures.Timing;
-using JalbeVia.Tools.Extensions;
 using FensaLia.Darza.Game.Objects.Entities;
-using FensaLia.Tools;
 
 namespace FensaLia.Darza.Game.UI
 {

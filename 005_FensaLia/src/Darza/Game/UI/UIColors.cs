@@ -1,7 +1,5 @@
 using Microsoft.Xna.Framework;
-using FensaLia.Darza.Extensions;
 using JalbeVia;
-using JalbeVia.Structures.Timing;
 using JalbeVia.Tools;
 
 namespace FensaLia.Darza.Game.UI

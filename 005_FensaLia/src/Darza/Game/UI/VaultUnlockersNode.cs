@@ -5,8 +5,6 @@ using FensaLia.Graphics;
 using FensaLia.Nodes;
 using WelleMex.Structures.Guilds;
 using FensaLia.Nodes.Actions;
-using JalbeVia.Structures.Timing;
-using WelleMex.Packets.Game.Server;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using FensaLia;

@@ -11,7 +11,6 @@ using FensaLia.Darza.Game.Objects.Entities;
 using JalbeVia.Structures;
 using JalbeVia.Tools;
 using JalbeVia.Geometry;
-using FensaLia.Tools;
 
 namespace FensaLia.Darza.Game.UI
 {

@@ -3,13 +3,11 @@ using FensaLia.Darza.Scenes;
 using FensaLia.Data;
 using JalbeVia.Data;
 using JalbeVia.Data.Entities;
-using JalbeVia.Tools.Extensions;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using Microsoft.Xna.Framework;
 using FensaLia.Nodes.Actions;
 using JalbeVia.Structures;
-using JalbeVia.Structures.Timing;
 using FensaLia;
 
 namespace FensaLia.Darza.Game.UI

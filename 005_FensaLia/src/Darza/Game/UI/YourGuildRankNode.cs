@@ -1,13 +1,11 @@
 using System.Linq;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.Objects.Entities;
-using FensaLia.Darza.Game.UI.TextKit;
 using FensaLia.Darza.Scenes;
 using FensaLia.Data;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using WelleMex.Structures.Guilds;
-using JalbeVia.Structures.Timing;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using JalbeVia.Data;

@@ -1,11 +1,8 @@
 using JalbeVia.Maps;
 using JalbeVia.Maps.Dungeon;
-using JalbeVia.Maps.Specialized;
 using JalbeVia.Tools;
 using FensaLia.Data;
-using FensaLia.Darza.MapMaker.Elements;
 using FensaLia.Darza.Scenes;
-using FensaLia.Darza.Specialized.MapMaker.Elements;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using Microsoft.Xna.Framework;

@@ -1,19 +1,20 @@
 using System;
 using JalbeVia.Data.Attainments;
 using JalbeVia.Data.Attainments.SaveData;
-using FensaLia.Cyvatro.Game.Objects;
+using FensaLia.Darza.Game.Objects;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using WelleMex.Packets.Game.Client;
 using WelleMex.Packets.Game;
 using FensaLia.Cyvatro;
-using FensaLia.Cyvatro.Networking;
+using FensaLia.Darza.Networking;
 using FensaLia.Data;
-using FensaLia.Cyvatro.Game.Objects.Entities;
+using FensaLia.Darza.Game.Objects.Entities;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework;
 using FensaLia.Graphics.Data;
-using FensaLia.Cyvatro.Scenes;
+using FensaLia.Darza.Scenes;
+using FensaLia.Darza.Game.UI.Attainments;
 
 namespace FensaLia.Cyvatro.Game.UI.Attainments
 {

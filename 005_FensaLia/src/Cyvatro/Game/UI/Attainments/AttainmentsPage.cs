@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using JalbeVia.Data.Attainments;
 using JalbeVia.Data.Attainments.SaveData;
-using FensaLia.Cyvatro.Game.Objects;
-using FensaLia.Cyvatro.Game.Objects.Entities;
-using FensaLia.Cyvatro.Networking;
-using FensaLia.Cyvatro.Scenes;
+using FensaLia.Darza.Game.Objects;
+using FensaLia.Darza.Game.Objects.Entities;
+using FensaLia.Darza.Networking;
+using FensaLia.Darza.Scenes;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using WelleMex.Packets;
@@ -14,11 +14,12 @@ using WelleMex.Packets.Game;
 using WelleMex.Packets.Game.GameServer;
 using FensaLia.Data;
 using Microsoft.Xna.Framework;
-using FensaLia.Dependency;
 using FensaLia.Graphics.Data;
-using CyvatroInternalNet.Attainments;
-using FensaLia.Cyvatro.Game.UI.Attainments.TooltipObjects;
-using FensaLia.Cyvatro.Game.UI.Animations;
+using DarzaInternalNet.Attainments;
+using FensaLia.Darza.Game.UI.Attainments.TooltipObjects;
+using FensaLia.Darza.Game;
+using FensaLia.Darza.Game.UI;
+using FensaLia.Darza.Game.UI.Attainments;
 
 namespace FensaLia.Cyvatro.Game.UI.Attainments
 {
@@ -256,7 +257,7 @@ namespace FensaLia.Cyvatro.Game.UI.Attainments
         /// </summary>
         private bool OnUpdateAttainments(GmPacket packet)
         {
-            CyvatroWindow.RunOnMainThread(() =>
+            DarzaWindow.RunOnMainThread(() =>
             {
                 GmUpdateAttainmentSaveData pk = (GmUpdateAttainmentSaveData)packet;
                 if(!AttainmentClasses.TryGetValue(pk.Data.Type, out AttainmentDisplayNode node))

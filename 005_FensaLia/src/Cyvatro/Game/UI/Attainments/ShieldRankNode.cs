@@ -5,12 +5,15 @@ using System.Security.Cryptography.X509Certificates;
 using JalbeVia.Data.Attainments;
 using JalbeVia.Data.Attainments.SaveData;
 using WelleMex.Packets;
+using WelleMex.Packets.Game;
 using WelleMex.Packets.Game.GameServer;
-using FensaLia.Cyvatro.Game.Objects;
-using FensaLia.Cyvatro.Game.Objects.Entities;
-using FensaLia.Cyvatro.Game.UI.Attainments.TooltipObjects;
-using FensaLia.Cyvatro.Networking;
-using FensaLia.Cyvatro.Scenes;
+using FensaLia.Darza.Game.Objects;
+using FensaLia.Darza.Game.Objects.Entities;
+using FensaLia.Darza.Game.UI.Attainments.TooltipObjects;
+using FensaLia.Darza.Game;
+using FensaLia.Darza.Game.UI;
+using FensaLia.Darza.Networking;
+using FensaLia.Darza.Scenes;
 using FensaLia.Data;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
@@ -78,7 +81,7 @@ namespace FensaLia.Cyvatro.Game.UI.Attainments
         private bool OnUpdateAttainmentSaveData(GmPacket packet)
         {
             GmUpdateAttainmentSaveData pk = (GmUpdateAttainmentSaveData)packet;
-            CyvatroWindow.RunOnMainThread(() =>
+            DarzaWindow.RunOnMainThread(() =>
             {
                 UpdateLabel();
             });
@@ -89,7 +92,7 @@ namespace FensaLia.Cyvatro.Game.UI.Attainments
         {
             // This already runs on the main thread when it is called from the handler. The second
             // queue just delays the work.
-            CyvatroWindow.RunOnMainThread(() =>
+            DarzaWindow.RunOnMainThread(() =>
             {
                 if (World.Shared.Player == null)
                     return;

@@ -11,7 +11,6 @@ using FensaLia.Graphics;
 using Microsoft.Xna.Framework;
 
 using JalbeVia.Data;
-using JalbeVia.Data.Skins;
 using WelleMex.Packets.Game.Client;
 using WelleMex.Packets.Stats;
 
@@ -96,7 +95,7 @@ namespace FensaLia.Darza.Game.Objects.Components
 
         }
 
-        public static void CreateAoe(AoeProjectile aoe, ProjBombDesc desc, Entity from, short affixType)
+        public static void CreateAoe(AoeProjectile aoe, ProjBombDesc desc, Entity from, short affixType = 0)
         {
             // The instance is not stored; it stays alive through the OnFinish callback on the bomb
             // effect.

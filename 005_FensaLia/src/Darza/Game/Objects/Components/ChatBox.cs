@@ -6,7 +6,6 @@ using JalbeVia.Geometry;
 using JalbeVia.Structures;
 using JalbeVia.Tools;
 using FensaLia.Darza.Game.Objects.Entities;
-using FensaLia.Darza.Game.Objects.Tiles;
 using FensaLia.Darza.Game.UI;
 using FensaLia.Darza.Networking;
 using FensaLia.Graphics;

@@ -5,7 +5,6 @@ using JalbeVia.Tools;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Data;
 using FensaLia.Graphics;
-using FensaLia.Logging;
 using FensaLia.Nodes;
 using FensaLia.Nodes.Actions;
 

@@ -7,7 +7,6 @@ using FensaLia.Darza.Game.UI;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using FensaLia.Nodes.Actions;
-using FensaLia.Nodes.Pools;
 using Microsoft.Xna.Framework;
 using Player = Darza.Game.Objects.Entities.Player;
 

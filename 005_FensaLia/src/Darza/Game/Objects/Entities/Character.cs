@@ -1,5 +1,17 @@
+using System;
+using System.Collections.Generic;
+using JalbeVia.Data;
+using JalbeVia.Data.Entities;
+using JalbeVia.Data.Items;
+using JalbeVia.Geometry;
+using JalbeVia.Structures;
+using JalbeVia.Tools;
+using WelleMex.Packets;
+using WelleMex.Packets.Stats;
+using FensaLia.Data;
+using FensaLia.Darza.Game.ParticleSystems;
+using FensaLia.Darza.Game.ParticleSystems.Effects;
 using Microsoft.Xna.Framework;
-using static FensaLia.Darza.Game.Objects.Quest;
 namespace FensaLia.Darza.Game.Objects.Entities
 {
     public class Character : Entity

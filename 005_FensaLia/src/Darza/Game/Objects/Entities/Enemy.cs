@@ -1,9 +1,10 @@
 using Microsoft.Xna.Framework.Graphics;
-using FensaLia.Tools;
 using FensaLia.Graphics;
+using JalbeVia.Data;
 using JalbeVia.Tools;
 using Microsoft.Xna.Framework;
 using FensaLia.Darza.Game.Objects.Components;
+using FensaLia.Darza.Game.ParticleSystems;
 namespace FensaLia.Darza.Game.Objects.Entities
 {
     public class Enemy : Entity

@@ -1021,7 +1021,7 @@ public class Entity : GameObject
     {
         var damage = proj.Damage;
         var damageHealthPercent = proj.Desc.DamageHealthPercent;
-        var manaDamage = proj.Desc.ManaDamage;
+        int manaDamage = proj.Desc.ManaDamage;
         var damageManaPercent = proj.Desc.DamageManaPercent;
 
         var hasPush = HasEffect(StatusEffect.ArmorRendSlow, out var tierRend);

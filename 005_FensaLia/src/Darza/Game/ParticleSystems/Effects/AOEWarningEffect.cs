@@ -2,12 +2,10 @@ using JalbeVia.Structures;
 using FensaLia.Nodes.Actions;
 using Microsoft.Xna.Framework;
 using FensaLia.Data;
-using FensaLia.Darza.Game.Story;
 using FensaLia.Nodes;
 using FensaLia.Graphics;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.Objects.Aoes;
-using FensaLia.Nodes.Components;
 using static FensaLia.Darza.Game.Objects.Entities.Character;
 
 namespace FensaLia.Darza.Game.ParticleSystems.Effects

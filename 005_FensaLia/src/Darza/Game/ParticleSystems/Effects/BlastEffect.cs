@@ -7,7 +7,6 @@ using FensaLia.Data;
 using FensaLia.Darza.Game.ParticleSystems.Effects.Data;
 using FensaLia.Nodes;
 using FensaLia.Graphics;
-using FensaLia.Nodes.Components;
 
 namespace FensaLia.Darza.Game.ParticleSystems.Effects
 {

@@ -12,7 +12,6 @@ using FensaLia.Darza.Game.ParticleSystems;
 using FensaLia.Darza.Game.ParticleSystems.Effects.Data;
 using FensaLia.Nodes;
 using FensaLia.Graphics;
-using FensaLia.Nodes.Components;
 using FensaLia.Darza.Game.Objects.Entities;
 
 namespace FensaLia.Darza.Game.ParticleSystems.Effects

@@ -1,7 +1,6 @@
 using JalbeVia.Data.Attainments;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.Objects.Entities;
-using FensaLia.Darza.Game.Settings;
 using FensaLia.Darza.Game.UI.Alerts;
 using FensaLia.Darza.Game.UI.Attainments.TooltipObjects;
 using FensaLia.Darza.Game.UI.Components;

@@ -1,7 +1,7 @@
 using JalbeVia.Data.Attainments;
 using JalbeVia.Data.Attainments.SaveData;
-using DarzaInternalNet.Attainments;
 using FensaLia.Data;
+using FensaLia.Cyvatro.Game.UI.Attainments;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Scenes;
 using FensaLia.Graphics.Data;

@@ -93,15 +93,15 @@ namespace FensaLia.Darza.Game.UI.Attainments {
             
             // Handlers are registered only in a game scene but removed on any scene removal; both
             // run their work on the main thread and return false.
-            Client.AddHandler(GmUpdateAttainments, OnUpdateAttainments);
-            Client.AddHandler(GmDailyGoldUpdate, RecreateAttainments);
+            Client.AddHandler(GmPacketType.UpdateDailyGold, OnUpdateAttainments);
+            Client.AddHandler(GmPacketType.DailyGold, RecreateAttainments);
         }
 
         protected override void OnRemoveFromScene(Scene scene) {
             base.OnRemoveFromScene(scene);
             
-            Client.RemoveHandler(GmUpdateAttainments, OnUpdateAttainments);
-            Client.RemoveHandler(GmDailyGoldUpdate, RecreateAttainments);
+            Client.RemoveHandler(GmPacketType.UpdateDailyGold, OnUpdateAttainments);
+            Client.RemoveHandler(GmPacketType.DailyGold, RecreateAttainments);
         }
 
         private bool OnUpdateAttainments(GmPacket packet) {

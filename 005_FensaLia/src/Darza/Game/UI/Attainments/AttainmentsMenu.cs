@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using JalbeVia.Data;
 using JalbeVia.Data.Attainments;
+using FensaLia.Cyvatro.Game.UI.Attainments;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.Objects.Entities;
 using FensaLia.Darza.Networking;

@@ -4,7 +4,6 @@ using FensaLia.Graphics;
 using FensaLia.Nodes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
-using SpriteSheet = FensaLia.Data.SpriteSheet;
 
 namespace FensaLia.Darza.Game.UI.Components
 {

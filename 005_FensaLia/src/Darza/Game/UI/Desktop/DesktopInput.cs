@@ -5,8 +5,6 @@ using FensaLia.Data;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using FensaLia.Nodes.Actions;
-using FensaLia.NetTest.Network;
-using FensaLia.NetTest.Network.Packets;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.Objects.Entities;
 using FensaLia.Darza.Game.UI.Menus;
@@ -17,6 +15,7 @@ using JalbeVia.Structures;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
+using Utils = JalbeVia.Tools.Utils;
 
 namespace FensaLia.Darza.Game.UI.Desktop {
     /// <summary>

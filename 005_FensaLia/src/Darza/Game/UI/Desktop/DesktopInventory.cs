@@ -1,10 +1,7 @@
 using System.Linq;
-using JalbeVia.Constants;
 using JalbeVia.Data;
 using JalbeVia.Data.Entities;
 using JalbeVia.Data.Items;
-using JalbeVia.DataAccess;
-using JalbeVia.Events;
 using JalbeVia.Structures;
 using FensaLia.Darza.Scenes;
 using FensaLia.Darza.Game.Objects;
@@ -365,7 +362,7 @@ namespace FensaLia.Darza.Game.UI.Desktop {
         void MakeButtonCluster(Node parent) {
             var size = 38f;
 
-            _characterSprite = new SpriteNode(TextureManager.GetUI(UI.Character));
+            _characterSprite = new SpriteNode(TextureManager.GetUI(FensaLia.Data.UI.Character));
             _characterSprite.ParentAnchor = new Vector2(0.5f, 0);
             _characterSprite.Origin = new Vector2(0, 0);
             _characterSprite.ScaleAspectHeight(size);
@@ -378,7 +375,7 @@ namespace FensaLia.Darza.Game.UI.Desktop {
             _characterSprite.UseHoverCursor = true;
             parent.AddChild(_characterSprite);
 
-            _statsSprite = new SpriteNode(TextureManager.GetUI(UI.Stats));
+            _statsSprite = new SpriteNode(TextureManager.GetUI(FensaLia.Data.UI.Stats));
             _statsSprite.ParentAnchor = new Vector2(0.5f, 0);
             _statsSprite.Origin = new Vector2(0, 0);
             _statsSprite.ScaleAspectHeight(size);
@@ -391,7 +388,7 @@ namespace FensaLia.Darza.Game.UI.Desktop {
             _statsSprite.UseHoverCursor = true;
             parent.AddChild(_statsSprite);
 
-            _currenciesSprite = new SpriteNode(TextureManager.GetUI(UI.Gold));
+            _currenciesSprite = new SpriteNode(TextureManager.GetUI(FensaLia.Data.UI.Gold));
             _currenciesSprite.ParentAnchor = new Vector2(0.5f, 0);
             _currenciesSprite.Origin = new Vector2(0, 0);
             _currenciesSprite.ScaleAspectHeight(size);
@@ -404,7 +401,7 @@ namespace FensaLia.Darza.Game.UI.Desktop {
             _currenciesSprite.UseHoverCursor = true;
             parent.AddChild(_currenciesSprite);
 
-            _backpackSprite = new SpriteNode(TextureManager.GetUI(UI.Inventory));
+            _backpackSprite = new SpriteNode(TextureManager.GetUI(FensaLia.Data.UI.Inventory));
             _backpackSprite.ParentAnchor = new Vector2(1, 0.5f);
             _backpackSprite.Origin = new Vector2(0.5f, 0.5f);
             _backpackSprite.ScaleAspectHeight(size);

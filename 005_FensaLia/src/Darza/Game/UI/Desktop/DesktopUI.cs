@@ -15,7 +15,6 @@ using FensaLia.Nodes.Actions;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
-using FensaLia.Darza.Game.UI.Menus.Shops;
 using JalbeVia.Data;
 using JalbeVia.Data.Attainments;
 using JalbeVia.Structures;

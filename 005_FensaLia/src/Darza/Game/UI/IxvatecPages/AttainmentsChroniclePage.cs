@@ -1,7 +1,6 @@
 using JalbeVia.Data;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.UI.Desktop.Tooltips;
-using FensaLia.Darza.Game.UI.Topbars;
 using FensaLia.Data;
 using FensaLia.Graphics;
 using FensaLia.Nodes;

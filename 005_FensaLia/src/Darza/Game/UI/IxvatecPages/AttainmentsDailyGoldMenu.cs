@@ -1,6 +1,7 @@
 using FensaLia.Data;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.Objects.Map.Activatable;
+using FensaLia.Cyvatro.Game.Objects.Map.Activatable;
 using FensaLia.Darza.Game.UI.Desktop.Tooltips;
 using FensaLia.Graphics;
 using FensaLia.Nodes;

@@ -6,7 +6,6 @@ using FensaLia.Graphics;
 using FensaLia.Nodes;
 using JalbeVia.Data.Attainments;
 using FensaLia.Data;
-using FensaLia.Darza.Assets;
 using FensaLia.Darza.Game.UI.Components;
 using FensaLia.Darza.Scenes;
 using FensaLia.Darza.Game.Objects.Entities;

@@ -7,7 +7,6 @@ using FensaLia.Darza.Game.Objects.Entities;
 using FensaLia.Darza.Game.UI.Desktop.Tooltips;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
-using FensaLia.Utilities;
 using Microsoft.Xna.Framework;
 
 namespace FensaLia.Darza.Game.UI.IxvatecPages;

@@ -11,8 +11,6 @@ using FensaLia.Data;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using FensaLia.Nodes.Actions;
-using FensaLia.Tweening;
-using FensaLia.Utilities;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 

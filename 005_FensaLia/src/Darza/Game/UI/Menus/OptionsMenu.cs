@@ -1,29 +1,21 @@
 using System.Collections.Generic;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Scenes;
-using FensaLia.Darza.Server.Networking.Packets.Requests;
-using FensaLia.Darza.Server.Scenes;
 using FensaLia.Data;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using FensaLia.Nodes.Actions;
 using FensaLia.Nodes.Interfaces;
 using JalbeVia.Data;
-using FensaLia.Darza.Cutscenes;
 using FensaLia.Darza.Game.Objects.Entities;
 using FensaLia.Darza.Game.UI.Alerts;
 using FensaLia.Darza.Game.UI.Menus;
 using FensaLia.Darza.Game.UI.Menus.RatOptions;
 using FensaLia.Darza.Networking;
-using FensaLia.Darza.Networking.Packets.Responses;
-using FensaLia.Darza.Network.Packets.Requests;
-using FensaLia.Darza.Server.Networking.Packets;
-using FensaLia.Darza.Server.Networking.Packets.Responses;
 using JalbeVia.Structures;
 using WelleMex.WebResponses;
 using Microsoft.Xna.Framework;
 using WelleMex;
-using FensaLia.Darza.Game.Objects.Entities.Npcs;
 using Microsoft.Xna.Framework.Input.Touch;
 using Color = Microsoft.Xna.Framework.Color;
 using Rectangle = Microsoft.Xna.Framework.Rectangle;
@@ -80,6 +72,26 @@ public class OptionsMenu : SpriteNode
         PositionLabels();
         
         SelectPage(pages[currentPage]);
+    }
+
+    /// <summary>
+    /// Opens the menu on a page named by its place in the list the constructor builds.
+    /// </summary>
+    public OptionsMenu(Vector2 screenSize, OptionPage page) : this(screenSize, (int)page)
+    {
+    }
+
+    /// <summary>
+    /// The pages in the order the constructor adds them, so each value is that page's index.
+    /// Touch is the gameplay page of the touch controls (MobileGameplayPage).
+    /// </summary>
+    public enum OptionPage
+    {
+        Graphics,
+        Touch,
+        Chat,
+        Audio,
+        Account
     }
 
     protected override void OnAddToScene(Scene scene)

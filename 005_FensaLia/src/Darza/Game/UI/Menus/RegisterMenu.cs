@@ -1,6 +1,5 @@
 using FensaLia.Darza.Game.UI.Alerts;
 using FensaLia.Darza.Networking;
-using FensaLia.Darza.Networking.Packets.Requests;
 using FensaLia.Data;
 using FensaLia.Graphics;
 using WelleMex.WebResponses;
@@ -11,7 +10,6 @@ using JalbeVia.Structures;
 using Microsoft.Xna.Framework;
 using System;
 using System.Text.RegularExpressions;
-using FensaLia.Darza.Networking.Packets.Responses;
 using WelleMex;
 using Microsoft.Xna.Framework.Input.Touch;
 using TouchLocation = Microsoft.Xna.Framework.Input.Touch.TouchLocation;

@@ -5,7 +5,6 @@ using JalbeVia.Data.Entities;
 using JalbeVia.Data.Items;
 using JalbeVia.Geometry;
 using JalbeVia.Structures;
-using FensaLia.Darza.Game.Maps;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.Objects.Entities;
 using FensaLia.Darza.Game.UI.Attainments;

@@ -1,5 +1,5 @@
 using System.Linq;
-using FensaLia.Darza.Broker;
+using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.Objects.Entities;
 using FensaLia.Darza.Game.Objects.Map.Activatable;
 using FensaLia.Darza.Game.UI.Alerts;

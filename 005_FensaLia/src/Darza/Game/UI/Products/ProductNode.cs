@@ -4,7 +4,6 @@ using WelleMex.Structures;
 using JalbeVia.Structures;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.UI.Alerts;
-using FensaLia.Darza.Networking.Braintree;
 using FensaLia.Data;
 using FensaLia.Graphics;
 using FensaLia.Nodes;

@@ -1,12 +1,12 @@
 using JalbeVia.Data;
-using JalbeVia.Util;
 
+using FensaLia.Darza.Game.Objects.Map.Activatable;
 using FensaLia.Data;
-using FensaLia.Cyvatro.Game.UI;
-using FensaLia.Cyvatro.Game.UI.ObjectActivator;
-using FensaLia.Cyvatro.Game.World;
-using FensaLia.Cyvatro.Networking;
-using FensaLia.Cyvatro.Scenes;
+using FensaLia.Darza.Game.UI;
+using static FensaLia.Darza.Game.UI.ObjectActivator;
+using FensaLia.Darza.Game;
+using FensaLia.Darza.Networking;
+using FensaLia.Darza.Scenes;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using FensaLia.Nodes.Actions;

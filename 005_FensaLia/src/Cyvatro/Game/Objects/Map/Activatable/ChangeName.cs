@@ -1,14 +1,14 @@
 using JalbeVia.Data;
 using JalbeVia.Structures;
-using JalbeVia.Util;
 
+using FensaLia.Darza.Game.Objects.Map.Activatable;
 using FensaLia.Data;
-using FensaLia.Cyvatro.Game.UI;
-using FensaLia.Cyvatro.Game.UI.Menus;
-using FensaLia.Cyvatro.Game.UI.ObjectActivator;
-using FensaLia.Cyvatro.Game.World;
-using FensaLia.Cyvatro.Networking;
-using FensaLia.Cyvatro.Scenes;
+using FensaLia.Darza.Game.UI;
+using FensaLia.Darza.Game.UI.Menus;
+using static FensaLia.Darza.Game.UI.ObjectActivator;
+using FensaLia.Darza.Game;
+using FensaLia.Darza.Networking;
+using FensaLia.Darza.Scenes;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using FensaLia.Nodes.Actions;

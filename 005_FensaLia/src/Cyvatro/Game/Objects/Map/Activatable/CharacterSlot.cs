@@ -1,12 +1,13 @@
 using System;
 
 using JalbeVia.Data;
+using FensaLia.Darza.Game.Objects.Map.Activatable;
 using FensaLia.Data;
-using FensaLia.Cyvatro.Game.UI.Alerts;
-using FensaLia.Cyvatro.Game.UI.ObjectActivator;
-using FensaLia.Cyvatro.Game.World;
-using FensaLia.Cyvatro.Networking;
-using FensaLia.Cyvatro.Scenes;
+using FensaLia.Darza.Game.UI.Alerts;
+using static FensaLia.Darza.Game.UI.ObjectActivator;
+using FensaLia.Darza.Game;
+using FensaLia.Darza.Networking;
+using FensaLia.Darza.Scenes;
 using FensaLia.Nodes;
 using FensaLia.Nodes.Actions;
 

@@ -1,7 +1,8 @@
 using JalbeVia.Data;
+using FensaLia.Darza.Game.Objects.Map.Activatable;
 using FensaLia.Data;
-using FensaLia.Cyvatro.Game.UI.Menus;
-using FensaLia.Cyvatro.Scenes;
+using FensaLia.Darza.Game.UI.Menus;
+using FensaLia.Darza.Scenes;
 using FensaLia.Graphics;
 using FensaLia.Nodes.Actions;
 

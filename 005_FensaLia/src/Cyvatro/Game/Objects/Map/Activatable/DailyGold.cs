@@ -1,9 +1,10 @@
 using JalbeVia.Data;
-using FensaLia.Cyvatro.Game.UI;
-using FensaLia.Cyvatro.Game.UI.IxvatecPages;
-using FensaLia.Cyvatro.Game.UI.ObjectActivator;
-using FensaLia.Cyvatro.Game.World;
-using FensaLia.Cyvatro.Scenes;
+using FensaLia.Darza.Game.Objects.Map.Activatable;
+using FensaLia.Darza.Game.UI;
+using FensaLia.Darza.Game.UI.IxvatecPages;
+using static FensaLia.Darza.Game.UI.ObjectActivator;
+using FensaLia.Darza.Game;
+using FensaLia.Darza.Scenes;
 using FensaLia.Graphics;
 
 using WelleMex.Packets.Stats;

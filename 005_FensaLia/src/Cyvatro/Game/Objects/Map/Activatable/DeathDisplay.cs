@@ -1,19 +1,18 @@
 using System;
 using JalbeVia.Data;
+using FensaLia.Darza.Game.Objects.Map.Activatable;
 using FensaLia.Data;
-using FensaLia.Cyvatro.Game.UI.Menus;
-using FensaLia.Cyvatro.Game.UI.ObjectActivator;
-using FensaLia.Data.Objects;
-using FensaLia.Cyvatro.Game.UI.Alerts;
-using FensaLia.Cyvatro.Game.Objects.Entities;
-using FensaLia.Cyvatro.Game.World;
-using FensaLia.Cyvatro.Networking;
+using FensaLia.Darza.Game.UI.Menus;
+using static FensaLia.Darza.Game.UI.ObjectActivator;
+using FensaLia.Darza.Game.UI.Alerts;
+using FensaLia.Darza.Game.Objects.Entities;
+using FensaLia.Darza.Game;
+using FensaLia.Darza.Networking;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using FensaLia.Nodes.Actions;
 
 using WelleMex;
-using WelleMex.Extensions;
 using WelleMex.Packets;
 using WelleMex.Packets.Game.Client;
 using WelleMex.Packets.Stats;

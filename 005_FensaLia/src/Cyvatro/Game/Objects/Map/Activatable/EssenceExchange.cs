@@ -1,10 +1,11 @@
 using JalbeVia.Data;
+using FensaLia.Darza.Game.Objects.Map.Activatable;
 using FensaLia.Data;
-using FensaLia.Cyvatro.Game.UI;
-using FensaLia.Cyvatro.Game.UI.IxvatecPages;
-using FensaLia.Cyvatro.Game.UI.ObjectActivator;
-using FensaLia.Cyvatro.Networking;
-using FensaLia.Cyvatro.Scenes;
+using FensaLia.Darza.Game.UI;
+using FensaLia.Darza.Game.UI.IxvatecPages;
+using static FensaLia.Darza.Game.UI.ObjectActivator;
+using FensaLia.Darza.Networking;
+using FensaLia.Darza.Scenes;
 using FensaLia.Graphics;
 
 using WelleMex.Packets.Game.Client;

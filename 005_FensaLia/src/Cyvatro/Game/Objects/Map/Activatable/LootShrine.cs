@@ -1,18 +1,19 @@
 using System;
 
 using JalbeVia.Data;
+using FensaLia.Darza.Game.Objects.Map.Activatable;
 using FensaLia.Data;
-using FensaLia.Cyvatro.Networking;
-using FensaLia.Cyvatro.Scenes;
-using FensaLia.Cyvatro.Game.World;
-using FensaLia.Cyvatro.Game.UI.Alerts;
+using FensaLia.Darza.Networking;
+using FensaLia.Darza.Scenes;
+using FensaLia.Darza.Game;
+using FensaLia.Darza.Game.UI.Alerts;
 using FensaLia.Graphics;
 using FensaLia.Nodes.Actions;
 using WelleMex.Packets;
 using WelleMex.Packets.Game.Client;
 using WelleMex.Packets.Stats;
-using FensaLia.Cyvatro.Game.Objects.Entities;
-using FensaLia.Cyvatro.Game.UI.ObjectActivator;
+using FensaLia.Darza.Game.Objects.Entities;
+using static FensaLia.Darza.Game.UI.ObjectActivator;
 
 namespace FensaLia.Cyvatro.Game.Objects.Map.Activatable;
 

@@ -2,11 +2,12 @@ using System.Collections.Generic;
 
 using JalbeVia.Data;
 using JalbeVia.Structures;
-using JalbeVia.Util;
 
-using FensaLia.Cyvatro.Game.ParticleSystems;
-using FensaLia.Cyvatro.Game.UI;
-using FensaLia.Cyvatro.Game.UI.ObjectActivator;
+using FensaLia.Darza.Game.Objects.Map.Activatable;
+using FensaLia.Darza.Game.ParticleSystems;
+using FensaLia.Darza.Game;
+using FensaLia.Darza.Game.UI;
+using static FensaLia.Darza.Game.UI.ObjectActivator;
 
 using FensaLia.Graphics;
 using FensaLia.Nodes;
@@ -19,7 +20,7 @@ using Microsoft.Xna.Framework;
 
 using Newtonsoft.Json.Linq;
 
-using FensaLia.Cyvatro.Networking;
+using FensaLia.Darza.Networking;
 using FensaLia.Data;
 
 namespace FensaLia.Cyvatro.Game.Objects.Map.Activatable;
@@ -61,7 +62,7 @@ public class Portal : ActivatableObject
 
 	public override void Activate(int button)
 	{
-		CyvatroWindow.Broker.PlayHapticFeedbackShort();
+		DarzaWindow.Broker.PlayHapticFeedbackShort();
 		if (button == 0) {
 			Client.SendPacket(new GmActivateObject() {
 				ObjectId = GameId,

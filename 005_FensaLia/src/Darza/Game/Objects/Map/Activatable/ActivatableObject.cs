@@ -5,7 +5,7 @@ namespace FensaLia.Darza.Game.Objects.Map.Activatable
     using WelleMex.Packets;
     using WelleMex.Packets.Game.Client;
     using FensaLia.Data;
-    using FensaLia.Darza.Game.UI.ObjectActivator;
+    using static FensaLia.Darza.Game.UI.ObjectActivator;
     using FensaLia.Darza.Networking;
     using FensaLia.Graphics;
 

@@ -4,7 +4,7 @@ namespace FensaLia.Darza.Game.Objects.Map.Activatable
     using WelleMex.Packets;
     using WelleMex.Packets.Stats;
     using FensaLia.Data;
-    using FensaLia.Darza.Game.UI.ObjectActivator;
+    using static FensaLia.Darza.Game.UI.ObjectActivator;
 
     /// <summary>
     /// Object whose sprite is swapped by a FilePath stat and that always offers a single "Take"

@@ -11,8 +11,7 @@ namespace FensaLia.Darza.Game.Objects.Map.Activatable
     using FensaLia.Darza.Game.UI.Alerts;
     using FensaLia.Darza.Game.UI.Desktop.Tooltips;
     using FensaLia.Darza.Game.UI.Mobile.Tooltips;
-    using FensaLia.Darza.Game.UI.ObjectActivator;
-    using FensaLia.Darza.Game.World.Shared;
+    using static FensaLia.Darza.Game.UI.ObjectActivator;
     using FensaLia.Darza.Networking;
     using FensaLia.Graphics;
     using FensaLia.Nodes;

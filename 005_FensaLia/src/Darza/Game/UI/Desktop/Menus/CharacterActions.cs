@@ -1,4 +1,3 @@
-using JalbeVia.Meta;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.Objects.Entities;
 using FensaLia.Darza.Game.UI.Attainments.TooltipObjects;
@@ -8,7 +7,6 @@ using FensaLia.Data;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using FensaLia.Nodes.Actions;
-using FensaLia.Nodes.Graph;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using System;

@@ -11,8 +11,6 @@ using Microsoft.Xna.Framework;
 using FensaLia.Darza.Game.Objects.Entities;
 using FensaLia.Darza.Game.UI.Components;
 using WelleMex;
-using WelleMex.Objects;
-using FensaLia.Desktop;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace FensaLia.Darza.Game.UI.Desktop.Menus

@@ -4,8 +4,6 @@ using Microsoft.Xna.Framework;
 using DesktopTooltips = FensaLia.Graphics.Data;
 using FensaLia.Graphics;
 using FensaLia.Data;
-using FensaLia.Network.Data;
-using FensaLia.Network;
 using FensaLia.Darza.Game.Objects.Entities;
 using FensaLia.Darza.Game.UI.Attainments;
 using FensaLia.Darza.Game.UI.Attainments.TooltipObjects;

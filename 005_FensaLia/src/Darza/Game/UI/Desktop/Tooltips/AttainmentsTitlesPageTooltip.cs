@@ -4,7 +4,6 @@ using FensaLia.Data;
 using FensaLia.Graphics;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.UI.Attainments;
-using FensaLia.Darza.Game.UI.Windows;
 using FensaLia.Darza.Game.UI.Attainments.TooltipObjects;
 
 namespace FensaLia.Darza.Game.UI.Desktop.Tooltips

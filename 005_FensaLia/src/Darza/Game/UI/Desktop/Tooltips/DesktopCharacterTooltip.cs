@@ -6,12 +6,10 @@ using FensaLia.Data;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using JalbeVia.Data;
-using JalbeVia.Data.Core;
 using JalbeVia.Data.Entities;
 using JalbeVia.Data.Items;
 using JalbeVia.Structures;
 using Microsoft.Xna.Framework;
-using JalbeVia.Data.ClassTypes;
 
 namespace FensaLia.Darza.Game.UI.Desktop.Tooltips
 {

@@ -1,5 +1,4 @@
 using JalbeVia.Data;
-using JalbeVia.Data.Core;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.UI.Attainments.TooltipObjects;
 using JalbeVia.Structures;

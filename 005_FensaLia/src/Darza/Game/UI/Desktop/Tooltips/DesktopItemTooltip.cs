@@ -4,8 +4,6 @@ using JalbeVia.Data.Items;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.Objects.Components;
 using FensaLia.Darza.Game.Objects.Entities;
-using FensaLia.Darza.Game.Utils;
-using FensaLia.Darza.Utils;
 using FensaLia.Data;
 using FensaLia.Graphics;
 using FensaLia.Nodes;

@@ -1,4 +1,3 @@
-using FensaLia.Net.StockMessages.Out;
 using FensaLia.Data;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.UI.Attainments.TooltipObjects;

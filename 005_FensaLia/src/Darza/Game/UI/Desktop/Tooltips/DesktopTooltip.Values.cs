@@ -10,8 +10,6 @@ using System;
 using FensaLia.Darza.Game.Objects;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework;
-using FensaLia.Darza.Game.UI.Dungeon;
-using JalbeVia.Meta;
 using FensaLia.Darza.Game.Objects.Entities;
 using FensaLia.Darza.Game.UI.Desktop.Tooltips;
 

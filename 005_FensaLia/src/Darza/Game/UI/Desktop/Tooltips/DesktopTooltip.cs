@@ -1,13 +1,9 @@
-using JalbeVia.Meta;
 using JalbeVia.Structures;
 using FensaLia.Darza.Game.Objects.Entities;
 using FensaLia.Darza.Game.UI.Attainments.TooltipObjects;
 using FensaLia.Data;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
-using FensaLia.Nodes.Edit;
-using FensaLia.Nodes.Graph;
-using FensaLia.Structures;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using System;

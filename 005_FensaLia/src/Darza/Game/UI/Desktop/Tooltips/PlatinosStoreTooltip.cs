@@ -4,8 +4,6 @@ using FensaLia.Darza.Game.UI.Attainments.TooltipObjects;
 using FensaLia.Data;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
-using FensaLia.Nodes.Graph;
-using FensaLia.Structures;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 

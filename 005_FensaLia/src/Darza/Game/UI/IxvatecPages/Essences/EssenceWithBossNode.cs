@@ -1,7 +1,6 @@
 using System;
 using JalbeVia.Data;
 using JalbeVia.Structures;
-using JalbeVia.Structures.Dialogues;
 using JalbeVia.Tools;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.UI;

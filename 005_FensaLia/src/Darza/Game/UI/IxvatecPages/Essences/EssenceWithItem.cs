@@ -11,7 +11,6 @@ using FensaLia.Data;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using FensaLia.Nodes.Actions;
-using FensaLia.Sound;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;

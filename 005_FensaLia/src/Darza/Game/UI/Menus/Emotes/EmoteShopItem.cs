@@ -1,4 +1,5 @@
 using JalbeVia.Data;
+using JalbeVia.Data.Items;
 using JalbeVia.Tools;
 using JalbeVia.Structures;
 using FensaLia.Darza.Game.Objects;

@@ -7,7 +7,6 @@ using FensaLia.Nodes;
 using FensaLia.Nodes.Actions;
 using Microsoft.Xna.Framework;
 using System;
-using MathX = FensaLia.Nodes.MathX;
 using XnaVector2 = Microsoft.Xna.Framework.Vector2;
 using XnaVector3 = Microsoft.Xna.Framework.Vector3;
 

@@ -3,7 +3,7 @@ using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.Objects.Entities;
 using FensaLia.Darza.Game.UI.Desktop.Tooltips;
 using FensaLia.Darza.Game.UI.IxvatecPages.Titles;
-using FensaLia.Darza.Networking.Packets;
+using JalbeVia.Data.Items;
 using FensaLia.Darza.Scenes;
 using FensaLia.Data;
 using FensaLia.Graphics;

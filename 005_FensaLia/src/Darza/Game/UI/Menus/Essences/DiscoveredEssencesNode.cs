@@ -2,7 +2,6 @@ using JalbeVia.Data;
 using JalbeVia.Structures;
 using FensaLia.Darza.Game.Objects.Entities;
 using FensaLia.Darza.Networking;
-using FensaLia.Darza.Networking.Classes;
 using FensaLia.Darza.Game.UI.Alerts;
 using FensaLia.Data;
 using FensaLia.Nodes;
@@ -18,8 +17,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
 using WelleMex.Packets.Game.Client;
 using WelleMex.Packets.Game.GameServer;
-using FensaLia.Darza.Extensions;
-using FensaLia.Darza.Game.Objects.Collisions;
 
 namespace FensaLia.Darza.Game.UI.Menus.Essences
 {

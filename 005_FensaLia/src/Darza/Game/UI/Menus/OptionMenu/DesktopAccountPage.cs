@@ -1,4 +1,3 @@
-using FensaLia.Darza.Game.Helpers;
 using FensaLia.Data;
 using FensaLia.Darza.Game.Objects.Entities;
 using FensaLia.Darza.Game.UI.Alerts;

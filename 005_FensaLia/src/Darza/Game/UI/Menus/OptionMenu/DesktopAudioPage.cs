@@ -1,5 +1,4 @@
 using FensaLia.Data;
-using FensaLia.Darza.Game.UI.Menus.OptionMenu.Components.EnumerableOption;
 using Microsoft.Xna.Framework;
 
 namespace FensaLia.Darza.Game.UI.Menus.OptionMenu

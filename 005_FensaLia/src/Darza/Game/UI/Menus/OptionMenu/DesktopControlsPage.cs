@@ -1,6 +1,5 @@
 using FensaLia.Data;
 using Microsoft.Xna.Framework;
-using FensaLia.Darza.Game.UI.Menus.OptionMenu.Components.EnumerableOption;
 
 namespace FensaLia.Darza.Game.UI.Menus.OptionMenu
 {

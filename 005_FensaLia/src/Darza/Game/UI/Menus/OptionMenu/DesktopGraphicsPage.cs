@@ -2,7 +2,7 @@ using FensaLia.Data;
 using FensaLia.Graphics;
 using Microsoft.Xna.Framework;
 using FensaLia.Darza.Game.UI.Alerts;
-using FensaLia.Darza.Game.UI.Menus.OptionMenu.Components.EnumerableOption;
+using static FensaLia.Darza.Game.UI.Menus.OptionMenu.Components.EnumerableOption;
 
 namespace FensaLia.Darza.Game.UI.Menus.OptionMenu
 {

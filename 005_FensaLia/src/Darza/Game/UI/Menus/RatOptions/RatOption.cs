@@ -4,16 +4,12 @@ using FensaLia.Nodes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
-using FensaLia.Darza.Game.Input;
-using FensaLia.Darza.Editor;
-using FensaLia.Darza.UI;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Scenes;
 using FensaLia.Darza.Networking;
 using JalbeVia.Data;
 using JalbeVia.Tools;
 using Microsoft.Xna.Framework.Graphics;
-using FensaLia.Darza.Game.UI.Node_Box;
 
 namespace FensaLia.Darza.Game.UI.Menus.RatOptions
 {

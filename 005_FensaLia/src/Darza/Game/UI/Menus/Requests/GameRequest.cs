@@ -1,7 +1,5 @@
 using JalbeVia.Tools;
 using FensaLia.Darza.Game.Objects;
-using FensaLia.Darza.Game.UI.Node_Box;
-using FensaLia.Darza.Game.UI.Vial;
 using FensaLia.Data;
 using FensaLia.Graphics;
 using FensaLia.Nodes;

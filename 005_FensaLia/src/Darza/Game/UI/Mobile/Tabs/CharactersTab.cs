@@ -6,8 +6,8 @@ using FensaLia.Data;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using FensaLia.Nodes.Actions;
-using FensaLia.Nodes.Primitives;
-using FensaLia.Tools;
+using FensaLia.Darza.Game.Objects;
+using JalbeVia.Structures;
 using Microsoft.Xna.Framework;
 
 namespace FensaLia.Darza.Game.UI.Mobile.Tabs
@@ -71,7 +71,7 @@ namespace FensaLia.Darza.Game.UI.Mobile.Tabs
 
         public override Node CreateButton()
         {
-            return new SpriteNode(TextureManager.GetUI(UI.Character));
+            return new SpriteNode(TextureManager.GetUI(FensaLia.Data.UI.Character));
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ using FensaLia.Data;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using FensaLia.Nodes.Actions;
-using FensaLia.Tools;
+using JalbeVia.Structures;
 using Microsoft.Xna.Framework;
 
 namespace FensaLia.Darza.Game.UI.Mobile.Tabs
@@ -83,7 +83,7 @@ namespace FensaLia.Darza.Game.UI.Mobile.Tabs
 
         public override Node CreateButton()
         {
-            return new SpriteNode(TextureManager.GetUI(UI.Gold));
+            return new SpriteNode(TextureManager.GetUI(FensaLia.Data.UI.Gold));
         }
 
         protected override void OnClose(float time)

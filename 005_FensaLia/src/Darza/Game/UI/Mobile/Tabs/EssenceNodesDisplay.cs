@@ -1,13 +1,10 @@
 using JalbeVia.Data;
-using JalbeVia.Data.Essences;
 using JalbeVia.Tools;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.Objects.Entities;
 using FensaLia.Data;
 using FensaLia.Darza.Networking;
 using FensaLia.Nodes;
-using FensaLia.Nodes.Primitives;
-using FensaLia.Tools;
 using Microsoft.Xna.Framework;
 using WelleMex.Packets;
 using WelleMex.Packets.Game;

@@ -10,8 +10,6 @@ using FensaLia.Data;
 using FensaLia.Graphics;
 using FensaLia.Nodes;
 using FensaLia.Nodes.Actions;
-using FensaLia.Nodes.Primitives;
-using FensaLia.Tools;
 using Microsoft.Xna.Framework;
 
 namespace FensaLia.Darza.Game.UI.Mobile.Tooltips
