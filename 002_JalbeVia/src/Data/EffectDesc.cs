@@ -5,9 +5,9 @@ using JalbeVia.Tools;
 namespace JalbeVia.Data
 {
     /// <summary>
-    /// A status effect an item or projectile applies, read from an Effect (or Linger) element
+    /// A status effect an item or projectile applies, read from a StatusEffect (or Linger) element
     /// whose text names the StatusEffect, for example
-    /// &lt;Effect time="2" area="3" amount="10" level="1"&gt;Slowed&lt;/Effect&gt;.
+    /// &lt;StatusEffect time="2" area="3" amount="10" level="1"&gt;Slowed&lt;/StatusEffect&gt;.
     /// Time is the duration in seconds (for a lingering damage area, the seconds between ticks),
     /// Area the radius (0 for the target only). LingerTime and Damage are used by lingering areas
     /// left on the ground: how long the area stays and the damage of each tick.

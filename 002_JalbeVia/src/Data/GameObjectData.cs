@@ -17,7 +17,8 @@ namespace JalbeVia.Data
     /// HandleObject picks the data class: a Ground element is a TileData, and an Object element
     /// is chosen by its Class element ("Item" gives ItemData, "Enemy" EnemyData, "Portal"
     /// ActivatableObjectData and so on); any other Class is a map object, StaticObjectData.
-    /// Parse then fills the fields; a missing optional element keeps its default.
+    /// Parse then fills the fields; a missing optional element keeps its default. An instance
+    /// made without Parse (such as the blank item) has empty lists and texts.
     /// </summary>
     public class GameObjectData
     {
@@ -81,23 +82,23 @@ namespace JalbeVia.Data
         /// <summary>
         /// Sprite sheet name and frame index of the object's still sprite.
         /// </summary>
-        public string File;
+        public string File = "";
         public int Index;
         /// <summary>
         /// Animated sprite descriptions, one per Texture element; empty for a still sprite.
         /// </summary>
-        public TextureDesc[] Textures;
-        public LightDesc[] Lights;
-        public SoundEffectData[] SoundEffects;
+        public TextureDesc[] Textures = Array.Empty<TextureDesc>();
+        public LightDesc[] Lights = Array.Empty<LightDesc>();
+        public SoundEffectData[] SoundEffects = Array.Empty<SoundEffectData>();
         /// <summary>
         /// Name of the particle effect shown on the object; empty for none.
         /// </summary>
-        public string Effect;
-        public float Size;
+        public string Effect = "";
+        public float Size = 1;
         /// <summary>
         /// Height of the drawn object in tiles, used to place text above it.
         /// </summary>
-        public float ObjectHeight;
+        public float ObjectHeight = 1;
         /// <summary>
         /// Height above the ground.
         /// </summary>

@@ -84,7 +84,7 @@ namespace JalbeVia.Data
             AngleGap = (float)Double(e, "AngleGap", 0);
             AngleOffset = Double(e, "AngleOffset", 0);
             TetherDuration = (float)Double(e, "TetherDuration", 0);
-            Effects = e.Elements("Effect").Select(EffectDesc.Handle).ToArray();
+            Effects = e.Elements("StatusEffect").Select(EffectDesc.Handle).ToArray();
         }
 
         /// <summary>

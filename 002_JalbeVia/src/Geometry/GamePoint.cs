@@ -18,6 +18,12 @@ namespace JalbeVia.Geometry
             Y = y;
         }
 
+        public GamePoint(double x, double y)
+        {
+            X = (float)x;
+            Y = (float)y;
+        }
+
         /// <summary>
         /// Distance from the origin, so the length of the point taken as a vector.
         /// </summary>

@@ -55,9 +55,17 @@ namespace JalbeVia.Tools
         /// Joins the elements from startIndex on with the given character. For example
         /// {"/p", "hi", "all"} with ' ' from 1 gives "hi all".
         /// </summary>
-        public static string ToElementsSplitByCharacter<T>(T[] elements, char separator, int startIndex = 0)
+        public static string ToElementsSplitByCharacter<T>(this IEnumerable<T> elements, char separator, int startIndex = 0)
         {
             return string.Join(separator.ToString(), elements.Skip(startIndex));
+        }
+
+        /// <summary>
+        /// Joins the elements from startIndex on with the given text, for example ", ".
+        /// </summary>
+        public static string ToElementsSplitByCharacter<T>(this IEnumerable<T> elements, string separator, int startIndex = 0)
+        {
+            return string.Join(separator, elements.Skip(startIndex));
         }
     }
 }

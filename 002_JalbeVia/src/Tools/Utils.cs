@@ -200,7 +200,7 @@ namespace JalbeVia.Tools
             }
         }
         
-        public static T Clamp<T>(T val, T min, T max) where T : IComparable<T>
+        public static T Clamp<T>(this T val, T min, T max) where T : IComparable<T>
         {
             if (val.CompareTo(min) < 0) return min;
             else if (val.CompareTo(max) > 0) return max;
@@ -233,7 +233,7 @@ namespace JalbeVia.Tools
             return output.ToArray();
         }
 
-        public static bool ArrayEquals<T>(T[] a, T[] b)
+        public static bool ArrayEquals<T>(this T[] a, T[] b)
         {
             if (a.Length != b.Length)
                 return false;

@@ -28,5 +28,12 @@ namespace FensaLia.Data {
             }
             Colors = ColorsCache[coords];
         }
+
+        /// <summary>
+        /// A region of the UI sheet, as TextureManager.LocalSprites names them.
+        /// </summary>
+        public static explicit operator Sprite(Rectangle coords) => new Sprite(coords, TextureManager.LocalTextures.UI);
+
+        public static implicit operator Rectangle(Sprite sprite) => sprite.Coords;
     }
 }

@@ -39,7 +39,7 @@ namespace JalbeVia.Data.Items
             NumProj = byte.Parse(ElementValue(element, "NumProj", "1"));
             AngleGap = ParseFloat(ElementValue(element, "AngleGap", "0"));
             Projectiles = element.Elements("Projectile").Select(ProjDesc.HandleProjectile).ToArray();
-            Effects = element.Elements("Effect").Select(EffectDesc.Handle).ToArray();
+            Effects = element.Elements("StatusEffect").Select(EffectDesc.Handle).ToArray();
             Lingers = element.Elements("Linger").Select(EffectDesc.Handle).ToArray();
             ManaCost = short.Parse(ElementValue(element, "ManaCost", "0"));
             HealthCost = short.Parse(ElementValue(element, "HealthCost", "0"));

@@ -67,7 +67,7 @@ namespace JalbeVia.Data.Items
         /// <summary>
         /// Second line under the item name in tooltips, drawn in Color; empty for none.
         /// </summary>
-        public string SubDesc;
+        public string SubDesc = "";
         public GameColor Color;
 
         public override void Parse(XElement element)

@@ -42,7 +42,12 @@ namespace FensaLia.Darza.Game
             return string.Format("{0:n0}", value);
         }
 
-        public static Color StatColor(int value, int max, int add)
+        /// <summary>
+        /// Health and mana have no bonus of their own to show, so they colour by the cap alone.
+        /// </summary>
+        public static Color StatColor(int value, int max, StatType type) => StatColor(value, max);
+
+        public static Color StatColor(int value, int max, int add = 0)
         {
             // A capped stat is gold whatever its bonus; otherwise red for a penalty, green for a
             // bonus.

@@ -79,7 +79,7 @@ namespace FensaLia.Darza.Game
             Client.AddHandler(GmPacketType.MapInfo, HandleMapInfo);
             Client.AddHandler(GmPacketType.Tiles, HandleTiles);
             Client.AddHandler(GmPacketType.Update, HandleUpdate);
-            Client.AddHandler(GmPacketType.Chat, HandleChats);
+            Client.AddHandler(GmPacketType.Chats, HandleChats);
             Client.AddHandler(GmPacketType.NewDmg, HandleHealthUpdate);
             Client.AddHandler(GmPacketType.SwapAck, HandleSwapAck);
             Client.AddHandler(GmPacketType.NewProj, HandleProjectiles);
@@ -212,8 +212,8 @@ namespace FensaLia.Darza.Game
                 Client.Connect(Client.CurrentHost, ConnectCallback);
             });
 
-            // This is called with no argument, while RemoveQueueHandlers passes false.
-            Queue.Disonnect();
+            // A silent close: the player is going on to the game server, not back to the menu.
+            Queue.Disonnect(true);
             
             return true;
         }

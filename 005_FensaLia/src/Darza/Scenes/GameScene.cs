@@ -184,7 +184,7 @@ namespace FensaLia.Darza.Scenes
 			GameUI?.Chat?.AddChatWithIcon(icon, name, text, color);
 		}
 
-		public void AddChat(string name, string text, Color color, bool isPlayer, byte shieldTier = 0, bool isAdmin = false)
+		public void AddChat(string name, string text, Color color, bool isPlayer = false, byte shieldTier = 0, bool isAdmin = false)
 		{
 			GameUI?.Chat?.AddChat(name, text, color, isPlayer, shieldTier, isAdmin);
 		}

@@ -433,7 +433,7 @@ namespace FensaLia.Nodes.Actions
         /// </summary>
         public static NodeAction MoveYTo(float y, float duration) => MoveYTo(y, StepModifier.Linear, duration);
 
-        public static NodeAction MoveYTo(float y, StepModifier modifer, float duration)
+        public static NodeAction MoveYTo(float y, StepModifier modifer, float duration = 0.4f)
         {
             float dif = -1;
             float start = 0;

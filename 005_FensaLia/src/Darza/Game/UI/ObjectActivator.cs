@@ -142,7 +142,7 @@ namespace FensaLia.Darza.Game.UI {
 			FensaLia.Darza.Game.Objects.GameObjectLayer _objLayer;
 			public int Id;
 			public string Text;
-			public Button(string text, Sprite sprite, int id)
+			public Button(string text, Sprite sprite = null, int id = 0)
 				: base(TextureManager.LocalTextures.UI, TextureManager.LocalSprites.Chat_Background,
 				new Rectangle(16, 16, 5, 5)) {
 				Touchable = true;

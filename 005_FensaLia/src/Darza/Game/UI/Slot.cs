@@ -295,7 +295,7 @@ public partial class Slot : SpriteNode
 		}
 
 		renderer.DrawGameObject(SpriteData.Texture, SpriteData.Coords, ExactPosition, origin * scale * -1, origin, _sin, _cos,
-			imgColor * bgAlpha, alphaColor, rotationOrigin: scale * origin * -1, mask1: Mask1, mask2: Mask2, active: true);
+			imgColor * bgAlpha, alphaColor, o: scale * origin * -1, mask1: Mask1, mask2: Mask2);
 
 		if (Item.Soulbound)
 		{
@@ -304,7 +304,7 @@ public partial class Slot : SpriteNode
 
 			renderer.DrawGameObject(_soulboundIcon.Texture, _soulboundIcon.Coords, ExactPosition, origin * scale * -1, origin, _sin,
 				_cos,
-				imgColor * bgAlpha, alphaColor, rotationOrigin: scale * origin * -1, mask1: Mask1, mask2: Mask2, active: true);
+				imgColor * bgAlpha, alphaColor, o: scale * origin * -1, mask1: Mask1, mask2: Mask2);
 		}
 	}
 

@@ -51,7 +51,7 @@ public class LevelUpEffect : ParticleSystem<ParticleData>
 		Vector2 vector = _size * new Vector2(data.Scale.X * scale.X, data.Scale.Y * scale.Y);
 		// Rotation here comes from the particle's own Rotation, passing 0 and 1 to RotateXYOrigin
 		// so the system's sin and cos are not applied to the offset.
-		renderer.DrawGameObject(gameTexture, coords, position + Node.RotateXYOrigin(data.Position * scale, 0f, 1f), vector * -0.5f, vector, MathF.Sin(data.Rotation), MathF.Cos(data.Rotation), data.Color * (alpha * data.Alpha), Color.Black * alpha * data.Alpha, useUV: false, 0f, -1, -1, SampleState, 0f, null, isParticle: false, isString: false, ignoreCamera: true);
+		renderer.DrawGameObject(gameTexture, coords, position + Node.RotateXYOrigin(data.Position * scale, 0f, 1f), vector * -0.5f, vector, MathF.Sin(data.Rotation), MathF.Cos(data.Rotation), data.Color * (alpha * data.Alpha), Color.Black * alpha * data.Alpha, false, 0f, -1, -1, SampleState, 0f, null, false, false, true);
 	}
 
 	/// <summary>

@@ -45,7 +45,7 @@ public class LootBoostEffect : ParticleSystem<LootBoostParticleData>
 	protected override void DrawParticleGameObject(GameRenderer renderer, float alpha, Vector3 position, Vector3 scale, float sin, float cos, LootBoostParticleData data)
 	{
 		Vector2 vector = _size * new Vector2(data.Scale.X * scale.X, data.Scale.Y * scale.Y);
-		renderer.DrawGameObject(_texture, coords[data.Tag], position + Node.RotateXYOrigin(data.Position * scale, sin, cos), vector * -0.5f, vector, 0f, 1f, data.Color * alpha * data.Alpha, Color.Black * alpha, useUV: false, 0f, -1, -1, SampleState, 0f, null, isParticle: true, isString: false, ignoreCamera: true);
+		renderer.DrawGameObject(_texture, coords[data.Tag], position + Node.RotateXYOrigin(data.Position * scale, sin, cos), vector * -0.5f, vector, 0f, 1f, data.Color * alpha * data.Alpha, Color.Black * alpha, false, 0f, -1, -1, SampleState, 0f, null, true, false, true);
 	}
 
 	private void Emit(int amount)

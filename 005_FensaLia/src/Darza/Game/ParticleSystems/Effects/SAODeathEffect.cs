@@ -146,7 +146,7 @@ public class SAODeathEffect : ParticleSystem<BlastParticleData>
 			color = Color.White;
 		}
 		Vector2 vector = _size * new Vector2(data.Scale.X * scale.X, data.Scale.Y * scale.Y) * ((float)data.Tag / 10f);
-		renderer.DrawGameObject(_texture, coords, position + Node.RotateXYOrigin(data.Position * scale, sin, cos), vector * -0.5f, vector, MathF.Sin(data.Life), MathF.Cos(data.Life), color * alpha * data.Alpha, black * alpha * data.Alpha, useUV: false, 0f, -1, -1, SampleState, 0f, null, isParticle: true, isString: false, ignoreCamera: true);
+		renderer.DrawGameObject(_texture, coords, position + Node.RotateXYOrigin(data.Position * scale, sin, cos), vector * -0.5f, vector, MathF.Sin(data.Life), MathF.Cos(data.Life), color * alpha * data.Alpha, black * alpha * data.Alpha, false, 0f, -1, -1, SampleState, 0f, null, true, false, true);
 	}
 
 	protected override BlastParticleData UpdateParticle(BlastParticleData data, ClientTime time, out bool remove)

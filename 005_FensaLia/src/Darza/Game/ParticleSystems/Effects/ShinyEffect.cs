@@ -63,7 +63,7 @@ public class ShinyEffect : ParticleSystem<ParticleData>
 	protected override void DrawParticleGameObject(GameRenderer renderer, float alpha, Vector3 position, Vector3 scale, float sin, float cos, ParticleData data)
 	{
 		Vector2 vector = _size * new Vector2(data.Scale.X * scale.X, data.Scale.Y * scale.Y);
-		renderer.DrawGameObject(_texture, _coords[data.Tag], position + Node.RotateXYOrigin(data.Position * scale, sin, cos), vector * -0.5f, vector, 0f, 1f, data.Color * (alpha * data.Alpha), Color.Black * alpha * data.Alpha, useUV: false, 0f, -1, -1, SampleState, 0f, null, isParticle: false, isString: false, ignoreCamera: true);
+		renderer.DrawGameObject(_texture, _coords[data.Tag], position + Node.RotateXYOrigin(data.Position * scale, sin, cos), vector * -0.5f, vector, 0f, 1f, data.Color * (alpha * data.Alpha), Color.Black * alpha * data.Alpha, false, 0f, -1, -1, SampleState, 0f, null, false, false, true);
 	}
 
 	protected override ParticleData UpdateParticle(ParticleData data, ClientTime time, out bool remove)

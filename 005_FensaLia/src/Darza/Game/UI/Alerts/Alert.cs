@@ -194,13 +194,13 @@ namespace FensaLia.Darza.Game.UI.Alerts {
 		}
 
 		/// <summary>
-		/// The first button becomes pressable only once the field matches confirmText, ignoring
+		/// The first button becomes pressable only once the field matches promptType, ignoring
 		/// case; LateUpdate enforces this every frame.
 		/// </summary>
-		public static Alert PresentWithTypeConfirm(Scene scene, string title, string body, string confirmText, Action<int> onPress, params string[] buttons) {
+		public static Alert PresentWithTypeConfirm(Scene scene, string title, string text, string promptType, Action<int> onDismiss, params string[] choices) {
 			// 800 is the reference scene height; a scene 1600 tall gives a scale of 2.
 			float growScale = scene.Size.Y / 800f;
-			Alert alert = new Alert(title, body, onPress, growScale, 1, buttons);
+			Alert alert = new Alert(title, text, onDismiss, growScale, 1, choices);
 			alert.TextField = TextFieldNode.CreateOption(alert.Size.X * 0.7f, alert.Size.Y * 0.2f, alert.Size.Y * 0.15f, "", TextInputFlags.Letters);
 
 			alert.TextField.Origin = alert.Body.Origin;
@@ -211,7 +211,7 @@ namespace FensaLia.Darza.Game.UI.Alerts {
 			foreach (var t in alert.Buttons) t.Position.Y -= alert.TextField.ScaledSize.Y;
 			alert.AddChild(alert.TextField);
 
-			alert.TextToType = confirmText;
+			alert.TextToType = promptType;
 
 			// Attaching happens on the main thread, so the returned alert may not be in the scene
 			// yet.
@@ -296,9 +296,9 @@ namespace FensaLia.Darza.Game.UI.Alerts {
 			return alert;
 		}
 
-		public static Alert Present(Scene scene, string title, string body, Action<int> onPress, params string[] buttons) {
+		public static Alert Present(Scene scene, string title, string text, Action<int> onDismiss, params string[] choices) {
 			float growScale = scene.Size.Y / 800f;
-			Alert alert = new Alert(title, body, onPress, growScale, 1, buttons);
+			Alert alert = new Alert(title, text, onDismiss, growScale, 1, choices);
 			DarzaWindow.RunOnMainThread(() => {
 				alert.Layer = int.MaxValue;
 				alert.OnSceneResized = (w, h) => {
@@ -334,9 +334,9 @@ namespace FensaLia.Darza.Game.UI.Alerts {
 			return alert;
 		}
 
-		public static Alert PresentOkay(Scene scene, string title, string body) {
+		public static Alert PresentOkay(Scene scene, string title, string text) {
 			float growScale = scene.Size.Y / 800f;
-			Alert alert = new Alert(title, body, null, growScale, 1, "Okay");
+			Alert alert = new Alert(title, text, null, growScale, 1, "Okay");
 			DarzaWindow.RunOnMainThread(() => {
 				alert.Layer = int.MaxValue;
 				alert.OnSceneResized = (w, h) => {
@@ -419,10 +419,10 @@ namespace FensaLia.Darza.Game.UI.Alerts {
 			CurrentOverrideAlert = null;
 		}
 
-		public static Alert PresentCloseGame(Scene scene, string title, string body) {
+		public static Alert PresentCloseGame(Scene scene, string title, string info) {
 			float growScale = scene.Size.Y / 800f;
 			// Every button press closes the game, whatever its index.
-			Alert alert = new Alert(title, body, (int button) => DarzaWindow.Broker.CloseGame(), growScale, 1, "Close Game");
+			Alert alert = new Alert(title, info, (int button) => DarzaWindow.Broker.CloseGame(), growScale, 1, "Close Game");
 			DarzaWindow.RunOnMainThread(() => {
 				alert.Layer = int.MaxValue;
 				alert.OnSceneResized = (w, h) => {

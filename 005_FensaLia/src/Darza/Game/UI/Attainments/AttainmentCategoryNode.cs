@@ -47,7 +47,7 @@ namespace FensaLia.Darza.Game.UI.Attainments {
 
             scale *= 0.75f;
 
-            RunAction(NodeAction.ScaleTo(scale.X, ease: StepModifier.Ease.Cubic.Out));
+            RunAction(NodeAction.ScaleTo(scale.X, StepModifier.EaseOutCubic, 0.2f));
         }
 
         public override void MouseExited() {
@@ -56,7 +56,7 @@ namespace FensaLia.Darza.Game.UI.Attainments {
 
             scale *= 0.75f;
 
-            RunAction(NodeAction.ScaleTo(scale.X, time: 0.2f));
+            RunAction(NodeAction.ScaleTo(scale.X, 0.2f));
         }
 
         public override void TouchEnded(Microsoft.Xna.Framework.Input.Touch.TouchLocation touch, bool contains) {

@@ -1,5 +1,6 @@
 using JalbeVia.Data.Attainments;
 using JalbeVia.Data.Attainments.SaveData;
+using DarzaInternalNet.Attainments;
 using FensaLia.Data;
 using FensaLia.Cyvatro.Game.UI.Attainments;
 using FensaLia.Darza.Game.Objects;

@@ -140,13 +140,13 @@ namespace FensaLia.Darza.Game.UI.Components {
             // Stops any running scale animation first, so hover-in and hover-out never fight over
             // the scale.
             RemoveAllActions();
-            RunAction(NodeAction.ScaleTo(1.2f, StepModifier.Ease.Cubic.Out, 0.2f));
+            RunAction(NodeAction.ScaleTo(1.2f, StepModifier.EaseOutCubic, 0.2f));
         }
 
         public override void MouseExited() {
             base.MouseExited();
             RemoveAllActions();
-            RunAction(NodeAction.ScaleTo(1f, StepModifier.Ease.Cubic.Out, 0.2f));
+            RunAction(NodeAction.ScaleTo(1f, StepModifier.EaseOutCubic, 0.2f));
         }
 
         void OnPurchase(int i) {

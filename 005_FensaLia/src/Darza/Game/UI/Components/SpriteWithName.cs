@@ -62,7 +62,7 @@ namespace FensaLia.Darza.Game.UI.Components {
 
             scale *= 0.75f;
 
-            RunAction(NodeAction.ScaleTo(scale.X, ease: StepModifier.Ease.Cubic.Out));
+            RunAction(NodeAction.ScaleTo(scale.X, StepModifier.EaseOutCubic, 0.2f));
         }
 
         public override void MouseExited() {
@@ -71,7 +71,7 @@ namespace FensaLia.Darza.Game.UI.Components {
 
             scale *= 0.75f;
 
-            RunAction(NodeAction.ScaleTo(scale.X, time: 0.2f));
+            RunAction(NodeAction.ScaleTo(scale.X, 0.2f));
         }
 
         public override void TouchEnded(Microsoft.Xna.Framework.Input.Touch.TouchLocation touch, bool contains) {

@@ -51,7 +51,6 @@ namespace FensaLia.Darza.Game.ParticleSystems.Effects.SkinEffects
 		{
 			var p = Node.RotateXYOrigin(data.Position * scale, sin, cos);
 			var sz = _size * new Vector2(data.Scale.X * scale.X, data.Scale.Y * scale.Y);
-			// addBlend makes overlapping squares brighten rather than cover each other.
 			renderer.DrawGameObject(
 				_texture,
 				_coords,
@@ -61,8 +60,7 @@ namespace FensaLia.Darza.Game.ParticleSystems.Effects.SkinEffects
 				0f,
 				1,
 				data.Color * (alpha * data.Alpha),
-				Microsoft.Xna.Framework.Color.Black * alpha * data.Alpha,
-				addBlend: true
+				Microsoft.Xna.Framework.Color.Black * alpha * data.Alpha
 			);
 		}
 

@@ -32,7 +32,7 @@ namespace FensaLia.Darza.Game.ParticleSystems.Effects.SkinEffects
 			var info = GameData.Shared.ObjectsId["Buy Gold"];
 			// Uses the object's inventory sprite rather than a particle sprite, so the size scale
 			// below applies to that icon.
-			var sprite = TextureManager.GetSprite(info.File, (int)info.Index, equip: false);
+			var sprite = TextureManager.GetSprite(info.File, (int)info.Index);
 			_texture = sprite.Texture;
 			_coords = sprite.Coords;
 			_size = new Vector2(Welretix_Size, Welretix_Size);

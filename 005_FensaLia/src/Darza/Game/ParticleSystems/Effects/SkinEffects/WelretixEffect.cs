@@ -29,7 +29,7 @@ namespace FensaLia.Darza.Game.ParticleSystems.Effects.SkinEffects
 		{
 			GameObjectRender = true;
 			var info = GameData.Shared.ObjectsId["Welretix"];
-			var sprite = TextureManager.GetSprite(info.File, (int)info.Index, equip: false);
+			var sprite = TextureManager.GetSprite(info.File, (int)info.Index);
 			_texture = sprite.Texture;
 			_coords = sprite.Coords;
 			_size = new Vector2(Welretix_Size, Welretix_Size);

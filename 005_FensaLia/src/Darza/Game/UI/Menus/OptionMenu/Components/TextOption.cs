@@ -35,7 +35,7 @@ public class TextOption : Node
 		var height = viewSize.Y * 0.8f;
 			
 		// Text area height is the field height minus 30, so rows need to stay above 30 units tall.
-		_field = TextureManager.LocalSprites.CreateTextField(new Vector2(viewSize.X * 0.4f, height), height - 30, isPassword: false);
+		_field = TextureManager.LocalSprites.CreateTextField(new Vector2(viewSize.X * 0.4f, height), height - 30, false);
 		_field.ParentAnchor = new Vector2(0.95f, 0.5f);
 		_field.Origin = new Vector2(1, 0.5f);
 		_field.Text = _text;
