@@ -2,11 +2,11 @@ namespace FensaLia.Darza.Crypto
 {
     /// <summary>
     /// Encrypts what the client sends the web API (credentials) with the game's RSA public key,
-    /// as base64 text.
+    /// as base64 text. A start that talks to another server sets Instance to that server's key.
     /// </summary>
     public class CryptoProvider
     {
-        public static readonly CryptoProvider Instance = new CryptoProvider(RSA.Instance);
+        public static CryptoProvider Instance = new CryptoProvider(RSA.Instance);
 
         private readonly RSA _rsa;
 

@@ -47,7 +47,7 @@ namespace FensaLia.Darza.Networking
             CreateRest();
         }
 
-        private static void CreateRest()
+        public static void CreateRest()
         {
             // The base address is fixed when the client is built; later changes to Url only take
             // effect after CreateRest runs again.
