@@ -19,7 +19,7 @@ namespace FensaLia.Data
         {
             get
             {
-                string documents = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
+                string documents = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify);
 
                 if (!Directory.Exists(documents))
                 {

@@ -254,7 +254,7 @@ namespace FensaLia.Graphics
 
             // The index buffer is created after ApplyChanges so that it belongs to the device as
             // configured.
-            _ibo = new IndexBuffer(_graphics, typeof(ushort), Indices_Size, BufferUsage.WriteOnly);
+            _ibo = new IndexBuffer(_graphics, IndexElementSize.SixteenBits, Indices_Size, BufferUsage.WriteOnly);
             _ibo.SetData(indices);
         }
         /// <summary>

@@ -1,0 +1,62 @@
+using System;
+using System.Globalization;
+using Microsoft.Xna.Framework;
+using FensaLia.Data;
+using FensaLia.Graphics;
+using WelleMex.Packets;
+
+namespace Desktop
+{
+    /// <summary>
+    /// The desktop host of the client, as AndroidGame is on Android: it creates the DarzaWindow
+    /// and hands it the content, the frame updates and the draws.
+    /// </summary>
+    public class DesktopGame : Game
+    {
+        /// <summary>
+        /// The user's culture, kept before Program sets the en-US default for every thread.
+        /// </summary>
+        public static CultureInfo DefaultCulture = CultureInfo.CurrentCulture;
+
+        private readonly GraphicsDeviceManager graphics;
+        private DarzaWindow window;
+
+        public DesktopGame()
+        {
+            graphics = new GraphicsDeviceManager(this);
+            Content.RootDirectory = "Content";
+        }
+
+        protected override void Initialize()
+        {
+            window = new DarzaWindow(this, graphics, GamePlatform.Linux, new DesktopBroker(this), false, true, 0, 0);
+            base.Initialize();
+        }
+
+        protected override void LoadContent()
+        {
+            BundledAssets.InstallIfMissing();
+            window.LoadContent(Content);
+            // As on Android: the frame time comes from the saved FPS cap (FixedFPS, the option
+            // DarzaWindow.SetFPS sets).
+            base.TargetElapsedTime = TimeSpan.FromMilliseconds(1000 / Prefs.LoadOption(Options.FixedFPS).GetValue<float>());
+        }
+
+        protected override void Update(GameTime gameTime)
+        {
+            // The window takes the total elapsed game time in milliseconds.
+            window.Update((float)gameTime.TotalGameTime.TotalMilliseconds);
+        }
+
+        protected override void Draw(GameTime gameTime)
+        {
+            window.Draw(gameTime);
+        }
+
+        protected override void OnExiting(object sender, ExitingEventArgs args)
+        {
+            window?.OnClose();
+            base.OnExiting(sender, args);
+        }
+    }
+}
