@@ -45,6 +45,7 @@ namespace Tests
         public void Dispose() => _stop.Cancel();
     }
 
+    [Collection(ClientStatics.Name)]
     public class StandInTests : IClassFixture<StandIns>
     {
         private readonly StandIns _standIns;
