@@ -80,6 +80,7 @@ namespace Desktop
             callback.Invoke(new IProduct[0]);
         }
 
+        // A desktop has no haptic device, so the feedback is left out.
         public override void PlayHapticFeedbackShort()
         {
         }

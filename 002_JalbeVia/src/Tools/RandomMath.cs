@@ -3,9 +3,9 @@ using System.Collections.Generic;
 namespace JalbeVia.Tools
 {
     /// <summary>
-    /// Cumulative distribution helpers for the weighted random selectors. A cumulative array holds
-    /// running weight totals scaled so the last entry is 1; a value in [0, 1) picks the first
-    /// entry that is not below it.
+    /// Cumulative distribution helpers for the weighted random selectors, for arrays and lists
+    /// alike. A cumulative distribution holds running weight totals scaled so the last entry is 1;
+    /// a value in [0, 1) picks the first entry that is not below it.
     /// </summary>
     public static class RandomMath
     {
@@ -16,11 +16,11 @@ namespace JalbeVia.Tools
 
         /// <summary>
         /// Turns weights into a cumulative distribution in place. For example weights 1, 1, 2
-        /// become 0.25, 0.5, 1. An empty array is left as it is.
+        /// become 0.25, 0.5, 1. An empty one is left as it is.
         /// </summary>
-        public static void BuildCumulativeDistribution(float[] weights)
+        public static void BuildCumulativeDistribution(IList<float> weights)
         {
-            var length = weights.Length;
+            var length = weights.Count;
             if (length == 0)
                 return;
 
@@ -41,44 +41,12 @@ namespace JalbeVia.Tools
         }
 
         /// <summary>
-        /// Same as the array version, for a list.
-        /// </summary>
-        public static void BuildCumulativeDistribution(List<float> weights)
-        {
-            var length = weights.Count;
-            if (length == 0)
-                return;
-
-            double sum = 0;
-            for (var i = 0; i < length; i++)
-                sum += weights[i];
-
-            var k = 1d / sum;
-            sum = 0;
-            for (var i = 0; i < length; i++)
-            {
-                sum += weights[i] * k;
-                weights[i] = (float)sum;
-            }
-
-            weights[length - 1] = 1f;
-        }
-
-        /// <summary>
         /// Index of the first entry not below randomValue, scanning from the start.
         /// </summary>
-        public static int SelectIndexLinearSearch(float[] cda, float randomValue)
+        public static int SelectIndexLinearSearch(IList<float> cumulative, float randomValue)
         {
             var i = 0;
-            while (i < cda.Length - 1 && randomValue > cda[i])
-                i++;
-            return i;
-        }
-
-        public static int SelectIndexLinearSearch(List<float> cdl, float randomValue)
-        {
-            var i = 0;
-            while (i < cdl.Count - 1 && randomValue > cdl[i])
+            while (i < cumulative.Count - 1 && randomValue > cumulative[i])
                 i++;
             return i;
         }
@@ -86,29 +54,14 @@ namespace JalbeVia.Tools
         /// <summary>
         /// Index of the first entry not below randomValue, by binary search.
         /// </summary>
-        public static int SelectIndexBinarySearch(float[] cda, float randomValue)
+        public static int SelectIndexBinarySearch(IList<float> cumulative, float randomValue)
         {
             var lo = 0;
-            var hi = cda.Length - 1;
+            var hi = cumulative.Count - 1;
             while (lo < hi)
             {
                 var mid = lo + ((hi - lo) >> 1);
-                if (cda[mid] < randomValue)
-                    lo = mid + 1;
-                else
-                    hi = mid;
-            }
-            return lo;
-        }
-
-        public static int SelectIndexBinarySearch(List<float> cdl, float randomValue)
-        {
-            var lo = 0;
-            var hi = cdl.Count - 1;
-            while (lo < hi)
-            {
-                var mid = lo + ((hi - lo) >> 1);
-                if (cdl[mid] < randomValue)
+                if (cumulative[mid] < randomValue)
                     lo = mid + 1;
                 else
                     hi = mid;
