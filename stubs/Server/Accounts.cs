@@ -42,6 +42,7 @@ namespace Server
     public class Accounts
     {
         public const int MinPasswordLength = 8;
+        public const int EssenceSlots = 3;
         private const int HashIterations = 10000;
 
         private static readonly Regex EmailPattern = new Regex(
@@ -173,7 +174,9 @@ namespace Server
                     MutedPlayers = Array.Empty<long>(),
                     Challenges = Array.Empty<ChallengeInfo>(),
                     UnlockedCharacters = account.UnlockedCharacters.ToArray(),
-                    Essences = Array.Empty<Essence>(),
+                    // The client's three essence slots (EquipEssencesNode.MaxEssenceSlots), all
+                    // empty; its essence rows read at least three entries.
+                    Essences = Enumerable.Repeat(Essence.None, EssenceSlots).ToArray(),
                     EssenceSlotCount = account.EssenceSlotCount,
                     DiscoveredEssences = new HashSet<EssenceType>(),
                     Packages = Array.Empty<PackageProduct>(),

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Xml.Linq;
 using JalbeVia.Data;
+using JalbeVia.Maps;
 using JalbeVia.Tools;
 using WelleMex.Packets.WebServer;
 using WelleMex.WebResponses;
@@ -17,10 +18,11 @@ namespace Server
     /// <summary>
     /// The files the client keeps in its asset cache, built once from the Assets folder: every
     /// Xml/*.xml as an XML asset (named without extension), the placeholder textures of
-    /// Textures.xml as PNGs, and "DesktopSheets", the index of the Image regions on the page
-    /// textures. Each file's version comes from its content, so a changed file reaches the client
-    /// again. The client adds up its XML versions and its other versions, the latter including the
-    /// "AssetsVersion" entry that holds AssetsId; the sums here are made the same way.
+    /// Textures.xml as PNGs, "DesktopSheets", the index of the Image regions on the page
+    /// textures, and the offline maps of Maps.xml in the rmap layout. Each file's version comes
+    /// from its content, so a changed file reaches the client again. The client adds up its XML
+    /// versions and its other versions, the latter including the "AssetsVersion" entry that
+    /// holds AssetsId; the sums here are made the same way.
     /// </summary>
     public class AssetStore
     {
@@ -64,6 +66,11 @@ namespace Server
                 store.Add(Attr(texture, "name"), false, MakeTexture(texture, images));
 
             store.Add(SheetsName, false, MakeSheetIndex(images));
+
+            var maps = XElement.Load(Path.Combine(directory, "Maps.xml"));
+            foreach (var map in maps.Elements("Map"))
+                store.Add(Attr(map, "name"), false, MakeMap(map));
+
             store.CalculateSums();
             return store;
         }
@@ -175,6 +182,31 @@ namespace Server
             }
 
             return stream.ToArray();
+        }
+
+        /// <summary>
+        /// An offline map in the rmap layout the client's RmapReader reads: the Object and Tile
+        /// elements, each a type placed at x, y and covering w by h cells (1 by 1 when left out);
+        /// no regions.
+        /// </summary>
+        private static byte[] MakeMap(XElement map)
+        {
+            using var stream = new MemoryStream();
+            RmapReader.Write(stream, Int(map, "width"), Int(map, "height"), MapElements(map, "Object"),
+                MapElements(map, "Tile"), Array.Empty<MapElement>());
+            return stream.ToArray();
+        }
+
+        private static MapElement[] MapElements(XElement map, string name)
+        {
+            return map.Elements(name).Select(a => new MapElement
+            {
+                Type = StringUtils.ParseShort(Attr(a, "type")),
+                X = (short)Int(a, "x"),
+                Y = (short)Int(a, "y"),
+                Width = byte.Parse(a.Attribute("w")?.Value ?? "1", CultureInfo.InvariantCulture),
+                Height = byte.Parse(a.Attribute("h")?.Value ?? "1", CultureInfo.InvariantCulture)
+            }).ToArray();
         }
 
         /// <summary>
