@@ -1,3 +1,4 @@
+using JalbeVia.Tools;
 using System.Linq;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Darza.Game.Objects.Entities;
@@ -87,7 +88,7 @@ namespace FensaLia.Darza.Game.UI
             var numberColor = "e8e881";
 
             // Rebuilt each frame so rank changes show at once; <c#...> colours only the number.
-            _label.Text = $"Your Rank: <c#{numberColor}>{Player.MyGuildRank}<c/>";
+            _label.Text = $"Your Rank: <c#{numberColor}>{Player.MyGuildRank.GetDeclaredName()}<c/>";
 
             // Size follows the label's current width so the parent can lay out this node.
             Size = new Vector2(_label.Position.X + _label.ScaledSize.X, _label.ScaledSize.Y);

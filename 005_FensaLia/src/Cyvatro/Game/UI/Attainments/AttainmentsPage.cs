@@ -1,3 +1,4 @@
+using JalbeVia.Tools;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -166,7 +167,7 @@ namespace FensaLia.Cyvatro.Game.UI.Attainments
             _title.Origin = new Vector2(0, 1);
             _title.ParentAnchor = new Vector2(0.02f, 0.975f);
             _title.Alignment = Alignment.Left;
-            _title.Text = Category.ToString();
+            _title.Text = Category.GetDeclaredName();
             _title.SampleState = SampleStates.Point;
             _title.ForceGameObjectDraw = true;
             _titleGol.AddChild(_title);
@@ -177,7 +178,7 @@ namespace FensaLia.Cyvatro.Game.UI.Attainments
             float scale = size.Y * 0.06f;
             float width = size.X * 0.225f * 0.95f;
             _search = TextFieldNode.CreateOption(size.X * 0.225f, scale, scale * 0.75f, "", TextInputFlags.All);
-            _search.Placeholder = $"Search {Category} Attainments";
+            _search.Placeholder = $"Search {Category.GetDeclaredName()} Attainments";
             // Pressing Enter gives focus back to the search field, so the player can keep typing.
             _search.OnEnter = () =>
             {

@@ -1,3 +1,4 @@
+using JalbeVia.Tools;
 using JalbeVia.Data.Attainments;
 using JalbeVia.Structures;
 using FensaLia.Darza.Scenes;
@@ -34,7 +35,7 @@ namespace FensaLia.Darza.Game.UI.Attainments {
             _name.ScaleTo(Size.X * 0.3f);
             _name.Origin = new Microsoft.Xna.Framework.Vector2(0.5f, 1f);
             _name.ParentAnchor = new Microsoft.Xna.Framework.Vector2(0.5f, 0f);
-            _name.Text = Category.ToString();
+            _name.Text = Category.GetDeclaredName();
             _name.ForceGameObjectDraw = true;
 
             AddChild(_name);

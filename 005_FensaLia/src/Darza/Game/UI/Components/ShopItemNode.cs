@@ -1,3 +1,4 @@
+using JalbeVia.Tools;
 using JalbeVia.Data;
 using JalbeVia.Data.Items;
 using JalbeVia.Structures;
@@ -125,7 +126,7 @@ namespace FensaLia.Darza.Game.UI.Components {
 
             var data = GameData.Shared.Items[Type];
             // Option 0 ("Yes") triggers the purchase in OnPurchase. Any other choice does nothing.
-            Alert.Present(Scene, "Purchase Confirmation", $"Are you sure you want to buy <c#e8e881>{data.Id}<c/> for {data.Price} {data.Currency}?", OnPurchase, "Yes", "No");
+            Alert.Present(Scene, "Purchase Confirmation", $"Are you sure you want to buy <c#e8e881>{data.Id}<c/> for {data.Price} {data.Currency.GetDeclaredName()}?", OnPurchase, "Yes", "No");
         }
 
         public override void LateUpdate(ClientTime time) {

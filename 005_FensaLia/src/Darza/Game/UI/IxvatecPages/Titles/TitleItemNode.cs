@@ -1,3 +1,4 @@
+using JalbeVia.Tools;
 using System;
 using FensaLia.Darza.Game.Objects;
 using FensaLia.Data;
@@ -121,7 +122,7 @@ namespace FensaLia.Darza.Game.UI.IxvatecPages.Titles
             // the buy request.
             if (Price != null && !hasTitle)
             {
-                Alert.Present(Scene, "Purchase Confirmation", $"Are you sure you want to purchase this title for {Price.Amount} {Price.Currency}?", (n) =>
+                Alert.Present(Scene, "Purchase Confirmation", $"Are you sure you want to purchase this title for {Price.Amount} {Price.Currency.GetDeclaredName()}?", (n) =>
                 {
                     if (n != 0)
                         return;

@@ -204,7 +204,7 @@ public class EmoteShopItem : ItemObject
             Alert.Present(
               Scene,
               "Purchase Confirmation",
-              $"Are you sure you want to purchase the <c#e8e881>{item.Id}<c/> for {priceAmountString} {Price.Currency}?",
+              $"Are you sure you want to purchase the <c#e8e881>{item.Id}<c/> for {priceAmountString} {Price.Currency.GetDeclaredName()}?",
               delegate (int n)
               {
                   // The alert reports the pressed button's index. 0 is the first button, "Yes";
