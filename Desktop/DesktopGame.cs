@@ -53,6 +53,15 @@ namespace Desktop
             window.Draw(gameTime);
         }
 
+        /// <summary>
+        /// The desktop's pause, as the activity's OnPause on Android: the window lost the focus.
+        /// </summary>
+        protected override void OnDeactivated(object sender, EventArgs args)
+        {
+            DarzaWindow.OnInterrupt();
+            base.OnDeactivated(sender, args);
+        }
+
         protected override void OnExiting(object sender, ExitingEventArgs args)
         {
             window?.OnClose();
