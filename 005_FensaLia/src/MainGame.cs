@@ -16,8 +16,6 @@ using FensaLia.Main.Engine.Actions;
 using FensaLia.Main.Engine.Scenes;
 using FensaLia.Main.Engine.Nodes;
 using FensaLia.Main.Engine.Textures;
-using FensaLia.Main.Engine.Particles;
-using FensaLia.Main.Engine.Tilemaps;
 using FensaLia.Main.Src;
 using FensaLia.Main.Src.GameScenes;
 using FensaLia.Networking;
@@ -137,7 +135,7 @@ public class MainGame
         graphics.PreferredBackBufferHeight = (int) ScreenSize.Y;
         graphics.SupportedOrientations = Microsoft.Xna.Framework.DisplayOrientation.LandscapeLeft | Microsoft.Xna.Framework.DisplayOrientation.LandscapeRight;
         graphics.ApplyChanges();
-        GameSettings.Load();
+        GameSettings.Load(FileVersions.SettingsPath);
         VersionControl.Load();
 
         PacketHandler.AddHandler(PacketType.CHARINFO, (Packet packet) =>
@@ -345,7 +343,7 @@ public class MainGame
 
     public void OnExit()
     {
-        GameSettings.flush();
+        GameSettings.Flush();
     }
     
 }

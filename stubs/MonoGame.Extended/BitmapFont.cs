@@ -1,9 +1,12 @@
+using System;
 using System.Collections.Generic;
 using FensaLia.Graphics;
+using Microsoft.Xna.Framework;
 
 // Stand-in for MonoGame.Extended's BitmapFont, not the library: MonoGame.Extended is not served
-// here, so this holds only the members the client uses (the client lays text out itself from the
-// glyph regions).
+// here, so this holds only the members the client uses (the program lays text out itself from the
+// glyph regions; the older version measures text with MeasureString and draws it with
+// BitmapFontExtensions.DrawString).
 namespace MonoGame.Extended.BitmapFonts
 {
     /// <summary>
@@ -43,6 +46,53 @@ namespace MonoGame.Extended.BitmapFonts
         public BitmapFontRegion GetCharacterRegion(int character)
         {
             return _characterMap.TryGetValue(character, out var region) ? region : null;
+        }
+
+        /// <summary>
+        /// The size of the text: its widest line to the right edge of the last glyph, and one line
+        /// height per line.
+        /// </summary>
+        public Size2 MeasureString(string text)
+        {
+            float width = 0;
+            float height = LineHeight;
+            foreach (var c in text)
+                if (c == '\n')
+                    height += LineHeight;
+            Layout(text, (region, offset) =>
+            {
+                if (offset.X + region.Width > width)
+                    width = offset.X + region.Width;
+            });
+            return new Size2(width, height);
+        }
+
+        /// <summary>
+        /// Walks the text's glyphs, giving each with its top-left offset from the text's origin: the
+        /// pen moves by each glyph's advance, kerning and LetterSpacing, and down a line at '\n'.
+        /// </summary>
+        internal void Layout(string text, Action<BitmapFontRegion, Vector2> glyph)
+        {
+            var pen = Vector2.Zero;
+            BitmapFontRegion previous = null;
+            for (var i = 0; i < text.Length; i++)
+            {
+                if (text[i] == '\n')
+                {
+                    pen = new Vector2(0, pen.Y + LineHeight);
+                    previous = null;
+                    continue;
+                }
+                var character = char.IsSurrogatePair(text, i) ? char.ConvertToUtf32(text[i], text[++i]) : text[i];
+                var region = GetCharacterRegion(character);
+                if (region == null)
+                    continue;
+                if (previous != null && previous.Kernings.TryGetValue(character, out var amount))
+                    pen.X += amount;
+                glyph(region, pen + new Vector2(region.XOffset, region.YOffset));
+                pen.X += region.XAdvance + LetterSpacing;
+                previous = region;
+            }
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace FensaLia.Data
         public static ConcurrentList<ChallengeGroup> challengeGroups;
         public static int challengeCount;
 
-        public static Dictionary<string, AssetInfo> assets;
+        public static Dictionary<string, Main.AssetInfo> assets;
 
         /// <summary>
         /// The indexer throws KeyNotFoundException for an unknown type, and these getters do not

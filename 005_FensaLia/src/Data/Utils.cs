@@ -10,7 +10,7 @@ namespace FensaLia.Data
     /// </summary>
     public delegate T ConvertString<T>(String s);
 
-    class Utils
+    static class Utils
     {
         /// <summary>
         /// Decimal ints only; an empty string throws because it splits into one empty part.
@@ -102,7 +102,7 @@ namespace FensaLia.Data
             return ret;
         }
 
-        public static byte[] componentsSplitByCommaByte(String value)
+        public static byte[] componentsSplitByCommaByte(this String value)
         {
             String[] components = value.Split(',');
             byte[] ret = new byte[components.Length];
@@ -113,7 +113,7 @@ namespace FensaLia.Data
             return ret;
         }
 
-        public static T[] componentsSplitByComma<T>(String value, ConvertString<T> c)
+        public static T[] componentsSplitByComma<T>(this String value, ConvertString<T> c)
         {
             // Only this splitter returns an empty array for empty input; the others throw.
             if (value.Equals(""))
@@ -132,7 +132,7 @@ namespace FensaLia.Data
         /// <summary>
         /// Hex parts, except the literal "-1", which is kept as -1 and not parsed as hex.
         /// </summary>
-        public static int[] componentsSplitByCommaHex(String value)
+        public static int[] componentsSplitByCommaHex(this String value)
         {
             String[] components = value.Split(',');
             int[] ret = new int[components.Length];

@@ -1,5 +1,6 @@
 using System.IO;
 using FensaLia.Main.Engine;
+using FensaLia.Data;
 using FensaLia.Networking.Packets;
 using FensaLia.Networking.Packets.Servers;
 using System;

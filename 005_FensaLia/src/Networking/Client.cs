@@ -1,16 +1,14 @@
 using DarzasNet;
 using FensaLia.Main.Engine.Concurrent;
 using FensaLia.Main.Engine;
+using FensaLia.Data;
 using FensaLia.Networking.Packets;
 using FensaLia.Networking.Packets.Utils;
 using FensaLia.Networking.Packets.Clients;
 using FensaLia.Main.Src.Menus.Settings;
 using FensaLia.Main.Src.GameScenes;
 using FensaLia.Main.Src;
-using FensaLia.Main.Src.GameScenes.Worlds;
-using FensaLia.Main.Src.Visuals.Views;
 using Microsoft.Xna.Framework;
-using FensaLia.Main.Src.DialogScenes;
 using FensaLia.Networking.Packets.Servers;
 using System.IO;
 using System;
@@ -155,7 +153,7 @@ public class Client : IClientHandler
                     returned = true;
                     ip = st;
                     GameSettings.setString("current_ip", ip);
-                    GameSettings.flush();
+                    GameSettings.Flush();
                     if(st == "null" || st == "")
                     {
                         callback(false);

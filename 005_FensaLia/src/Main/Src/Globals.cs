@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using FensaLia.Main.Engine;
-using FensaLia.Main.Engine.Screens;
-using FensaLia.Main.Src.Screens;
+using FensaLia.Data;
 using FensaLia.Main.Src.GameObjects;
 using FensaLia.Networking;
 using FensaLia.Networking.Packets.Clients;
@@ -11,7 +10,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
-using FensaLia.Src.GameObjects;
 
 namespace FensaLia.Main.Src {
     public class Globals {
@@ -25,7 +23,7 @@ namespace FensaLia.Main.Src {
         public static bool muted {
             get { return GameSettings.getBool("muted", false); }
             // Only muted is flushed on set; the other toggles below are written without a flush.
-            set { GameSettings.setBool("muted", value); GameSettings.flush(); }
+            set { GameSettings.setBool("muted", value); GameSettings.Flush(); }
         }
 
         public static bool showbubbles {
@@ -65,7 +63,7 @@ namespace FensaLia.Main.Src {
                 val += string.Format("{0}{1}", mutedPlayers[i], i == mutedPlayers.Count - 1 ? "" : ",");
 
             GameSettings.setString("muted_players", val);
-            GameSettings.flush();
+            GameSettings.Flush();
         }
 
     }

@@ -122,6 +122,12 @@ namespace FensaLia.Main.Engine.Concurrent
             return result;
         }
 
+        public int IndexOf(T value)
+        {
+            lock (_sync)
+                return _list.IndexOf(value);
+        }
+
         public void AddTo(List<T> other)
         {
             lock (_sync)

@@ -124,12 +124,11 @@ using Microsoft.Xna.Framework;
                         TextureLibrary.GameObjects.sheets[sheetIndex] :
                         alt,
                     pos,
-                    null,
                     rec,
-                    Vector2.Zero,
-                    rotation,
-                    scale,
                     mod,
+                    rotation,
+                    Vector2.Zero,
+                    scale,
                     reverse ? SpriteEffects.FlipHorizontally : SpriteEffects.None,
                     0
                 );
@@ -141,12 +140,11 @@ using Microsoft.Xna.Framework;
                     spriteBatch.Draw(
                         TextureLibrary.GameObjects.sheets[this.sheetIndex],
                         pos + new Vector2((float)(reverse ? -(int)(src_alt.Width * scale.X) : (int)(src.Width * scale.X)), 0),
-                        null,
                         rec2,
-                        Vector2.Zero,
-                        rotation,
-                        scale,
                         mod,
+                        rotation,
+                        Vector2.Zero,
+                        scale,
                         reverse ? SpriteEffects.FlipHorizontally : SpriteEffects.None,
                         0
                     );

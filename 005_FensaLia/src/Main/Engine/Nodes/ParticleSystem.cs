@@ -49,7 +49,7 @@ namespace FensaLia.Main.Engine.Nodes
             if(TextureLibrary.GameObjects.sheets[0] != null)
                 spriteBatch.Draw(TextureLibrary.GameObjects.sheets[0],
                     currentPosition + rotatePos(currentRotation, position * currentScale) + rotatePos(currentRotation + rotation, (p.position - new Vector2(0.0f, (p.height + height) / 2)) * 40 * currentScale * scale)
-                                    - new Vector2(source.Width * p.size * currentScale.X / 2), null, source, null, p.rotation, new Vector2(p.size) * currentScale, p.color * currentAlpha);
+                                    - new Vector2(source.Width * p.size * currentScale.X / 2), source, p.color * currentAlpha, p.rotation, Vector2.Zero, new Vector2(p.size) * currentScale, SpriteEffects.None, 0);
         }
 
         public Rectangle sourceForIndex(int index)

@@ -64,12 +64,10 @@ namespace FensaLia.Main.Engine.Nodes
                 var currentScaleMultiplied = currentScale * scale;
                 spriteBatch.Draw(texture,
                     currentPosition + rotatePos(currentRotation, position * currentScale) - rotatePos(currentRotation + rotation, drawOffset * currentScaleMultiplied),
-                    null,
                     source,
-                    null,
+                    color * (currentAlpha * alpha),
                     currentRotation + rotation,
-                    currentScaleMultiplied,
-                    color * (currentAlpha * alpha));
+                    Vector2.Zero, currentScaleMultiplied, SpriteEffects.None, 0);
             }
 			base.draw(spriteBatch, currentPosition, currentRotation, currentScale, currentAlpha);
 		}

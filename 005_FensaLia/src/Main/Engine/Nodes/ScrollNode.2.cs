@@ -1,4 +1,3 @@
-using FensaLia.Utils;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 

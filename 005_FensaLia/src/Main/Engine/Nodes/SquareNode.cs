@@ -60,15 +60,14 @@ namespace FensaLia.Main.Engine.Nodes
             this.drawOffset = new Vector2(_anchorPoint.X * size.X, _anchorPoint.Y * size.Y);
             spriteBatch.Draw(_texture,
                 currentPosition + rotatePos(currentRotation, position * currentScale) - rotatePos(currentRotation + rotation, drawOffset * newScale),
-                          null,
                           new Rectangle((int)(crop.X * size.X),
                                        (int)(crop.Y * size.Y),
                                        (int)(crop.Width * size.X),
                                        (int)(crop.Height * size.Y)),
-                          null,
+                          color * (currentAlpha * alpha * (color.A/255f)),
                           currentRotation + rotation,
-                          newScale,
-                          color * (currentAlpha * alpha * (color.A/255f)), SpriteEffects.None, 0);
+                          Vector2.Zero, newScale,
+                          SpriteEffects.None, 0);
             base.draw(spriteBatch, currentPosition, currentRotation, currentScale, currentAlpha);
         }
 

@@ -128,12 +128,11 @@ namespace FensaLia.Main.Engine.Nodes
             }
             spriteBatch.Draw(TextureLibrary.Tiles.root,
                 drawPos,
-                        null,
                 rect,
-                Vector2.Zero,
+                newColor,
                          newRotation,
-                         newScale,
-                         newColor, SpriteEffects.None, 0);
+                         Vector2.Zero, newScale,
+                         SpriteEffects.None, 0);
         }
 
         public void drawBlend(SpriteBatch spriteBatch,
@@ -177,12 +176,11 @@ namespace FensaLia.Main.Engine.Nodes
                 var v = BlendedTile.directionVector((TileDirection)i);
                 spriteBatch.Draw(TextureLibrary.Tiles.root,
                                  drawPos + v * new Vector2((int)size),
-                        null,
                          rect,
-                         Vector2.Zero,
+                         newColor,
                          newRotation,
-                         newScale,
-                         newColor, SpriteEffects.None, 0);
+                         Vector2.Zero, newScale,
+                         SpriteEffects.None, 0);
             }
         }
 

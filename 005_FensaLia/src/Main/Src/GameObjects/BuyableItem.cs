@@ -1,6 +1,7 @@
 using System;
 using FensaLia.Data;
 using FensaLia.Networking;
+using FensaLia.Networking.Packets.Servers;
 using FensaLia.Main.Engine;
 using FensaLia.Main.Engine.Actions;
 using FensaLia.Main.Engine.Nodes;

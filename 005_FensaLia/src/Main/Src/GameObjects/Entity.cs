@@ -180,7 +180,7 @@ namespace FensaLia.Main.Src.GameObjects
                 proj.height = 40;
                 proj.angle = Angle.toRadians(data.angle);
                 proj.rotation = proj.angle - Angle.toRadians(dputs.angleFix);
-                proj.scale = new Vector2(projInfo.Size);
+                proj.scale = new Vector2((float)projInfo.Size);
                 map.addProjectile(proj);
 			}
         }

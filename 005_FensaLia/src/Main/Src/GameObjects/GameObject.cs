@@ -55,7 +55,7 @@ public class GameObject:GameObjectNode{
   /// Static objects pick one texture index at random from their Random list, so identical objects
   /// can look different.
   /// </summary>
-  public virtual void proccessDesc(ObjStruct desc){this.desc=desc;scale=new Vector2(desc.Size);var textureId=desc.Index;if(desc is StaticObjectStruct){var d=desc as StaticObjectStruct;textureId=d.Random[MainGame.Rnd.Next(d.Random.Length)];}setup(desc.File,textureId);sfx_onAdd=getSound(desc.AddSfx);sfx_onRemove=getSound(desc.RemoveSfx);}
+  public virtual void proccessDesc(ObjStruct desc){this.desc=desc;scale=new Vector2((float)desc.Size);var textureId=desc.Index;if(desc is StaticObjectStruct){var d=desc as StaticObjectStruct;textureId=d.Random[MainGame.Rnd.Next(d.Random.Length)];}setup(desc.File,textureId);sfx_onAdd=getSound(desc.AddSfx);sfx_onRemove=getSound(desc.RemoveSfx);}
   /// <summary>
   /// When the list passes 100 entries, the oldest id is removed so the list never grows past 100.
   /// </summary>

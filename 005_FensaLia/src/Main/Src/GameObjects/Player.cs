@@ -11,7 +11,6 @@ using FensaLia.Networking;
 using FensaLia.Main.Src.GameScenes;
 using FensaLia.Data;
 using FensaLia.Main.Src.Menus;
-using FensaLia.Main.Src.Menus.Gui3;
 using FensaLia.Networking.Packets.Servers;
 using FensaLia.Networking.Packets.Clients;
 using FensaLia.Main.Src.Menus.Settings;
@@ -301,7 +300,7 @@ namespace FensaLia.Main.Src.GameObjects
                         // The mortar hits the aimed tile, or the player's own tile when not aimed.
                         // The packet sends that tile, while quiver and whip send the angle in X.
                         targetPos = new Vector2(position.X / 40 + (aimed ? delta.X : 0f), -position.Y / 40 + (aimed ? delta.Y : 0f));
-                        map.aoe(-2, gameId, 4.5f, 0, targetPos, Color.Yellow);
+                        map.aoe(-2, gameId, 4.5f, 0, targetPos, Color.Yellow, false);
                         break;
                     default: break;
                 }

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using FensaLia.Main.Engine.Concurrent;
 using FensaLia.Main.Engine.Nodes;
-using FensaLia.Main.Engine.Particles;
-using FensaLia.Main.Engine.Particles.Emitters;
 using FensaLia.Main.Engine.Scenes;
 using FensaLia.Main.Engine.Textures;
 using FensaLia.Main.Src.CustomNodes;

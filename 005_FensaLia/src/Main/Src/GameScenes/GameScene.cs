@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using FensaLia.Main.Engine.Scenes;
 using FensaLia.Main.Src.CustomNodes;
-using FensaLia.Main.Src.CustomNodes.GameTiles;
 using FensaLia.Main.Engine.Nodes;
 using FensaLia.Data;
 using FensaLia.Main.Engine.Actions;
@@ -23,7 +22,6 @@ using FensaLia.Main.Src.Menus.Tabs;
 using static FensaLia.Main.Src.CustomNodes.ChatManager;
 using FensaLia.Main.Engine.Concurrent;
 using FensaLia.Main.Src.Menus.Tooltips;
-using FensaLia.Main.Src.Menus.Trading;
 
 namespace FensaLia.Main.Src.GameScenes
 {
@@ -870,7 +868,7 @@ namespace FensaLia.Main.Src.GameScenes
 		
 		public void playerWasUpdated()
 		{
-			ability.updateItem(map.player.desc);
+			ability.updateItem(map.player.desc as CharacterStruct);
 			healthUpdated();
 			exp.set((float)map.player.exp / (float)map.player.maxExp);
 			exp.setText(map.player.exp.ToString());

@@ -105,7 +105,7 @@ namespace FensaLia.Main.Src.GameScenes
                 Settings.Settings.uuid = "";
                 Settings.Settings.auth = "";
             }
-            GameSettings.flush();
+            GameSettings.Flush();
 
             Client.shared.disconnect(false);
 
@@ -242,7 +242,7 @@ namespace FensaLia.Main.Src.GameScenes
             Settings.Settings.uuid = reg_resp.uuid;
             Settings.Settings.auth = reg_resp.auth;
 
-            GameSettings.flush();
+            GameSettings.Flush();
 
             login();
             return true;

@@ -119,7 +119,7 @@ namespace FensaLia.Main.Src.GameScenes
             }
 
             // Persists settings changed while the menu was built.
-            GameSettings.flush();
+            GameSettings.Flush();
 
             LabelNode serverBtn = new LabelNode();
             serverBtn.text = "Servers";

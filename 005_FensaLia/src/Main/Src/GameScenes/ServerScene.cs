@@ -54,7 +54,7 @@ namespace FensaLia.Main.Src.GameScenes
                     else
                     { // load game
                         GameSettings.setString("current_ip", currentServer.server.IP);
-                        GameSettings.flush();
+                        GameSettings.Flush();
                         Client.shared.disconnect(false);
                         MainGame.FadeTo(new LoadingScene(size));
                     }

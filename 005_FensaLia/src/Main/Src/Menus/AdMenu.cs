@@ -1,5 +1,4 @@
 using FensaLia.Main.Engine;
-using FensaLia.Main.Engine.GAssets;
 using FensaLia.Main.Engine.Nodes;
 using FensaLia.Networking.Packets.Servers;
 using Microsoft.Xna.Framework;

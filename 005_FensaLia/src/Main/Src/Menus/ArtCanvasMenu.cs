@@ -1,8 +1,6 @@
 using FensaLia.Main.Engine;
-using FensaLia.Main.Engine.GAssets;
 using FensaLia.Main.Engine.Actions;
 using FensaLia.Main.Engine.Nodes;
-using FensaLia.Main.Engine.Tweens;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;

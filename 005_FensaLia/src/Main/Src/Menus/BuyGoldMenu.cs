@@ -4,7 +4,6 @@ using FensaLia.Main.Engine;
 using FensaLia.Main.Engine.Nodes;
 using FensaLia.Main.Src.CustomNodes;
 using FensaLia.Networking.Packets;
-using FensaLia.Networking.Packets.Packets;
 using FensaLia.Networking.Packets.Utils;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -134,7 +133,7 @@ namespace FensaLia.Main.Src.Menus {
             MainGame.Log("Purchase Status: " + status, true);
             // On success the overlay stays visible until the verification reply closes the menu;
             // any other status hides it so another pack can be chosen.
-            if (status == PurchaseStatus.Complete) {
+            if (status == PurchaseStatus.Success) {
 
                 if (_toBuy != null) {
                     Linker.post("gai_iap", _toBuy.ProductIdentifier);
@@ -142,7 +141,7 @@ namespace FensaLia.Main.Src.Menus {
 
                 // Flushed immediately so the flag survives the app being closed mid-verification.
                 GameSettings.setBool("did_purchase", true);
-                GameSettings.flush();
+                GameSettings.Flush();
 
                 Linker.post("verify_purchase", null);
             }

@@ -327,7 +327,7 @@ namespace FensaLia.Main.Src.Menus {
 
         public bool handleTradeResult(Packet packet) {
             var pkt = packet as TradeResultPacket;
-            if (pkt.status == TradeStatus.Accepted) {
+            if (pkt.status == Networking.Packets.Clients.TradeStatus.Accepted) {
                 // Both outcomes close the menu without sending, since the other side already
                 // decided.
                 cancel(false);

@@ -5,13 +5,7 @@ using FensaLia.Main.Engine.Nodes;
 using FensaLia.Main.Src.CustomNodes;
 using FensaLia.Main.Src.GameObjects;
 using FensaLia.Main.Engine;
-using ME = FensaLia.Main.Src.Map.MapEditor;
-using MC = FensaLia.Main.Src.Map.MapCell;
-using FensaLia.Main.Engine.Tweens;
-using FensaLia.Main.Src.GameObjects.Skins;
-using FensaLia.Main.Engine.Graphics;
 using FensaLia.Main.Engine.Actions;
-using FensaLia.GameObjects.Skins;
 
 namespace FensaLia.Main.Src.ParticleSystems {
     public class AreaBurst : ParticleSystem {

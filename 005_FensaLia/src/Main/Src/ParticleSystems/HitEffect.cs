@@ -1,12 +1,10 @@
 using System;
 using FensaLia.Main.Engine.Nodes;
-using FensaLia.Main.Src.Map;
-using ME = FensaLia.Main.Src.Map.MapEditor;
-using MC = FensaLia.Main.Src.Map.MapCell;
 using Microsoft.Xna.Framework;
 using FensaLia.Main.Engine;
 using FensaLia.Main.Engine.Actions;
 using FensaLia.Data;
+using Particle = FensaLia.Main.Engine.Nodes.Particle;
 
 namespace FensaLia.Main.Src.ParticleSystems {
     public class HitEffect : ParticleSystem {

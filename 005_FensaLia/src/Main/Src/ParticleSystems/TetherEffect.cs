@@ -6,6 +6,7 @@ using FensaLia.Main.Engine;
 using FensaLia.Main.Engine.Actions;
 using FensaLia.Main.Src.GameObjects;
 using FensaLia.Data;
+using Particle = FensaLia.Main.Engine.Nodes.Particle;
 
 namespace FensaLia.Main.Src.ParticleSystems {
     public class TetherEffect : ParticleSystem {

@@ -60,5 +60,4 @@ namespace FensaLia.Networking.Packets.Utils
     }
   }
 
-  public delegate bool HandlePacket(Packet packet);
 }

@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework.Input.Touch;
 namespace FensaLia.Main.Src.Menus.Settings
 {
     // value from 0 <-> 1 of the set value
-    public delegate void UpdateValueDelegate(float value, bool setting);
     /// <summary>
     /// Horizontal slider with a knob; value stays between 0 and 1 of the bar's width.
     /// </summary>

@@ -1,6 +1,7 @@
 using Microsoft.Xna.Framework;
 using FensaLia.Main.Engine.Nodes;
 using FensaLia.Main.Engine;
+using FensaLia.Data;
 using Microsoft.Xna.Framework.Input.Touch;
 using FensaLia.Main.Src.CustomNodes;
 using FensaLia.Main.Src.GameScenes;
@@ -203,7 +204,7 @@ namespace FensaLia.Main.Src.Menus.Settings
             {
                 // Settings are written to storage only here, so changes made before the menu is
                 // closed are not flushed.
-                GameSettings.flush(); // save settings w/ gameSettings
+                GameSettings.Flush(); // save settings w/ gameSettings
                 
                 removeFromParent();
                 dispose();

@@ -10,7 +10,6 @@ using FensaLia.Networking.Packets.Clients;
 using Microsoft.Xna.Framework;
 
 namespace FensaLia.Main.Src.Menus.Tabs {
-    public delegate void SlotActivated(Slot s);
 
     /// <summary>
     /// Drag-and-drop item cell: a short tap shows a tooltip, two taps within 1000ms call activate,

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using FensaLia.Main.Engine.Nodes;
 using FensaLia.Main.Engine;
 using Microsoft.Xna.Framework.Graphics;
-using FensaLia.Main.Engine.Octaves;
 using FensaLia.Main.Engine.Actions;
 using FensaLia.Main.Engine.Textures;
 using FensaLia.Main.Engine.Scenes;

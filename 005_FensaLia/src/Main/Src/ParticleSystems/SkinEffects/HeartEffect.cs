@@ -1,8 +1,5 @@
 using System;
 using FensaLia.Main.Engine.Nodes;
-using FensaLia.Main.Src.Map;
-using ME = FensaLia.Main.Src.Map.MapEditor;
-using MC = FensaLia.Main.Src.Map.MapCell;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using FensaLia.Main.Engine;

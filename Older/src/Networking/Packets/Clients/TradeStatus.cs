@@ -1,0 +1,10 @@
+namespace FensaLia.Networking.Packets.Clients
+{
+    /// <summary>
+    /// The outcome a TradeResultPacket carries, one byte; Canceled is zero.
+    /// </summary>
+    public enum TradeStatus : byte
+    {
+        Canceled, Accepted
+    }
+}
