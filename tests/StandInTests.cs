@@ -17,13 +17,14 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Runs the web API and queue stand-ins on this machine and points the client's Api at them,
-    /// as the desktop start's server setting does.
+    /// Runs the web API, queue and game server stand-ins on this machine and points the client's
+    /// Api at them, as the desktop start's server setting does.
     /// </summary>
     public sealed class StandIns : IDisposable
     {
         private readonly CancellationTokenSource _stop = new CancellationTokenSource();
         public readonly State State;
+        public readonly Server.Game.GameServer Game;
 
         public StandIns()
         {
@@ -36,6 +37,8 @@ namespace Tests
             State = new State(webPort, Path.Combine(dir, "Assets"), Path.Combine(dir, "Keys", "standin-private.pem"));
             new WebApi(State).Start(_stop.Token);
             new QueueServer(Queue.Port, TimeSpan.FromMilliseconds(200), State.IsKnownServer, State.QueueTokens).Start(_stop.Token);
+            Game = new Server.Game.GameServer(State, Path.Combine(dir, "Assets"));
+            Game.Start(_stop.Token);
 
             Api.Url = State.WebUrl;
             Api.CreateRest();

@@ -1,5 +1,5 @@
-// Stand-in for the game's web API / queue server (stubs/Server), not the real one: starts both on
-// this machine for local runs of the client.
+// Stand-in for the game's web API / queue / game server (stubs/Server), not the real ones: starts
+// all three on this machine for local runs of the client.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -61,7 +61,9 @@ namespace Server
 
             new WebApi(state).Start(stop.Token);
             new QueueServer(queuePort, TimeSpan.FromMilliseconds(admitMs), state.IsKnownServer, state.QueueTokens).Start(stop.Token);
-            Console.WriteLine($"Web API stand-in on {state.WebUrl}/api/v1, queue stand-in on {State.Host}:{queuePort}. Ctrl+C stops.");
+            new Game.GameServer(state, options["--assets"]).Start(stop.Token);
+            Console.WriteLine($"Web API stand-in on {state.WebUrl}/api/v1, queue stand-in on {State.Host}:{queuePort}, " +
+                              $"game server stand-in on {State.Host}:{Game.GameServer.Port}. Ctrl+C stops.");
 
             try
             {
