@@ -34,6 +34,7 @@ namespace Tests
         private readonly BlockingCollection<GmPacket> _packets = new BlockingCollection<GmPacket>();
         public readonly Dictionary<int, (short Type, Dictionary<StatsType, object> Stats)> Objects = new Dictionary<int, (short, Dictionary<StatsType, object>)>();
         public GmMapInfo Map;
+        public string AccessToken;
 
         /// <summary>
         /// The game data the stand-in serves, for the objects' classes.
@@ -61,7 +62,7 @@ namespace Tests
         /// </summary>
         public static async Task<TestPlayer> Connect(StandIns standIns, string accessToken, string queueToken = null, bool second = false)
         {
-            var player = new TestPlayer(second);
+            var player = new TestPlayer(second) { AccessToken = accessToken };
             var connected = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
             if (second)
                 player._second.Connect(ok => connected.TrySetResult(ok));
@@ -325,7 +326,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task OthersOnTheMapSeeThePlayerMove()
+        public async Task OthersOnTheMapSeeThePlayerMoveAndShoot()
         {
             using var mover = await TestPlayer.Enter(_standIns, "mover@example.org");
             using var watcher = await TestPlayer.Enter(_standIns, "watcher@example.org", second: true);
@@ -333,9 +334,117 @@ namespace Tests
             await watcher.Play(Warrior);
 
             mover.Send(new GmMove { Position = new GamePoint(3.5f, 4.5f), History = Array.Empty<GamePoint>() });
+            mover.Send(new GmShoot { Position = new GamePoint(3.5f, 4.5f), Angle = 1, BulletId = 7 });
 
             await watcher.Until(() => watcher.Objects.TryGetValue(mover.Map.PlayerId, out var o)
                                       && o.Stats[StatsType.Position] is GamePoint p && p == new GamePoint(3.5f, 4.5f));
+            var shot = (await watcher.Next<GmProjectiles>()).Projectiles.Single();
+            Assert.Equal((mover.Map.PlayerId, 7, (short)0x1100), (shot.OwnerId, shot.StartId, shot.OwnerType));
+        }
+
+        [Fact]
+        public async Task ShotsKillTheEnemyWhichDropsABagAndGivesExperience()
+        {
+            using var player = await TestPlayer.Enter(_standIns, "hunter@example.org");
+            await player.Play(Warrior);
+            await player.Portal("Field");
+            var enemy = player.Find("Enemy");
+            var health = player.Stat<int>(enemy, StatsType.MaxHealth);
+
+            for (ushort bullet = 1; player.Objects.ContainsKey(enemy); bullet++)
+            {
+                player.Send(new GmShoot { Position = player.Own<GamePoint>(StatsType.Position), BulletId = bullet });
+                player.Send(new GmHit { ProjectileId = bullet, ObjectId = enemy, PlayerProj = true });
+                await player.Until(() => !player.Objects.ContainsKey(enemy) || player.Stat<int>(enemy, StatsType.Health) == health - 30 * bullet);
+                Assert.True(bullet < 20);
+            }
+
+            await player.Until(() => player.FindOr("LootBag", a => true) != 0);
+            Assert.Equal(40, player.Own<int>(StatsType.Exp));
+        }
+
+        [Fact]
+        public async Task TheEnemyShootsThePlayerDeadWhichGetsDeathBeforeRemovalAGraveAndADeadCharacter()
+        {
+            string token;
+            using (var player = await TestPlayer.Enter(_standIns, "victim@example.org"))
+            {
+                token = player.AccessToken;
+                await player.Play(Warrior);
+                await player.Portal("Field");
+                await player.Until(() => player.FindOr("Enemy", a => true) != 0);
+                player.Send(new GmMove { Position = new GamePoint(12.5f, 14.5f), History = Array.Empty<GamePoint>() });
+                var id = player.Map.PlayerId;
+
+                while (player.Objects.ContainsKey(id))
+                {
+                    var shot = (await player.Next<GmProjectiles>()).Projectiles.Single();
+                    var hp = player.Own<short>(StatsType.Hp);
+                    player.Send(new GmHit { ProjectileId = shot.StartId, ObjectId = id });
+                    player.Send(new GmHit { ProjectileId = shot.StartId, ObjectId = id });
+                    await player.Until(() => !player.Objects.ContainsKey(id) || player.Own<short>(StatsType.Hp) == Math.Max(0, hp - shot.Damage));
+                }
+
+                var death = await player.Next<GmDeath>();
+                var removal = await player.Next<GmUpdate>(a => a.RemovedObjects.Contains(id));
+                Assert.Contains(id, removal.Killed);
+                Assert.Contains(removal.ObjectStats, a => a.ObjectId == death.GraveId && TestPlayer.Data.Objects[a.Type].Class == "Grave");
+            }
+
+            using var again = await TestPlayer.Connect(_standIns, token);
+            await again.Next<GmMapInfo>();
+            await again.Until(() => again.FindOr("DeathDisplay", a => true) != 0);
+        }
+
+        [Fact]
+        public async Task TheAbilityCostsManaUntilShortAndAPotionRestoresHpAndIsUsedUp()
+        {
+            using var player = await TestPlayer.Enter(_standIns, "mage@example.org");
+            await player.Play(Warrior);
+            var mana = player.Own<short>(StatsType.Mp);
+
+            player.Send(new GmUseItem { SlotId = 1 });
+            Assert.Equal(mana - 20, (await player.Next<GmUseItemAck>()).Mana);
+            player.Send(new GmUseItem { SlotId = 1 });
+            player.Send(new GmUseItem { SlotId = 1 });
+            await player.Next<GmUseItemAck>();
+            Assert.Equal(mana - 40, (await player.Next<GmUseItemAck>()).Mana);
+
+            lock (_standIns.Game.Lock)
+            {
+                var session = _standIns.Game.Sessions.Single(a => a.Player?.Id == player.Map.PlayerId);
+                session.Character.Hp = 10;
+                _standIns.Game.GiveItem(session, new Item(0x1110));
+            }
+
+            await player.Until(() => player.Own<Item>(StatsType.Inventory4).Type == 0x1110);
+            player.Send(new GmUseItem { SlotId = 4 });
+            await player.Until(() => player.Own<Item>(StatsType.Inventory4).IsBlank);
+            Assert.Equal(110, player.Own<short>(StatsType.Hp));
+        }
+
+        [Fact]
+        public async Task ItemsMoveBetweenSlotsAndBagsOnlyWhereTheirSlotTypeFits()
+        {
+            using var player = await TestPlayer.Enter(_standIns, "packer@example.org");
+            await player.Play(Warrior);
+            var me = player.Map.PlayerId;
+            async Task<bool> Swap(int ownerA, byte slotA, int ownerB, byte slotB)
+            {
+                player.Send(new GmSwap { OwnerA = ownerA, SlotA = slotA, OwnerB = ownerB, SlotB = slotB });
+                return (await player.Next<GmSwapAck>()).Success;
+            }
+
+            Assert.True(await Swap(me, 0, me, 4));
+            Assert.False(await Swap(me, 4, me, 2));
+            Assert.True(await Swap(me, 4, -2, 0));
+            await player.Until(() => player.FindOr("LootBag", a => ((Item)a.Stats[StatsType.Inventory0]).Type == 0x1100) != 0);
+            var bag = player.FindOr("LootBag", a => ((Item)a.Stats[StatsType.Inventory0]).Type == 0x1100);
+
+            Assert.True(await Swap(bag, 0, me, 12));
+            Assert.True(await Swap(me, 12, me, 0));
+            await player.Until(() => !player.Objects.ContainsKey(bag) && player.Own<Item>(StatsType.Inventory0).Type == 0x1100);
+            Assert.True(player.Own<Item>(StatsType.Inventory4).IsBlank);
         }
     }
 }

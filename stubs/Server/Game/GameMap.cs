@@ -25,9 +25,10 @@ namespace Server.Game
         public readonly HashSet<int> Killed = new HashSet<int>();
 
         /// <summary>
-        /// Enemy projectiles in flight by projectile id: the damage a hit by it does.
+        /// Enemy projectiles in flight by projectile id: the damage a hit by it does, the type of
+        /// the enemy that shot it and when it is forgotten.
         /// </summary>
-        public readonly Dictionary<int, int> EnemyShots = new Dictionary<int, int>();
+        public readonly Dictionary<int, (int Damage, short OwnerType, long Until)> EnemyShots = new Dictionary<int, (int, short, long)>();
         public int NextProjectileId;
 
         public GameMap(XElement definition)

@@ -304,20 +304,28 @@ namespace Server.Game
         {
             var map = new GameMap(_mapDefinitions[name]);
             foreach (var element in map.Definition.Elements("Object"))
+                PlaceObject(map, element);
+            return map;
+        }
+
+        /// <summary>
+        /// Puts the object a Maps.xml Object element describes on the map: at the middle of its
+        /// cell, its name attribute as Name stat, an entity at full health.
+        /// </summary>
+        public MapObject PlaceObject(GameMap map, XElement element)
+        {
+            var placed = GameMap.Element(element);
+            var obj = AddObject(map, placed.Type, new GamePoint(placed.X + 0.5f, placed.Y + 0.5f));
+            obj.Definition = element;
+            if (element.Attribute("name") != null)
+                obj.Set(StatsType.Name, element.Attribute("name").Value);
+            if (obj.Data is JalbeVia.Data.Entities.EntityData entity)
             {
-                var placed = GameMap.Element(element);
-                var obj = AddObject(map, placed.Type, new GamePoint(placed.X + 0.5f, placed.Y + 0.5f));
-                obj.Definition = element;
-                if (element.Attribute("name") != null)
-                    obj.Set(StatsType.Name, element.Attribute("name").Value);
-                if (obj.Data is JalbeVia.Data.Entities.EntityData entity)
-                {
-                    obj.Set(StatsType.MaxHealth, entity.MaxHealth);
-                    obj.Set(StatsType.Health, entity.MaxHealth);
-                }
+                obj.Set(StatsType.MaxHealth, entity.MaxHealth);
+                obj.Set(StatsType.Health, entity.MaxHealth);
             }
 
-            return map;
+            return obj;
         }
 
         /// <summary>

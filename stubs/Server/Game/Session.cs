@@ -35,6 +35,12 @@ namespace Server.Game
         /// </summary>
         public readonly Dictionary<int, int> Shots = new Dictionary<int, int>();
 
+        /// <summary>
+        /// The damage of the player's last ability projectiles, whose ids the client does not
+        /// send.
+        /// </summary>
+        public int AbilityDamage;
+
         public Session(TcpClient client)
         {
             Client = client;
