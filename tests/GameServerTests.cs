@@ -230,6 +230,7 @@ namespace Tests
         {
             _standIns = standIns;
             TestPlayer.Data = standIns.State.Assets.Data;
+            standIns.Game.RespawnMs = 1000;
         }
 
         [Fact]
@@ -373,7 +374,7 @@ namespace Tests
                 await player.Play(Warrior);
                 await player.Portal("Field");
                 await player.Until(() => player.FindOr("Enemy", a => true) != 0);
-                player.Send(new GmMove { Position = new GamePoint(12.5f, 14.5f), History = Array.Empty<GamePoint>() });
+                player.Send(new GmMove { Position = new GamePoint(12.5f, 13.5f), History = Array.Empty<GamePoint>() });
                 var id = player.Map.PlayerId;
 
                 while (player.Objects.ContainsKey(id))

@@ -31,12 +31,12 @@ namespace Server.Game
 
         /// <summary>
         /// The client says where its player is; the others on the map see it as the Position
-        /// stat.
+        /// stat. Moves sent before the client built the current map are from the map it left.
         /// </summary>
         [Handles(GmPacketType.Move)]
         private void Move(Session session, GmMove move)
         {
-            if (session.Player != null)
+            if (session.Player != null && session.Started)
                 session.Player.Position = move.Position;
         }
 

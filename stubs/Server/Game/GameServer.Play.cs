@@ -21,11 +21,11 @@ namespace Server.Game
     public partial class GameServer
     {
         /// <summary>
-        /// How long a killed enemy stays away and how often an enemy shoots; the code leaves
-        /// both open.
+        /// How often an enemy shoots and how long a killed enemy stays away (long enough to
+        /// loot its bag in peace; tests shorten it); the code leaves both open.
         /// </summary>
-        public const int RespawnMs = 5000;
         public const int EnemyShotMs = 1000;
+        public int RespawnMs = 60000;
 
         /// <summary>
         /// The client numbers its ability projectiles from here (Player.cs), apart from its
@@ -123,6 +123,7 @@ namespace Server.Game
 
             UpdatePlayer(killer);
             DropBag(map, enemy.Position, Loot(character));
+            Log($"{killer.Address} killed {enemy.Data.Id}");
         }
 
         /// <summary>
