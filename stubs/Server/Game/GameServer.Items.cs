@@ -32,8 +32,14 @@ namespace Server.Game
         private void UseItem(Session session, GmUseItem use)
         {
             var character = session.Character;
-            if (session.Player == null || character == null || use.SlotId >= Character.Slots)
+            if (session.Player == null)
                 return;
+            if (character == null || use.SlotId >= Character.Slots)
+            {
+                // The select map's player plays no character: nothing is used.
+                session.Send(new GmUseItemAck { Mana = session.Player.Get<short>(StatsType.Mp) });
+                return;
+            }
 
             var item = character.Items[use.SlotId];
             var data = item.IsBlank ? null : Data.Items.GetValueOrDefault(item.Type);
