@@ -266,8 +266,7 @@ namespace Tests
             var id = await player.Play(Warrior);
 
             Assert.Equal("Nexus", player.Map.Name);
-            var player1 = player.Map.PlayerId;
-            Assert.Equal(Warrior, player.Objects[player1].Type);
+            Assert.Equal(Warrior, player.Objects[player.Map.PlayerId].Type);
             Assert.Equal((short)0x1100, player.Own<Item>(StatsType.Inventory0).Type);
             Assert.Equal(player.Own<short>(StatsType.MaximumHp), player.Own<short>(StatsType.Hp));
 
