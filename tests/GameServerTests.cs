@@ -26,7 +26,8 @@ namespace Tests
         private static readonly GmPacketType[] Types =
         {
             GmPacketType.MapInfo, GmPacketType.Update, GmPacketType.NewProj, GmPacketType.Death, GmPacketType.CreateResp,
-            GmPacketType.SwapAck, GmPacketType.UseItemAck, GmPacketType.Message, GmPacketType.Chats, GmPacketType.CheckPingAck
+            GmPacketType.SwapAck, GmPacketType.UseItemAck, GmPacketType.Message, GmPacketType.Chats, GmPacketType.CheckPingAck,
+            GmPacketType.Goto, GmPacketType.PlayEffect, GmPacketType.TradeRequest, GmPacketType.TradeStart, GmPacketType.TradeChanged, GmPacketType.TradeFinished
         };
 
         private readonly ProgramConnection<GmPacket> _second;

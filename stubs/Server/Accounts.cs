@@ -31,6 +31,10 @@ namespace Server
         public byte EssenceSlotCount = 1;
         public List<short> UnlockedCharacters = new List<short>();
         public HashSet<int> PurchasedPackages = new HashSet<int>();
+        /// <summary>
+        /// Account ids of the players this one locked in game (/lock, /unlock).
+        /// </summary>
+        public HashSet<long> LockedPlayers = new HashSet<long>();
         public bool RecoveryRequested;
     }
 
@@ -170,7 +174,7 @@ namespace Server
                 {
                     Email = account.Email,
                     Username = account.Username,
-                    LockedPlayers = Array.Empty<long>(),
+                    LockedPlayers = account.LockedPlayers.ToArray(),
                     MutedPlayers = Array.Empty<long>(),
                     Challenges = Array.Empty<ChallengeInfo>(),
                     UnlockedCharacters = account.UnlockedCharacters.ToArray(),

@@ -9,7 +9,7 @@ namespace Server
 {
     /// <summary>
     /// Guilds by name and by member (player) name, guarded by one lock. Guilds are founded in game,
-    /// so Create and AddMember are for the game server's stand-in; the web routes read and change
+    /// so Create, AddMember and Leave are for the game server's stand-in; the web routes read and change
     /// them. A refused change returns null with the message the client shows.
     /// </summary>
     public class Guilds
@@ -48,6 +48,38 @@ namespace Server
                     return false;
                 AddMemberLocked(guild, player, GuildRank.Recruit);
                 return true;
+            }
+        }
+
+        /// <summary>
+        /// Takes the player out of their guild; a guild left without members is gone and its
+        /// name free again. False when the player has no guild.
+        /// </summary>
+        public bool Leave(string player)
+        {
+            lock (_lock)
+            {
+                if (string.IsNullOrEmpty(player) || !_byMember.Remove(player, out var guild))
+                    return false;
+                guild.Members.RemoveAll(a => string.Equals(a.Name, player, StringComparison.OrdinalIgnoreCase));
+                if (guild.Members.Count == 0)
+                    _byName.Remove(guild.Name);
+                return true;
+            }
+        }
+
+        /// <summary>
+        /// The name of the player's guild and their rank there, or null when they have none.
+        /// </summary>
+        public string GuildOf(string player, out GuildRank rank)
+        {
+            lock (_lock)
+            {
+                rank = GuildRank.Recruit;
+                if (string.IsNullOrEmpty(player) || !_byMember.TryGetValue(player, out var guild))
+                    return null;
+                rank = guild.Members.First(a => string.Equals(a.Name, player, StringComparison.OrdinalIgnoreCase)).Rank;
+                return guild.Name;
             }
         }
 
