@@ -29,6 +29,13 @@ namespace Server
         public int Gold;
         public int Platinum;
         public byte EssenceSlotCount = 1;
+        public Essence[] Essences = Enumerable.Repeat(Essence.None, Accounts.EssenceSlots).ToArray();
+        public HashSet<EssenceType> DiscoveredEssences = new HashSet<EssenceType>();
+        public Dictionary<short, byte> EssenceRewardClaimCount = new Dictionary<short, byte>();
+        public List<short> Emotes = new List<short>();
+        public List<short> TitlesUnlocked = new List<short>();
+        public short Title = -1;
+        public Dictionary<short, AttainmentSaveData> AttainmentsSaveData = new Dictionary<short, AttainmentSaveData>();
         public List<short> UnlockedCharacters = new List<short>();
         public HashSet<int> PurchasedPackages = new HashSet<int>();
         public bool RecoveryRequested;
@@ -42,7 +49,11 @@ namespace Server
     public class Accounts
     {
         public const int MinPasswordLength = 8;
-        public const int EssenceSlots = 3;
+        /// <summary>
+        /// Entries of the essence list: one per essence type a player can hold at once, which the
+        /// client reads five of (World.UpdateEssence); its menus show the first three as slots.
+        /// </summary>
+        public const int EssenceSlots = 5;
         private const int HashIterations = 10000;
 
         private static readonly Regex EmailPattern = new Regex(
@@ -53,6 +64,12 @@ namespace Server
         private readonly Dictionary<string, Account> _byToken = new Dictionary<string, Account>(StringComparer.Ordinal);
         private readonly short[] _startingCharacters;
         private int _nextId = 1;
+
+        /// <summary>
+        /// The attainments every account has, and the easy, medium and hard daily ones.
+        /// </summary>
+        public Attainment[] Attainments = Array.Empty<Attainment>();
+        public Attainment[] DailyGold = Array.Empty<Attainment>();
 
         /// <summary>
         /// startingCharacters are the character types a new account has unlocked.
@@ -129,6 +146,21 @@ namespace Server
         }
 
         /// <summary>
+        /// Gives the account the player name unless it is empty or another account has it (in
+        /// any case); false then.
+        /// </summary>
+        public bool Rename(Account account, string name)
+        {
+            lock (_lock)
+            {
+                if (string.IsNullOrWhiteSpace(name) || _byEmail.Values.Any(a => a != account && string.Equals(a.Username, name, StringComparison.OrdinalIgnoreCase)))
+                    return false;
+                account.Username = name;
+                return true;
+            }
+        }
+
+        /// <summary>
         /// Marks a recovery as asked for; no mail leaves this stand-in. False for an unknown email.
         /// </summary>
         public bool RequestRecovery(string email)
@@ -174,20 +206,18 @@ namespace Server
                     MutedPlayers = Array.Empty<long>(),
                     Challenges = Array.Empty<ChallengeInfo>(),
                     UnlockedCharacters = account.UnlockedCharacters.ToArray(),
-                    // The client's three essence slots (EquipEssencesNode.MaxEssenceSlots), all
-                    // empty; its essence rows read at least three entries.
-                    Essences = Enumerable.Repeat(Essence.None, EssenceSlots).ToArray(),
+                    Essences = account.Essences.ToArray(),
                     EssenceSlotCount = account.EssenceSlotCount,
-                    DiscoveredEssences = new HashSet<EssenceType>(),
+                    DiscoveredEssences = new HashSet<EssenceType>(account.DiscoveredEssences),
                     Packages = Array.Empty<PackageProduct>(),
                     PurchasedPackages = new HashSet<int>(account.PurchasedPackages),
-                    Attainments = Array.Empty<Attainment>(),
-                    AttainmentsSaveData = Array.Empty<AttainmentSaveData>(),
+                    Attainments = Attainments,
+                    AttainmentsSaveData = Attainments.Select(a => account.AttainmentsSaveData.TryGetValue(a.Type, out var saved) ? saved : AttainmentSaveData.FromAttainment(a)).ToArray(),
                     Gold = account.Gold,
                     Platinum = account.Platinum,
-                    Emotes = new List<short>(),
-                    TitlesUnlocked = new List<short>(),
-                    EssenceRewardClaimCount = new Dictionary<short, byte>()
+                    Emotes = account.Emotes.ToList(),
+                    TitlesUnlocked = account.TitlesUnlocked.ToList(),
+                    EssenceRewardClaimCount = new Dictionary<short, byte>(account.EssenceRewardClaimCount)
                 };
             }
         }

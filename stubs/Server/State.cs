@@ -4,6 +4,8 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
+using JalbeVia.Data.Attainments;
 using JalbeVia.Data.Entities;
 using WelleMex.Structures;
 
@@ -55,6 +57,9 @@ namespace Server
             var starting = Assets.Data.CharactersTypes.Values.OfType<CharacterData>()
                 .Where(a => !a.NotPlayable).Select(a => a.Type).OrderBy(a => a).Take(1);
             Accounts = new Accounts(starting);
+            var attainments = XElement.Load(Path.Combine(assetsDirectory, "Attainments.xml"));
+            Accounts.Attainments = attainments.Elements("Attainment").Select(Attainment.Parse).ToArray();
+            Accounts.DailyGold = attainments.Element("DailyGold").Elements("Attainment").Select(Attainment.Parse).ToArray();
         }
 
         public string WebUrl => $"http://{Host}:{WebPort}";

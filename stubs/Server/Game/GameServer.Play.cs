@@ -121,6 +121,7 @@ namespace Server.Game
                 character.Level++;
             }
 
+            Killed(killer, enemy);
             UpdatePlayer(killer);
             DropBag(map, enemy.Position, Loot(character));
         }
