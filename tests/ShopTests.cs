@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using FensaLia.Darza.Networking;
 using JalbeVia.Data;
+using JalbeVia.Geometry;
 using JalbeVia.Structures;
 using WelleMex.Packets;
 using WelleMex.Packets.Game;
@@ -52,17 +53,21 @@ namespace Tests
 
         private static void Buy(TestPlayer player, int shop, string value) => player.Send(new GmActivateObject { ObjectId = shop, Value = value });
 
-        private static int Shop(TestPlayer player, short item) => player.FindOr("BuyableItem", a => a.Stats.TryGetValue(StatsType.ItemSet, out var v) && (short)v == item);
+        /// <summary>
+        /// The shop that sells for that currency (its cost stat).
+        /// </summary>
+        private static int Shop(TestPlayer player, StatsType cost) => player.FindOr("BuyableItem", a => a.Stats.ContainsKey(cost));
 
         [Fact]
         public async Task ShopItemsEmotesAndTitlesAreBoughtForTheirPrice()
         {
             var (player, _) = await Playing("buyer@example.org", 200);
             using var _1 = player;
-            await player.Until(() => Shop(player, Potion) != 0);
-            Assert.Equal(20, player.Stat<int>(Shop(player, Potion), StatsType.CostRealm));
+            await player.Until(() => Shop(player, StatsType.CostRealm) != 0);
+            var shop = Shop(player, StatsType.CostRealm);
+            Assert.Equal((Potion, 20), (player.Stat<short>(shop, StatsType.ItemSet), player.Stat<int>(shop, StatsType.CostRealm)));
 
-            Buy(player, Shop(player, Potion), "Gold|Health Potion");
+            Buy(player, shop, "Gold|Health Potion");
             await player.Until(() => player.Own<Item>(StatsType.Inventory4).Type == Potion && player.Own<int>(StatsType.Gold) == 180);
 
             var ack = Listen<GmBuyItemAck>(GmPacketType.BuyItemAck);
@@ -82,12 +87,12 @@ namespace Tests
         {
             var (player, session) = await Playing("poor@example.org", 60);
             using var _1 = player;
-            await player.Until(() => Shop(player, 0x1107) != 0);
+            await player.Until(() => Shop(player, StatsType.CostPlatinum) != 0);
 
-            foreach (var (item, value) in new[] { (Potion, "Glory|Health Potion"), ((short)0x1103, "Glory|Ring of Might"), ((short)0x1107, "Platinum|Ring of Aim") })
+            foreach (var (cost, value) in new[] { (StatsType.CostRealm, "Glory|Health Potion"), (StatsType.CostFame, "Glory|Health Potion"), (StatsType.CostPlatinum, "Platinum|Health Potion") })
             {
                 var chat = player.Next<GmChats>();
-                Buy(player, Shop(player, item), value);
+                Buy(player, Shop(player, cost), value);
                 Assert.Equal(GameColor.ErrorRed, (await chat).Chats.Single().Color);
             }
 
@@ -150,7 +155,7 @@ namespace Tests
             Assert.Equal(EssenceType.Mushroom_Forest, essences[0].EssenceType);
 
             lock (_standIns.Game.Lock)
-                session.Account.Essences[0].Amount = 4;
+                session.Account.Essences[0].Amount = 2;
             var resp = Listen<GmExchangeEssenceResp>(GmPacketType.ExchangeEssenceResp);
             update = Listen<GmUpdateEssences>(GmPacketType.UpdateEssences);
             player.Send(new GmExchangeEssence { Index = 0, ItemType = Charm });
@@ -210,6 +215,30 @@ namespace Tests
             Assert.True((await progress).Data.Completed);
             Assert.True(await Claim(1, false));
             await player.Until(() => player.Own<int>(StatsType.Glory) == 0 && player.Own<int>(StatsType.Gold) == 135);
+        }
+
+        [Fact]
+        public async Task AKillGivesGloryTheMapsEssenceFoundThereAndAttainmentProgress()
+        {
+            var (player, _) = await Playing("slayer@example.org");
+            using var _1 = player;
+            var found = Listen<GmDiscoverEssence>(GmPacketType.DiscoverEssence);
+            await player.Portal("Field");
+            Assert.Equal(EssenceType.Mushroom_Forest, (await found).EssenceType);
+            player.Send(new GmEditEssence { Index = 0, EssenceType = EssenceType.Mushroom_Forest });
+
+            var progress = Listen<GmUpdateAttainmentSaveData>(GmPacketType.UpdateAttainmentSaveData);
+            var enemy = player.Find("Enemy");
+            for (ushort bullet = 1; player.Objects.ContainsKey(enemy) && bullet < 20; bullet++)
+            {
+                player.Send(new GmShoot { Position = player.Own<GamePoint>(StatsType.Position), BulletId = bullet });
+                player.Send(new GmHit { ProjectileId = bullet, ObjectId = enemy, PlayerProj = true });
+                await Task.Delay(20);
+            }
+
+            Assert.Equal(1, (await progress).Data.ClassSaveData[0].StageSaveData[0].Amount);
+            await player.Until(() => player.Own<int>(StatsType.Glory) == 40);
+            Assert.Equal(1, (await Api.AuthAsync(player.AccessToken)).Data.Essences[0].Amount);
         }
     }
 }
