@@ -61,7 +61,7 @@ namespace Tests
 
             Say(ann, "/wave");
             var emote = await bob.Next<GmPlayEffect>();
-            Assert.Equal((ParticleEffects.Emote, 0x1111), (emote.Effect, emote.OnObject));
+            Assert.Equal((ParticleEffects.Emote, 0x1121), (emote.Effect, emote.OnObject));
 
             Say(ann, "/lock Bob");
             Say(ann, "done");
