@@ -105,7 +105,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task AGuildIsFoundedJoinedOnInviteChattedInAndLeft()
+        public async Task AGuildIsFoundedJoinedOnInviteChattedInLeftAndKeptOnRename()
         {
             using var eve = await Named("Eve");
             using var fay = await Named("Fay", true);
@@ -125,6 +125,10 @@ namespace Tests
             await Line(eve, "/gFay hi all");
             Say(fay, "/leave");
             await fay.Until(() => fay.Own<string>(StatsType.Guild) == "");
+
+            eve.Send(new GmActivateObject { ObjectId = eve.Find("ChangeName"), Value = "Ivy" });
+            await eve.Until(() => eve.Own<string>(StatsType.Name) == "Ivy");
+            Assert.Equal("Ivy", (await Api.GuildInfoAsync()).Data.Members.Single().Name);
         }
 
         [Fact]

@@ -69,6 +69,20 @@ namespace Server
         }
 
         /// <summary>
+        /// A renamed player keeps their guild and rank under the new name.
+        /// </summary>
+        public void Rename(string player, string name)
+        {
+            lock (_lock)
+            {
+                if (string.IsNullOrEmpty(player) || !_byMember.Remove(player, out var guild))
+                    return;
+                guild.Members.First(a => string.Equals(a.Name, player, StringComparison.OrdinalIgnoreCase)).Name = name;
+                _byMember[name] = guild;
+            }
+        }
+
+        /// <summary>
         /// The name of the player's guild and their rank there, or null when they have none.
         /// </summary>
         public string GuildOf(string player, out GuildRank rank)

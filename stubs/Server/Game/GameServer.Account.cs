@@ -46,11 +46,14 @@ namespace Server.Game
         private void ChangeName(Session session, MapObject obj, GmActivateObject activate)
         {
             var name = activate.Value.Trim();
+            var old = session.Account.Username;
             if (!State.Accounts.Rename(session.Account, name))
             {
                 Tell(session, name.Length == 0 ? "Choose a name." : $"The name {name} is taken.", GameColor.ErrorRed);
                 return;
             }
+
+            State.Guilds.Rename(old, name);
 
             UpdatePlayer(session);
             Tell(session, $"You are now called {name}.", GameColor.SuccessGreen);
