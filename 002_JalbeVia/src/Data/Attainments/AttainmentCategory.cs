@@ -32,11 +32,6 @@ namespace JalbeVia.Data.Attainments
         Shield,
         [StringValue("Event")]
         Event,
-        /// <summary>
-        /// Hidden attainments, shown with a gold egg.
-        /// </summary>
-        [StringValue("GoldEgg")]
-        GoldEgg = 12,
 
         // Other names for the categories above, as the client code writes them. They carry no
         // StringValue, so look-ups by text still find only the names above. Top to DailyGold are
@@ -52,6 +47,9 @@ namespace JalbeVia.Data.Attainments
         BotRight = Crafting,
         TutorialsCategory = Shield,
         DailyGold = Event,
+        // The event tile, the menu's eleventh, is drawn with the gold egg; no sprite name stands
+        // for it in TextureManager's list.
+        GoldEgg = Event,
         Gem = Gems,
         Enemy = Enemies,
         Item = Items,
