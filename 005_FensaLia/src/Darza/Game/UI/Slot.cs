@@ -716,6 +716,10 @@ public partial class Slot : SpriteNode
 					}
 				}
 			}
+
+			// A click is no drag: as on mobile, it neither swaps nor drops.
+			_lastTap = this;
+			return;
 		}
 
 		_lastTap = this;
