@@ -1,11 +1,9 @@
 // Stand-in for the game's web API / queue server (stubs/Server), not the real one: the queue in
 // front of the game server, speaking WelleMex's QPacket over TCP.
 using System;
-using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Threading;
@@ -65,7 +63,6 @@ namespace Server
         private readonly QueueTokens _tokens;
         private readonly object _lock = new object();
         private readonly List<Waiting> _line = new List<Waiting>();
-        private TcpListener _listener;
 
         private class Waiting
         {
@@ -86,30 +83,8 @@ namespace Server
 
         public void Start(CancellationToken stop)
         {
-            _listener = new TcpListener(IPAddress.Loopback, _port);
-            _listener.Start();
-            stop.Register(() => _listener.Stop());
-            Task.Run(() => AcceptLoop(stop));
+            Framing.Listen(_port, stop, Serve);
             Task.Run(() => AdmitLoop(stop));
-        }
-
-        private async Task AcceptLoop(CancellationToken stop)
-        {
-            while (!stop.IsCancellationRequested)
-            {
-                TcpClient client;
-                try
-                {
-                    client = await _listener.AcceptTcpClientAsync(stop);
-                }
-                catch (Exception) when (stop.IsCancellationRequested)
-                {
-                    return;
-                }
-
-                client.NoDelay = true;
-                _ = Task.Run(() => Serve(client));
-            }
         }
 
         private async Task Serve(TcpClient client)
@@ -117,19 +92,18 @@ namespace Server
             var waiting = new Waiting { Client = client, Stream = client.GetStream(), Address = client.Client.RemoteEndPoint?.ToString() };
             try
             {
-                var lengthBytes = new byte[4];
                 while (true)
                 {
-                    await waiting.Stream.ReadExactlyAsync(lengthBytes);
-                    var length = BinaryPrimitives.ReadInt32LittleEndian(lengthBytes);
-                    if (length < 1 || length > MaxPacketLength)
+                    byte[] data;
+                    try
                     {
-                        Answer(waiting, new QError { Message = $"Invalid packet length {length}." });
+                        data = await Framing.ReadPacket(waiting.Stream, MaxPacketLength);
+                    }
+                    catch (InvalidDataException e)
+                    {
+                        Answer(waiting, new QError { Message = e.Message });
                         return;
                     }
-
-                    var data = new byte[length];
-                    await waiting.Stream.ReadExactlyAsync(data);
 
                     QPacket packet;
                     try

@@ -2,11 +2,9 @@
 // registry, the tick that sends each client its GmUpdate, and the helpers the handlers share.
 // The handlers themselves are in the other GameServer.*.cs files.
 using System;
-using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
@@ -87,7 +85,6 @@ namespace Server.Game
         private readonly List<MethodInfo> _tickers = new List<MethodInfo>();
         private readonly System.Diagnostics.Stopwatch _clock = System.Diagnostics.Stopwatch.StartNew();
         private int _nextObjectId = 1;
-        private TcpListener _listener;
 
         public GameServer(State state, string assetsDirectory, int port = Port)
         {
@@ -116,30 +113,8 @@ namespace Server.Game
 
         public void Start(CancellationToken stop)
         {
-            _listener = new TcpListener(IPAddress.Loopback, _port);
-            _listener.Start();
-            stop.Register(() => _listener.Stop());
-            Task.Run(() => AcceptLoop(stop));
+            Framing.Listen(_port, stop, Serve);
             Task.Run(() => TickLoop(stop));
-        }
-
-        private async Task AcceptLoop(CancellationToken stop)
-        {
-            while (!stop.IsCancellationRequested)
-            {
-                TcpClient client;
-                try
-                {
-                    client = await _listener.AcceptTcpClientAsync(stop);
-                }
-                catch (Exception) when (stop.IsCancellationRequested)
-                {
-                    return;
-                }
-
-                client.NoDelay = true;
-                _ = Task.Run(() => Serve(client));
-            }
         }
 
         private async Task Serve(TcpClient client)
@@ -149,22 +124,12 @@ namespace Server.Game
                 Sessions.Add(session);
             try
             {
-                var lengthBytes = new byte[4];
                 while (true)
-                {
-                    await session.Stream.ReadExactlyAsync(lengthBytes);
-                    var length = BinaryPrimitives.ReadInt32LittleEndian(lengthBytes);
-                    if (length < 1 || length > MaxPacketLength)
-                        return;
-
-                    var data = new byte[length];
-                    await session.Stream.ReadExactlyAsync(data);
-                    Handle(session, data);
-                }
+                    Handle(session, await Framing.ReadPacket(session.Stream, MaxPacketLength));
             }
-            catch (Exception e) when (e is IOException || e is EndOfStreamException || e is ObjectDisposedException || e is SocketException)
+            catch (Exception e) when (e is IOException || e is InvalidDataException || e is ObjectDisposedException || e is SocketException)
             {
-                // The client went away.
+                // The client went away, or sent a length the stand-in does not take.
             }
             finally
             {
