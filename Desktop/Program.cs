@@ -1,4 +1,6 @@
+using System;
 using System.Globalization;
+using System.IO;
 
 namespace Desktop
 {
@@ -14,6 +16,9 @@ namespace Desktop
             DesktopGame.DefaultCulture = CultureInfo.CurrentCulture;
             CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("en-US");
 
+            // The client keeps its settings and asset cache in the user's local data folder, which
+            // .NET names only once it exists; without it they land in the working directory.
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify));
             ServerSetting.Apply();
 
             using var game = new DesktopGame();
