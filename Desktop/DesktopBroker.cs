@@ -40,14 +40,20 @@ namespace Desktop
             OnChatInput?.Invoke(e.Key, e.Character);
         }
 
+        /// <summary>
+        /// The desktop's keyboard is there while text input is on, as the on-screen one is on
+        /// Android: the chat box shows while it is.
+        /// </summary>
         public override void StartKeyboardInput(string startText, bool secure)
         {
             _textInputEnabled = true;
+            KeyboardShown = true;
         }
 
         public override void EndKeyboardInput()
         {
             _textInputEnabled = false;
+            KeyboardShown = false;
         }
 
         public override void Update(ClientTime time)

@@ -203,9 +203,11 @@ namespace FensaLia.Nodes.Actions
         }
 
         /// <summary>
-        /// Linear fade from 0 up to alpha value over duration seconds.
+        /// Linear fade from alpha from up to full over duration seconds: a menu that comes in
+        /// this way is as opaque as the one its FadeOut takes away.
         /// </summary>
-        public static NodeAction FadeIn(float value, float duration) => FadeIn(duration, StepModifier.Linear, value);
+        public static NodeAction FadeIn(float from, float duration) =>
+            new NodeAction(duration, StepModifier.Linear, (step, node) => node.Alpha = from + step * (1 - from)) { Name = "FadeInFrom" };
 
         public static NodeAction FadeOut(float duration, StepModifier modifier = StepModifier.Linear, float value = 1)
         {
