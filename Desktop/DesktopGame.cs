@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Threading;
 using Microsoft.Xna.Framework;
 using FensaLia.Data;
 using FensaLia.Graphics;
@@ -29,6 +30,9 @@ namespace Desktop
 
         protected override void Initialize()
         {
+            // As on Android, where the game runs on the UI thread and its context: an await begun
+            // in a frame goes on in a later frame, not on a pool thread beside the scene graph.
+            SynchronizationContext.SetSynchronizationContext(new MainThreadContext());
             window = new DarzaWindow(this, graphics, GamePlatform.Linux, new DesktopBroker(this), false, true, 0, 0);
             base.Initialize();
         }
@@ -67,5 +71,15 @@ namespace Desktop
             window?.OnClose();
             base.OnExiting(sender, args);
         }
+    }
+
+    /// <summary>
+    /// The game thread's synchronization context: posted work runs in the window's next Update.
+    /// </summary>
+    internal sealed class MainThreadContext : SynchronizationContext
+    {
+        public override void Post(SendOrPostCallback d, object state) => DarzaWindow.RunOnMainThread(() => d(state));
+
+        public override SynchronizationContext CreateCopy() => this;
     }
 }
