@@ -61,7 +61,7 @@ namespace Server
             {
                 if (string.IsNullOrEmpty(player) || !_byMember.Remove(player, out var guild))
                     return false;
-                guild.Members.RemoveAll(a => string.Equals(a.Name, player, StringComparison.OrdinalIgnoreCase));
+                guild.Members.RemoveAll(a => IsNamed(a, player));
                 if (guild.Members.Count == 0)
                     _byName.Remove(guild.Name);
                 return true;
@@ -77,7 +77,7 @@ namespace Server
             {
                 if (string.IsNullOrEmpty(player) || !_byMember.Remove(player, out var guild))
                     return;
-                guild.Members.First(a => string.Equals(a.Name, player, StringComparison.OrdinalIgnoreCase)).Name = name;
+                Member(guild, player).Name = name;
                 _byMember[name] = guild;
             }
         }
@@ -92,7 +92,7 @@ namespace Server
                 rank = GuildRank.Recruit;
                 if (string.IsNullOrEmpty(player) || !_byMember.TryGetValue(player, out var guild))
                     return null;
-                rank = guild.Members.First(a => string.Equals(a.Name, player, StringComparison.OrdinalIgnoreCase)).Rank;
+                rank = Member(guild, player).Rank;
                 return guild.Name;
             }
         }
@@ -173,14 +173,18 @@ namespace Server
                 return false;
             }
 
-            self = guild.Members.First(a => string.Equals(a.Name, player, StringComparison.OrdinalIgnoreCase));
-            member = guild.Members.FirstOrDefault(a => string.Equals(a.Name, target, StringComparison.OrdinalIgnoreCase));
+            self = Member(guild, player);
+            member = guild.Members.FirstOrDefault(a => IsNamed(a, target));
             if (member == null)
                 error = $"{target} is not in your guild.";
             else if (member == self)
                 error = "You cannot do that to yourself.";
             return error == null;
         }
+
+        private static bool IsNamed(GuildMemberInfo member, string player) => string.Equals(member.Name, player, StringComparison.OrdinalIgnoreCase);
+
+        private static GuildMemberInfo Member(GuildInfo guild, string player) => guild.Members.First(a => IsNamed(a, player));
 
         private void AddMemberLocked(GuildInfo guild, string player, GuildRank rank)
         {
