@@ -1,9 +1,10 @@
-// The desktop's platform hooks. There is no store on the desktop start, so purchases and product
-// queries answer as a billing stand-in does: every purchase comes back unpaid (an error response)
-// and the product list is empty.
+// The desktop's platform hooks. The store lists the web API's desktop products, as the Android
+// host lists its own; no store here authorizes a payment, so purchases answer as a billing
+// stand-in does: every purchase comes back unpaid (an error response).
 using System;
 using System.Diagnostics;
 using System.Globalization;
+using System.Linq;
 using System.Runtime.InteropServices;
 using JalbeVia.Tools;
 using Microsoft.Xna.Framework;
@@ -78,12 +79,23 @@ namespace Desktop
 
         public override void PurchaseProduct(string accessToken, IProduct product, Action<PurchaseResponse> callback)
         {
-            callback.Invoke(PurchaseResponse.Error("Purchases are not available on this platform."));
+            callback.Invoke(PurchaseResponse.Error("Payment not received: no store on this platform takes payments."));
         }
 
-        public override void GetProducts(Action<IProduct[]> callback)
+        /// <summary>
+        /// The web API's desktop products, as the Android host asks for its own; null when the
+        /// call fails, and the store says it could not load them.
+        /// </summary>
+        public override async void GetProducts(Action<IProduct[]> callback)
         {
-            callback.Invoke(new IProduct[0]);
+            var response = await FensaLia.Darza.Networking.Api.GetSteamProductsAsync();
+            if (response == null)
+            {
+                callback.Invoke(null);
+                return;
+            }
+
+            callback.Invoke(response.Products.Select(product => new SteamProduct(product)).ToArray());
         }
 
         // A desktop has no haptic device, so the feedback is left out.

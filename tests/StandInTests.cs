@@ -5,10 +5,13 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
+using Desktop;
 using FensaLia;
 using FensaLia.Darza.Crypto;
 using FensaLia.Darza.Networking;
 using FensaLia.Data;
+using Microsoft.Xna.Framework.Content;
+using MonoGame.Extended.BitmapFonts;
 using Server;
 using WelleMex.Packets;
 using WelleMex.Packets.Queue;
@@ -128,6 +131,53 @@ namespace Tests
             var init = await Api.InitSteamPurchaseAsync("76561198000000000", token, ulong.Parse(products.Products[0].Id));
             Assert.False(init.Success);
             Assert.False(await Api.BuyPackageAsync(token, 1));
+        }
+
+        /// <summary>
+        /// Needs a display, as the desktop start's test does: the broker listens to the window.
+        /// </summary>
+        [Fact]
+        public async Task DesktopStoreListsTheWebApisDesktopProductsAndNullWhenUnreachable()
+        {
+            var game = new DesktopGame();
+            try
+            {
+                await ListsTheProductsThenNull(new DesktopBroker(game));
+            }
+            finally
+            {
+                // Disposing a game clears MonoGame's reader registrations, the stand-in font
+                // reader's too, which the next game's content needs.
+                game.Dispose();
+                ContentTypeReaderManager.AddTypeCreator(BitmapFontReader.ExtendedReaderName, () => new BitmapFontReader());
+            }
+        }
+
+        private async Task ListsTheProductsThenNull(DesktopBroker broker)
+        {
+            var listed = new TaskCompletionSource<IProduct[]>(TaskCreationOptions.RunContinuationsAsynchronously);
+            broker.GetProducts(products => listed.SetResult(products));
+
+            var products = await listed.Task.WaitAsync(TimeSpan.FromSeconds(10));
+            Assert.Equal(_standIns.State.Billing.Products("steam").Products.Select(a => a.Id), products.Select(a => a.Id));
+            Assert.All(products, a => Assert.IsType<SteamProduct>(a));
+            Assert.Equal("$4.99", products[0].CostString);
+            Assert.Equal(new byte[] { 1, 1, 0 }, products.Select(a => a.Currency));
+
+            var url = Api.Url;
+            Api.Url = "http://127.0.0.1:1";
+            Api.CreateRest();
+            var failed = new TaskCompletionSource<IProduct[]>(TaskCreationOptions.RunContinuationsAsynchronously);
+            broker.GetProducts(a => failed.SetResult(a));
+            try
+            {
+                Assert.Null(await failed.Task.WaitAsync(TimeSpan.FromSeconds(40)));
+            }
+            finally
+            {
+                Api.Url = url;
+                Api.CreateRest();
+            }
         }
 
         [Fact]
