@@ -26,6 +26,8 @@ namespace Desktop
         {
             graphics = new GraphicsDeviceManager(this);
             Content.RootDirectory = "Content";
+            // The fonts' reader, which a game made before this one cleared when it was disposed.
+            MonoGame.Extended.BitmapFonts.BitmapFontReader.Register();
         }
 
         protected override void Initialize()

@@ -10,8 +10,6 @@ using FensaLia;
 using FensaLia.Darza.Crypto;
 using FensaLia.Darza.Networking;
 using FensaLia.Data;
-using Microsoft.Xna.Framework.Content;
-using MonoGame.Extended.BitmapFonts;
 using Server;
 using WelleMex.Packets;
 using WelleMex.Packets.Queue;
@@ -139,22 +137,8 @@ namespace Tests
         [Fact]
         public async Task DesktopStoreListsTheWebApisDesktopProductsAndNullWhenUnreachable()
         {
-            var game = new DesktopGame();
-            try
-            {
-                await ListsTheProductsThenNull(new DesktopBroker(game));
-            }
-            finally
-            {
-                // Disposing a game clears MonoGame's reader registrations, the stand-in font
-                // reader's too, which the next game's content needs.
-                game.Dispose();
-                ContentTypeReaderManager.AddTypeCreator(BitmapFontReader.ExtendedReaderName, () => new BitmapFontReader());
-            }
-        }
-
-        private async Task ListsTheProductsThenNull(DesktopBroker broker)
-        {
+            using var game = new DesktopGame();
+            var broker = new DesktopBroker(game);
             var listed = new TaskCompletionSource<IProduct[]>(TaskCreationOptions.RunContinuationsAsynchronously);
             broker.GetProducts(products => listed.SetResult(products));
 

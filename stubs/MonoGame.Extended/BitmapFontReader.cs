@@ -20,12 +20,13 @@ namespace MonoGame.Extended.BitmapFonts
     {
         /// <summary>
         /// The reader name MonoGame.Extended's pipeline writes into font XNBs; it is mapped to this
-        /// reader when the module loads, since that assembly is not here.
+        /// reader when the module loads, since that assembly is not here. Disposing a Game clears
+        /// the mapping, so a game host maps it again when it is made.
         /// </summary>
         public const string ExtendedReaderName = "MonoGame.Extended.BitmapFonts.BitmapFontReader, MonoGame.Extended";
 
         [ModuleInitializer]
-        internal static void Register()
+        public static void Register()
         {
             ContentTypeReaderManager.AddTypeCreator(ExtendedReaderName, () => new BitmapFontReader());
         }
