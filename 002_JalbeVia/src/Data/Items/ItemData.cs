@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 using JalbeVia.Structures;
 using JalbeVia.Tools;
@@ -131,17 +132,17 @@ namespace JalbeVia.Data.Items
                 HatFront = bool.Parse(AttributeValue(element.Element("Hat"), "front", "false"));
             }
 
-            // float.Parse uses the current culture, so "0.5" may fail or misread under a culture
-            // that uses comma decimals.
-            OffsetX = float.Parse(ElementValue(element, "OffsetX", "0.0"));
-            OffsetY = float.Parse(ElementValue(element, "OffsetY", "0.0"));
-            OffsetRotation = float.Parse(ElementValue(element, "OffsetRotation", "0.0"));
+            // float.Parse uses the invariant culture, so "0.5" is read with a dot decimal separator
+            // whatever the current culture is.
+            OffsetX = float.Parse(ElementValue(element, "OffsetX", "0.0"), CultureInfo.InvariantCulture);
+            OffsetY = float.Parse(ElementValue(element, "OffsetY", "0.0"), CultureInfo.InvariantCulture);
+            OffsetRotation = float.Parse(ElementValue(element, "OffsetRotation", "0.0"), CultureInfo.InvariantCulture);
             Admin = ElementExists(element, "Admin");
             EventItem = ElementExists(element, "EventItem");
             QuestItem = ElementExists(element, "QuestItem");
             CraftingMaterial = ElementExists(element, "CraftingMaterial");
             Generator = ElementExists(element, "Generator");
-            Scale = float.Parse(ElementValue(element, "Scale", "1.0"));
+            Scale = float.Parse(ElementValue(element, "Scale", "1.0"), CultureInfo.InvariantCulture);
             NoWiki = ElementExists(element, "NoWiki");
             WikiNote = ElementValue(element, "WikiNote", "Default");
             NoSwap = ElementExists(element, "NoSwap");
@@ -180,7 +181,7 @@ namespace JalbeVia.Data.Items
                 SpawnsMax =
                     StringUtils.ParseShort(AttributeValue(element.Element("Spawns"), "max", "-1"));
             }
-            ConsumeCooldown = double.Parse(ElementValue(element, "ConsumeCooldown", "0.0"));
+            ConsumeCooldown = double.Parse(ElementValue(element, "ConsumeCooldown", "0.0"), CultureInfo.InvariantCulture);
             SubDesc = ElementValue(element, "SubDesc", "");
             Color = ColorParser.Parse(AttributeValue(element.Element("SubDesc"), "color", "FFFFFF"));
         }
