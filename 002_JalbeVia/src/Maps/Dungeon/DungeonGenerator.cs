@@ -648,7 +648,7 @@ namespace JalbeVia.Maps.Dungeon {
                     var res = new GamePoint(Clamp(pos.X, we.X, we.X + we.Width),
                         Clamp(pos.Y, we.Y, we.Y + we.Height));
 
-                    if (res.Length > radius)
+                    if (res.Distance(pos) > radius)
                         continue;
                     return true;
                 }
@@ -695,7 +695,7 @@ namespace JalbeVia.Maps.Dungeon {
                     var res = new GamePoint(Clamp(pos.X, room2.X, room2.X + room2.Width),
                         Clamp(pos.Y, room2.Y, room2.Y + room2.Height));
 
-                    if (res.Length > radius)
+                    if (res.Distance(pos) > radius)
                         continue;
                     return true;
                 }
@@ -705,7 +705,7 @@ namespace JalbeVia.Maps.Dungeon {
                     var res = new GamePoint(Clamp(pos.X, conn.X, conn.X + conn.Width),
                         Clamp(pos.Y, conn.Y, conn.Y + conn.Height));
 
-                    if (res.Length > radius)
+                    if (res.Distance(pos) > radius)
                         continue;
                     return true;
                 }
@@ -721,9 +721,9 @@ namespace JalbeVia.Maps.Dungeon {
                         var radius = Math.Max(room2.Width / 2f, room2.Height / 2f);
                         var pos = new GamePoint(room2.X + room2.Width / 2f, room2.Y + room2.Height / 2f);
                         var res = new GamePoint(Clamp(pos.X, we.X, we.X + we.Width),
-                            Clamp(pos.Y + room2.Height / 2f, we.Y, we.Y + we.Height));
+                            Clamp(pos.Y, we.Y, we.Y + we.Height));
 
-                        if (res.Length > radius)
+                        if (res.Distance(pos) > radius)
                             continue;
                         return true;
                     }
