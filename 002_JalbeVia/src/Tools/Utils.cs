@@ -238,16 +238,15 @@ namespace JalbeVia.Tools
             if (a.Length != b.Length)
                 return false;
 
-            var aHash = 17;
-            var bHash = 17;
+            var comparer = EqualityComparer<T>.Default;
 
             for (var i = 0; i < a.Length; i++)
             {
-                aHash = aHash * 23 + a[i].GetHashCode();
-                bHash = bHash * 23 + b[i].GetHashCode();
+                if (!comparer.Equals(a[i], b[i]))
+                    return false;
             }
 
-            return aHash == bHash;
+            return true;
         }
 
         /// <summary>
