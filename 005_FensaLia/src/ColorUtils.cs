@@ -39,7 +39,7 @@ namespace FensaLia
                 (color.R / 255f) * amount,
                 (color.G / 255f) * amount,
                 (color.B / 255f) * amount,
-                color.A);
+                color.A / 255f);
         }
 
         /// <summary>
