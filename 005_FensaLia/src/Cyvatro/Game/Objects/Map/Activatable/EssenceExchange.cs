@@ -70,7 +70,7 @@ public class EssenceExchange : ActivatableObject
 	public override void LateUpdate(ClientTime time)
 	{
 		base.LateUpdate(time);
-		if (_menu?.Parent == null) {
+		if (_menu != null && _menu.Parent == null) {
 			RemoveMenu();
 		}
 	}
