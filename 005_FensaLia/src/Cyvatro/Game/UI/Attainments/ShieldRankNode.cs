@@ -100,13 +100,13 @@ namespace FensaLia.Cyvatro.Game.UI.Attainments
                 List<Attainment> shield = Player.CategorizedAttainments[AttainmentCategory.Shield];
                 List<AttainmentSaveData> attainments = Player.CategorizedAttainmentsSaveData[AttainmentCategory.Shield];
 
-                // The total counts rewards, not stages. A stage with 3 rewards adds 3, while a
-                // claimed stage adds only 1 to stagesComplete.
+                // The total counts stages, not rewards. Each stage adds 1, and each claimed stage
+                // adds 1 to stagesComplete.
                 int stagesTotal = shield.Sum((attainment) =>
                     attainment.Classes.Sum((attainmentClass) =>
                         attainmentClass.Stages.Sum((attainmentStage) =>
                         {
-                            return attainmentStage.Rewards.Length;
+                            return 1;
                         })));
 
                 int stagesComplete = attainments.Sum((saveData) =>
@@ -171,7 +171,7 @@ namespace FensaLia.Cyvatro.Game.UI.Attainments
                 attainment.Classes.Sum((attainmentClass) =>
                     attainmentClass.Stages.Sum((attainmentStage) =>
                     {
-                        return attainmentStage.Rewards.Length;
+                        return 1;
                     })));
             
             int stagesComplete = attainments.Sum((saveData) =>
@@ -223,6 +223,9 @@ namespace FensaLia.Cyvatro.Game.UI.Attainments
         public override void Update(ClientTime time)
         {
             base.Update(time);
+
+            if (_label == null || _info == null)
+                return;
 
             // The node's width covers the icon, the label and the info button, using the position
             // from the previous frame.
