@@ -79,9 +79,8 @@ namespace FensaLia.Darza.Game.Objects.Components
             from.World?.TopParticleLayer.AddChild(_bomb);
             if (from is Enemy)
             {
-                // Uses the affix-free radius from desc, so the warning circle can be smaller than
-                // the real hit radius.
-                from.World?.AddAoeCircle(_target, desc.Radius, Color.Red, desc.Delay);
+                // Uses the affix-adjusted radius, so the warning circle matches the real hit radius.
+                from.World?.AddAoeCircle(_target, _radius, Color.Red, desc.Delay);
             }
             else
             {
