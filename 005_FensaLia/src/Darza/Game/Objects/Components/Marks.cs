@@ -82,10 +82,14 @@ namespace FensaLia.Darza.Game.Objects.Components
             var addedMarks = GetAddedMarks(_currentData, data);
             var removeMarks = GetRemoveMarks(_currentData, data);
 
+            var reAdded = addedMarks.Where(c => _sprites.ContainsKey(c) && _currentData.Marks.Any(m => m.MarkColor == c) == false).ToList();
+            foreach (var color in reAdded)
+                _sprites.Remove(color);
+
             foreach (var mark in data.Marks)
             {
                 // Only one sprite per colour; a colour that reappears while its removal is still
-                // running keeps its old sprite, which then gets removed.
+                // running gets a new sprite while the old one finishes its removal.
                 if (_sprites.ContainsKey(mark.MarkColor) == false && addedMarks.Contains(mark.MarkColor))
                 {
                     var addSprite = new ItemObject(TextureManager.GetMark(mark.MarkColor, _currentFrame))
@@ -111,12 +115,12 @@ namespace FensaLia.Darza.Game.Objects.Components
 
             foreach (var removedMark in removeMarks)
             {
-                if (!_sprites.ContainsKey(removedMark))
+                if (!_sprites.ContainsKey(removedMark) || data.Marks.Any(m => m.MarkColor == removedMark))
                     continue;
                 var sprite = _sprites[removedMark];
                 sprite.RunAction(NodeAction.Sequence(
                     NodeAction.ScaleTo(0, StepModifier.EaseOut, 0.1f),
-                    NodeAction.RunAction(() => { _sprites.Remove(removedMark); sprite.RemoveFromParent(); Order(); })
+                    NodeAction.RunAction(() => { if (_sprites.TryGetValue(removedMark, out var current) && current == sprite) _sprites.Remove(removedMark); sprite.RemoveFromParent(); Order(); })
                 ));
             }
 
