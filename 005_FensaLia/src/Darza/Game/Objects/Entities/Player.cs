@@ -160,12 +160,9 @@ namespace FensaLia.Darza.Game.Objects.Entities
             if (!_currentTile.Slides)
                 return false;
 
-            // Only a slide with both X and Y components counts. A slide along a single axis
-            // returns false here.
-            if (Math.Abs(SlideVector.X) <= Float_Tolerance)
-                return false;
-
-            if (Math.Abs(SlideVector.Y) <= Float_Tolerance)
+            // A slide with an X or a Y component counts, so a slide along a single axis
+            // returns true here.
+            if (Math.Abs(SlideVector.X) <= Float_Tolerance && Math.Abs(SlideVector.Y) <= Float_Tolerance)
                 return false;
 
             return true;
@@ -862,7 +859,7 @@ namespace FensaLia.Darza.Game.Objects.Entities
                     World.GameScene.GameUI.UpdateExp(Exp, MaxExp, Level);
                     break;
 
-                case StatsType.Dexterity:
+                case StatsType.Speed:
                     Speed = (short) stat.Value;
                     break;
 
@@ -967,10 +964,10 @@ namespace FensaLia.Darza.Game.Objects.Entities
 
                 case StatsType.HasBackpack:
                     HasBackpack = ((byte) stat.Value) == 1;
-                    // The array grows to 20 whatever the value is, and the UI always shows the
-                    // backpack.
-                    ChangeSlots(20);
-                    World?.GameScene.GameUI.SetHasBackpack(true);
+                    // The array holds 20 items only with a backpack, and the UI shows the
+                    // backpack only when the player has one.
+                    ChangeSlots(HasBackpack ? 20 : 12);
+                    World?.GameScene.GameUI.SetHasBackpack(HasBackpack);
                     break;
 
                 case StatsType.DailyEmail:
