@@ -1083,7 +1083,7 @@ namespace FensaLia.Darza.Game.Objects
             FrontHat.Origin = new Vector2(0.5f, 0);
             FrontHat.Size = new Vector2(0.5f);
             FrontHat.Scale = new Vector3(scale);
-            FrontHat.BehindParent = true;
+            FrontHat.BehindParent = false;
             AddChild(FrontHat);
 
             _hatOffSetX = offsetX;
