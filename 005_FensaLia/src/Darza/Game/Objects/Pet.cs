@@ -52,9 +52,8 @@ namespace FensaLia.Darza.Game.Objects {
         }
 
         protected override void OnRemoveFromScene(Nodes.Scene scene) {
-            // Shadow is only created when the data allows shadows; otherwise this call is on a
-            // null reference.
-            Shadow.RemoveFromParent();
+            // Shadow is only created when the data allows shadows; otherwise it is null.
+            Shadow?.RemoveFromParent();
             Effects?.RemoveFromParent();
             HealthBar?.RemoveFromParent();
             Marks?.RemoveFromParent();
