@@ -129,6 +129,10 @@ public class Projectile : GameObject
 	{
 		bool initialized = Initialized;
 		base.Reset();
+		_dead = false;
+		_spin = 0f;
+		hits.Clear();
+		GlowColor = Color.Black;
 		if (initialized)
 		{
 			Initialized = false;
@@ -175,10 +179,13 @@ public class Projectile : GameObject
 		HitsPlayer = hitsPlayer;
 		PlayerOwned = playerOwned;
 		// Only projectiles that hit players glow. The first effect picks the colour, and an effect
-		// missing from the table throws.
+		// missing from the table gives no glow.
 		if (((desc.Effects.Length != 0) & hitsPlayer) ? true : false)
 		{
-			GlowColor = ProjectileGlowColors[desc.Effects[0].Effect];
+			if (ProjectileGlowColors.TryGetValue(desc.Effects[0].Effect, out Color glowColor))
+			{
+				GlowColor = glowColor;
+			}
 		}
 		float num = (float)desc.Size;
 		if (affix != null)
