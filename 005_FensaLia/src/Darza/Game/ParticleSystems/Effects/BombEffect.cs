@@ -51,7 +51,7 @@ namespace FensaLia.Darza.Game.ParticleSystems.Effects
             _color = color;
             _lerp = lerp;
 
-            _targetVector = Vector3.Zero;
+            _targetVector = from - to;
 
             Sprite sprite = TextureManager.GetParticle(Particle.Circle);
 
@@ -143,8 +143,9 @@ namespace FensaLia.Darza.Game.ParticleSystems.Effects
             {
                 float step = _time / bomb_time;
 
-                // _targetVector is zero, so the lead particle only moves along Z.
-                Vector3 bombPosition = _targetVector * step;
+                // The effect sits at the target; the lead particle moves from the start offset
+                // (_targetVector) to the origin, with Z following the arc.
+                Vector3 bombPosition = _targetVector * (1 - step);
                 bombPosition.Z = GetZ(step);
 
                 data.Position = bombPosition;
