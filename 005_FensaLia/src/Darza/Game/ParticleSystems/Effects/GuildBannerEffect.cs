@@ -159,6 +159,13 @@ namespace FensaLia.Darza.Game.ParticleSystems.Effects
                 if (data.CurrentRadius > _radius)
                     data.CurrentRadius = _radius;
 
+                if (!data.End)
+                {
+                    alpha += time.ElapsedSec * 3f;
+                    if (alpha > 1f)
+                        alpha = 1f;
+                }
+
                 if (data.Life > 0f)
                 {
                     // A life of 240 gives a constant speed; otherwise speed rises from 0 towards
@@ -169,9 +176,6 @@ namespace FensaLia.Darza.Game.ParticleSystems.Effects
                         data.Speed = ((_life - data.Life) / _life) * 15;
                     data.Life -= time.ElapsedSec;
 
-                    alpha += time.ElapsedSec * 3f;
-                    if (alpha > 1f)
-                        alpha = 1f;
                     // When its life expires the particle leaves the orbit and drifts off in a
                     // random direction.
                     if (data.Life < 0f)
