@@ -85,8 +85,8 @@ namespace FensaLia.Darza.Game.ParticleSystems.Effects
                 sprite = _obj?.CurrentAnimation.Current;
             // The projectile's colours are used only when no sprite was found; otherwise the
             // sprite's colours come first and the projectile's are appended after them.
-            if (sprite == null && _proj != null)
-                ret = _proj.CurrentAnimation.Current.Colors;
+            if (sprite == null)
+                ret = _proj?.CurrentAnimation.Current.Colors ?? new Color[0];
             else
             {
                 ret = sprite.Colors;
