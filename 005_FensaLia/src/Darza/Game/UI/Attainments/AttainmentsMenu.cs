@@ -60,6 +60,8 @@ namespace FensaLia.Darza.Game.UI.Attainments {
         };
         
         private AttainmentCategory _startCategory;
+
+        private bool _menuCounted;
         
         public AttainmentsMenu(Vector2 screenSize, AttainmentCategory category = AttainmentCategory.None) : base(TextureManager.LocalTextures.UI, TextureManager.LocalSprites.Square) {
             _startCategory = category;
@@ -123,8 +125,9 @@ namespace FensaLia.Darza.Game.UI.Attainments {
             SetupInfoButton(Size);
             
             // Paired with the decrement on removal. The early returns above skip this increment,
-            // while removal still decrements.
+            // and removal decrements only when it ran.
             scene.MenuCount++;
+            _menuCounted = true;
 
             if ( _startCategory != AttainmentCategory.None )
                 CategoryClicked(_startCategory, gs);
@@ -134,7 +137,10 @@ namespace FensaLia.Darza.Game.UI.Attainments {
             base.OnRemoveFromScene(scene);
 
             Opened = false;
-            scene.MenuCount--;
+            if ( _menuCounted ) {
+                scene.MenuCount--;
+                _menuCounted = false;
+            }
         }
 
         private void SetupTitle(GameScene scene) {
@@ -237,6 +243,9 @@ namespace FensaLia.Darza.Game.UI.Attainments {
         
         public override void LateUpdate(ClientTime time) {
             base.LateUpdate(time);
+
+            if ( _currentScore == null || _shieldRank == null )
+                return;
             
             // The score sits under the title and the shield rank under the score; positions are
             // recomputed every frame because the scales below change with screen size.
