@@ -134,9 +134,9 @@ namespace FensaLia.Darza.Game.UI.Attainments {
 
         public void SetSize() {
             var width = 0;
-            var single = Icon.Size.X;
+            var single = Icon.ScaledSize.X;
             var max = MathF.Max(width, single);
-            Size = new Vector2(max, Icon.Size.Y);
+            Size = new Vector2(max, Icon.ScaledSize.Y);
         }
 
         public override void Update(ClientTime time) {
