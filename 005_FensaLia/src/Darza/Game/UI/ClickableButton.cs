@@ -46,6 +46,11 @@ namespace FensaLia.Darza.Game.UI
             base.TouchEnded(touch, contains);
 
             this.SetSprite(this._sprite1, true);
+
+            if (contains && this.OnClick != null)
+            {
+                this.OnClick();
+            }
         }
 
         public override void MouseEntered()
