@@ -61,8 +61,9 @@ namespace FensaLia.Darza.Game.UI.Components
         public override void TouchEnded(TouchLocation touch, bool contains)
         {
             base.TouchEnded(touch, contains);
-            // Toggles on every touch end; the contains argument is not checked, so a release
-            // outside the box also flips it.
+            // Toggles only when the touch ends inside the box.
+            if (!contains)
+                return;
             Checked = !Checked;
             if (Checked)
                 CheckBoxSprite.SetSprite(Filled, true);
