@@ -193,7 +193,7 @@ namespace FensaLia.Darza.Game.UI.Components {
             }
             else {
                 float s = (float)Icon.Coords.Width / Icon.Coords.Height;
-                Icon.Size = new Microsoft.Xna.Framework.Vector2(height, height / s);
+                Icon.Size = new Microsoft.Xna.Framework.Vector2(height * s, height);
             }
         }
 
@@ -222,17 +222,19 @@ namespace FensaLia.Darza.Game.UI.Components {
                 _particleSystem.LateUpdate(time);
             }
 
-            // The animation advances only while hovered. The overrides below never change
-            // _mouseHovered, so this holds only if something else sets it.
+            // The animation advances only while hovered. The overrides below set and clear
+            // _mouseHovered.
             if (_mouseHovered) _animation?.Update(time.ElapsedSec);
         }
 
         public override void MouseEntered() {
             base.MouseEntered();
+            _mouseHovered = true;
         }
 
         public override void MouseExited() {
             base.MouseExited();
+            _mouseHovered = false;
         }
 
         /// <summary>
