@@ -102,13 +102,13 @@ namespace FensaLia.Darza.Game.UI.Desktop {
                 false
             );
 
-            // The shield bar shares the mana bar's position and overlays it. It is kept unhidden
+            // The shield bar shares the mana bar's position and overlays it. It starts hidden
             // at zero alpha here, so UpdateShield's fade logic decides when it appears.
             _shieldBar.Position = new Vector3(506, -31, 0);
             _shieldBar.Scale = new Vector3(1.01f, 1.01f, 1.01f);
             _shieldBar.ParentAnchor = new Vector2(0, 1);
             _shieldBar.Origin = new Vector2(0, 1);
-            _shieldBar.Hidden = false;
+            _shieldBar.Hidden = true;
             _shieldBar.Alpha = 0f;
             AddChild(_shieldBar);
             _cropped.AddDrawOnly(_shieldBar);
@@ -503,17 +503,16 @@ namespace FensaLia.Darza.Game.UI.Desktop {
                 _shieldText.Text = $"{value} / {_highestShield}";
                 _shieldText.Position = new Vector3(_shieldBar.Position.X + _shieldBar.ScaledSize.X / 2f, _shieldBar.Position.Y - _shieldBar.ScaledSize.Y / 2f - 2, 0);
 
-                // Redraw the bar only when the value sits below the peak, or when the bar was
-                // hidden and needs its first fill. A value equal to a new peak while visible
-                // leaves the bar as it was.
-                if ((_highestShield > 0 && _highestShield != value) || _shieldBar.Hidden) {
+                // Redraw the bar on every update, so a return to the peak or a new peak fills
+                // it, and when the bar was hidden and needs its first fill.
+                if (_highestShield > 0 || _shieldBar.Hidden) {
                     _shieldBar.SetValue(_highestShield, value);
                 }
 
-                // On reappearing, cancel any running fade-out first, so its completion callback
-                // cannot re-hide the bar after this fade-in starts. Clearing the fading flag lets
-                // a later zero start a new fade-out.
-                if (_shieldBar.Hidden) {
+                // On reappearing, or during a fade-out, cancel any running fade-out first, so its
+                // completion callback cannot re-hide the bar after this fade-in starts. Clearing
+                // the fading flag lets a later zero start a new fade-out.
+                if (_shieldBar.Hidden || _shieldBarFading) {
                     _shieldBarFading = false;
                     _shieldBar.Hidden = false;
                     _shieldText.Hidden = false;
