@@ -82,10 +82,9 @@ namespace FensaLia.Darza.Game.UI.Desktop
 			_shieldBar.Scale = new Vector3(1.01f, 1.01f, 1.01f);
 			_shieldBar.ParentAnchor = new Vector2(0, 1);
 			_shieldBar.Origin = new Vector2(0, 1);
-			// The shield starts "visible" at zero alpha, not hidden. So the first positive
-			// UpdateShield takes the fade-in path only after a zero update has hidden it. Until
-			// then it sets the value and shows straight away at alpha 0.
-			_shieldBar.Hidden = false;
+			// The shield starts hidden at zero alpha, so the first positive UpdateShield fades it
+			// in.
+			_shieldBar.Hidden = true;
 			_shieldBar.Alpha = 0f;
 			AddChild(_shieldBar);
 			_cropped.AddDrawOnly(_shieldBar);
@@ -447,17 +446,16 @@ namespace FensaLia.Darza.Game.UI.Desktop
 				_shieldText.Text = $"{value} / {_highestShield}";
 				_shieldText.Position = new Vector3(_shieldBar.Position.X + _shieldBar.ScaledSize.X / 2f, _shieldBar.Position.Y - _shieldBar.ScaledSize.Y / 2f - 2, 0);
 
-				// Pass the ratio to the bar only when it has changed or the bar is reappearing. At
-				// value == _highestShield the bar already sits full, so SetValue is skipped. If
-				// the bar was hidden, its last value is stale, so it is always reset before it
-				// fades in.
-				if ((_highestShield > 0 && _highestShield != value) || _shieldBar.Hidden)
+				// Pass the ratio to the bar on every update, so a return to the peak or a new
+				// peak fills it. If the bar was hidden, its last value is stale, so it is always
+				// reset before it fades in.
+				if (_highestShield > 0 || _shieldBar.Hidden)
 					_shieldBar.SetValue(_highestShield, value);
 
-				if (_shieldBar.Hidden)
+				if (_shieldBar.Hidden || _shieldBarFading)
 				{
-					// Coming back from hidden cancels any pending fade-out. Its callback would
-					// otherwise hide the bar again after this fade-in.
+					// Coming back from hidden or from a fade-out cancels any pending fade-out. Its
+					// callback would otherwise hide the bar again after this fade-in.
 					_shieldBarFading = false;
 					_shieldBar.Hidden = false;
 					_shieldText.Hidden = false;
