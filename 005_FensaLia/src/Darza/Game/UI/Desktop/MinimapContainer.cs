@@ -96,9 +96,9 @@ namespace FensaLia.Darza.Game.UI.Desktop
                 // scale.
                 Vector3 position = GetWorldPosition(fullMouse, _minimap.GetExactPosition(), _minimap.GetScale());
 
-                // Reverse plus Take keeps at most MAX_NEARBY entities. The teleport menu later
+                // Take plus Reverse keeps at most MAX_NEARBY entities. The teleport menu later
                 // treats the last element as the closest, so this order must stay as it is.
-                Entity[] entities = World.Shared.CreateSortedCharacters(new Vector2(position.X, position.Y), _minimap.Scale.X).Reverse().Take(MAX_NEARBY).ToArray();
+                Entity[] entities = World.Shared.CreateSortedCharacters(new Vector2(position.X, position.Y), _minimap.Scale.X).Take(MAX_NEARBY).Reverse().ToArray();
 
                 if (characterList != null)
                 {
