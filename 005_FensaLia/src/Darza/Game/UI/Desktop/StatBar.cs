@@ -40,6 +40,7 @@ namespace FensaLia.Darza.Game.UI.Desktop
         private Sprite barHitSprite;
         private GameObjectLayer gol;
         private GameObjectLayer textGol;
+        private GameObjectLayer actionGol;
         private LabelNode healthText;
         private LabelNode actionText;
         /// <summary>
@@ -100,7 +101,7 @@ namespace FensaLia.Darza.Game.UI.Desktop
             {
                 if (String.IsNullOrEmpty(text))
                 {
-                    text = healthText.Text;
+                    text = healthText?.Text;
                 }
 				if (remove == true)
 				{
@@ -108,9 +109,9 @@ namespace FensaLia.Darza.Game.UI.Desktop
 				}
 			}
 
-			// A new text layer is added on every call with non-empty text, and text is attached to
-			// the newest one.
-			if (!String.IsNullOrEmpty(text))
+			// A new text layer is added on first use or when remove is set, given non-empty text,
+			// and text is attached to the newest one.
+			if (!String.IsNullOrEmpty(text) && (textGol == null || remove == true))
             {
                 textGol = new GameObjectLayer();
                 AddChild(textGol);
@@ -146,7 +147,7 @@ namespace FensaLia.Darza.Game.UI.Desktop
         /// </summary>
         public void AddActionText(string text, float size, bool remove = false)
         {
-            if (textGol != null)
+            if (actionGol != null)
             {
                 if (String.IsNullOrEmpty(text))
                 {
@@ -154,17 +155,17 @@ namespace FensaLia.Darza.Game.UI.Desktop
                 }
 				if (remove == true)
 				{
-					RemoveChild(textGol);
+					RemoveChild(actionGol);
 				}
 			}
 
-			if (!String.IsNullOrEmpty(text))
+			if (!String.IsNullOrEmpty(text) && (actionGol == null || remove == true))
             {
-                textGol = new GameObjectLayer();
-                textGol.ParentAnchor = new Vector2(0f, 1f);
-                AddChild(textGol);
+                actionGol = new GameObjectLayer();
+                actionGol.ParentAnchor = new Vector2(0f, 1f);
+                AddChild(actionGol);
             }
-            if (textGol != null)
+            if (actionGol != null)
             {
                 if (actionText == null || remove == true)
                 {
@@ -180,7 +181,7 @@ namespace FensaLia.Darza.Game.UI.Desktop
                     actionText.Text = text;
                     actionText.Position = new Vector3(2.5f, -3.25f, 0f);
                     actionText.Origin = new Vector2(0f, 0f);
-                    textGol.AddChild(actionText);
+                    actionGol.AddChild(actionText);
                 }
                 else
                 {
