@@ -1324,7 +1324,7 @@ namespace FensaLia.Darza.Game.UI.Desktop.Tooltips
                     var ardL = effect.Area;
 
                     if (World.Shared?.Player != null) {
-                        tmL = tmL + effect.Time * stsDu;
+                        tmL = tmL + effect.LingerTime * stsDu;
                         ardL = ardL + effect.Area * ardSi;
                     }
 
@@ -1781,7 +1781,9 @@ namespace FensaLia.Darza.Game.UI.Desktop.Tooltips
             // Each cost label is refreshed only if it was created during construction.
             if (_manaCost != null) {
                 var manaCost = e.ManaCost;
-                manaCost = (short)(manaCost + (manaCost * v));
+                if (World.Shared?.Player != null) {
+                    manaCost = (short)(manaCost - (manaCost * v));
+                }
 
                 var d = $"{CreateSubTitle("Mana Cost:")} <c#965285>{manaCost}<c/>";
                 _manaCost.Text = d;
@@ -1790,7 +1792,7 @@ namespace FensaLia.Darza.Game.UI.Desktop.Tooltips
             //Health cost
             if (_healthCost != null) {
                 var healthCost = e.HealthCost;
-                healthCost = (short)(healthCost + (healthCost * v));
+                healthCost = (short)(healthCost - (healthCost * v));
                 if (healthCost > 0) {
                     var h = $"{CreateSubTitle("Health Cost:")} <c#B2334D>" +
                         $"{healthCost}<c/>";
@@ -1809,7 +1811,7 @@ namespace FensaLia.Darza.Game.UI.Desktop.Tooltips
             //Health cost percent
             if (_healthCostPercent != null) {
                 var healthCostPercent = e.HealthCostPercent;
-                healthCostPercent = (float)(healthCostPercent + (healthCostPercent * v));
+                healthCostPercent = (float)(healthCostPercent - (healthCostPercent * v));
                 if (healthCostPercent > 0) {
                     var hp = $"{CreateSubTitle("Health Cost Percent:")} <c#B2334D>" +
                         $"{healthCostPercent * 100:###}%<c/>";
