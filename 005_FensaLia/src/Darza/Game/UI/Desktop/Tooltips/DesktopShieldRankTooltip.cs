@@ -151,11 +151,11 @@ namespace FensaLia.Darza.Game.UI.Desktop.Tooltips
         }
 
         /// <summary>
-        /// This checks only for ScoreInfo, not ShieldRankInfo, and compares hash codes alone.
+        /// This checks for ShieldRankInfo and compares hash codes alone.
         /// </summary>
         public override bool ValueEquals(object other)
         {
-            if (!(other is ScoreInfo))
+            if (!(other is ShieldRankInfo))
                 return false;
 
             return other.GetHashCode() == _hash;
