@@ -90,9 +90,10 @@ namespace FensaLia.Darza.Game.UI
             count = Math.Min(count, MaxGauges);
             Count = count;
             Sprite sprite = new Sprite(LocalSprites.Instance_Gauge_Full, LocalTextures.UI, true);
-            // Only fills gauges; a lower count than before leaves earlier gauges full.
-            for (int i = 0; i < count; i++)
-                GaugeSprites[i].SetSprite(sprite, false);
+            Sprite empty = new Sprite(LocalSprites.Instance_Gauge_Empty, LocalTextures.UI, true);
+            // Gauges below count show full; the rest are set back to empty.
+            for (int i = 0; i < MaxGauges; i++)
+                GaugeSprites[i].SetSprite(i < count ? sprite : empty, false);
         }
         public void Bounce()
         {
