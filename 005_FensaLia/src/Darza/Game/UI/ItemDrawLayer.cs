@@ -70,23 +70,24 @@ namespace FensaLia.Darza.Game.UI
                     if (slot == null || slot == Slot.Dragging || slot.Parent.Hidden || slot.Hidden)
                         continue;
 
-                    // This multiplies the running alpha, so a faded slot also dims every later
-                    // slot in the pass.
+                    // A slot's own alpha applies only to that slot.
+                    float slotAlpha = alpha;
                     if (slot.UseAlpha)
-                        alpha *= slot.Alpha;
+                        slotAlpha *= slot.Alpha;
 
                     if (slot.Ability)
                         abilitySlot = slot;
                     else
                     {
-                        slot.DrawItem(renderer, alpha * Alpha, false);
-                        slot.CurrentSkinEffect?.Draw(renderer, alpha);
+                        slot.DrawItem(renderer, slotAlpha * Alpha, false);
+                        slot.CurrentSkinEffect?.Draw(renderer, slotAlpha);
                     }
                 }
                 if (abilitySlot != null)
                 {
-                    abilitySlot.DrawItem(renderer, alpha * Alpha, false);
-                    abilitySlot.CurrentSkinEffect?.Draw(renderer, alpha);
+                    float abilityAlpha = abilitySlot.UseAlpha ? alpha * abilitySlot.Alpha : alpha;
+                    abilitySlot.DrawItem(renderer, abilityAlpha * Alpha, false);
+                    abilitySlot.CurrentSkinEffect?.Draw(renderer, abilityAlpha);
                 }
             }
 
@@ -106,19 +107,21 @@ namespace FensaLia.Darza.Game.UI
                     if (slot == null || slot == Slot.Dragging || slot.Parent.Hidden || slot.Hidden)
                         continue;
 
+                    float slotAlpha = alpha;
                     if (slot.UseAlpha)
-                        alpha *= slot.Alpha;
+                        slotAlpha *= slot.Alpha;
 
                     if (slot.Ability)
                         abilitySlot = slot;
                     else
                     {
-                        slot.DrawCount(renderer, alpha * Alpha);
+                        slot.DrawCount(renderer, slotAlpha * Alpha);
                     }
                 }
                 if (abilitySlot != null)
                 {
-                    abilitySlot.DrawCount(renderer, alpha * Alpha);
+                    float abilityAlpha = abilitySlot.UseAlpha ? alpha * abilitySlot.Alpha : alpha;
+                    abilitySlot.DrawCount(renderer, abilityAlpha * Alpha);
                 }
             }
 
