@@ -86,6 +86,12 @@ namespace FensaLia.Darza.Game.UI
                 _fingerSprite.RemoveAllActions();
                 _fingerSprite.RunAction(NodeAction.FadeIn(0.2f, JalbeVia.Structures.StepModifier.EaseOut, 1f));
             }
+            else
+            {
+                _anchorSprite.RemoveAllActions();
+                _spriteScale = 1f;
+                _anchorSprite.Scale = new Vector3(1f);
+            }
         }
 
         public override void TouchMoved(TouchLocation touch)
