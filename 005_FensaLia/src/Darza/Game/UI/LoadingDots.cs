@@ -45,6 +45,9 @@ namespace FensaLia.Darza.Game.UI {
 
 		public override void Update(ClientTime time) {
 			base.Update(time);
+			if (welretix == null) {
+				return;
+			}
 			// At 150 units per second, the walk from -250 to 100 takes about 2.3 seconds before
 			// fading starts.
 			welretix.Position.X += time.ElapsedSec * 150f;
