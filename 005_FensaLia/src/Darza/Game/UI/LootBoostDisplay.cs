@@ -49,7 +49,7 @@ namespace FensaLia.Darza.Game.UI {
 
         void Resize() {
             Vector2 val = _sprite.ScaledSize;
-            float newX = val.X;
+            float newX = val.X + 3 + _time.ScaledSize.X;
             Size = new Vector2(newX, val.Y);
         }
 
