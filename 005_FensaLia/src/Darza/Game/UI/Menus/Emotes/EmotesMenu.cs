@@ -233,15 +233,18 @@ public class EmotesMenu : Node
     {
         base.LateUpdate(time);
 
-        // _emotesUnlocked is dereferenced every frame, but SetupEmotesUnlocked leaves it null when
-        // there is no player.
-        _emotesUnlocked.Position = new Vector3(-_title.ScaledSize.X * 0.025f, -_title.ScaledSize.Y * 0.80f, 0f);
-        _emotesUnlocked.Scale = _gs.GameUI.GetUIScale(Scene.Size.Y) * 2f;
+        // SetupEmotesUnlocked leaves _emotesUnlocked null when there is no player, so it is only
+        // positioned when it exists.
+        if (_emotesUnlocked != null)
+        {
+            _emotesUnlocked.Position = new Vector3(-_title.ScaledSize.X * 0.025f, -_title.ScaledSize.Y * 0.80f, 0f);
+            _emotesUnlocked.Scale = _gs.GameUI.GetUIScale(Scene.Size.Y) * 2f;
+        }
 
 
         // Filters are stacked below the unlocked counter, with a gap of 1.4 times its height, so
         // this must follow the counter's positioning.
-        _filters.Position = new Vector3(0f, _emotesUnlocked.Position.Y - (_emotesUnlocked.ScaledSize.Y * 1.4f), 0f);
+        _filters.Position = new Vector3(0f, _emotesUnlocked == null ? -_title.ScaledSize.Y * 0.80f : _emotesUnlocked.Position.Y - (_emotesUnlocked.ScaledSize.Y * 1.4f), 0f);
         _filters.Scale = _gs.GameUI.GetUIScale(Scene.Size.Y) * 2f;
 
         _equipEmotes.Scale = _gs.GameUI.GetUIScale(Scene.Size.Y) * 1.25f;
