@@ -96,6 +96,7 @@ namespace FensaLia.Darza.Game.UI.Menus.Emotes
         public override void Update(ClientTime time)
         {
             base.Update(time);
+            if (_label == null) return;
             // The total counts non-admin emotes only, matching the emotes that can be rolled for
             // the sprite.
             var total = GameData.Shared.Emotes.Values.Count(emote => !emote.Admin);
