@@ -353,9 +353,9 @@ namespace FensaLia.Darza.Game.UI.Menus.GamePackages
             _row = Math.Min(_rows.Count - 1, Math.Max(0, (int)((-_objLayer.Position.X + Size.Y * 0.2f) / (Size.Y * 0.4f))));
             Node rowNode = _rows[_row];
             List<OldPackageNode> items = _characters[_row];
-            // Same rounding with 0.28 spacing and a 0.14 half step, and the column is clamped to
-            // the row's items.
-            _column = Math.Min(items.Count - 1, Math.Max(0, (int)(((rowNode.Origin.Y * rowNode.Size.Y * rowNode.Scale.Y) + Size.Y * 0.14f) / (Size.Y * 0.28f))));
+            // Same rounding with the 0.2 item spacing and a 0.1 half step, both scaled like the row,
+            // and the column is clamped to the row's items.
+            _column = Math.Min(items.Count - 1, Math.Max(0, (int)(((rowNode.Origin.Y * rowNode.Size.Y * rowNode.Scale.Y) + Size.Y * 0.1f * rowNode.Scale.Y) / (Size.Y * 0.2f * rowNode.Scale.Y))));
         }
 
         public override void Update(ClientTime time)
