@@ -363,8 +363,7 @@ namespace FensaLia.Darza.Game.UI.Menus.RatOptions
 
             AddChild(scroll_bar);
 
-            // When everything fits, the thumb is hidden. Scrolling still runs, but the clamped
-            // thumb range then inverts.
+            // When everything fits, the thumb is hidden and scrolling leaves the content in place.
             if(display_height > total_height)
             {
                 scroll_bar.Hidden = true;
@@ -379,6 +378,11 @@ namespace FensaLia.Darza.Game.UI.Menus.RatOptions
 
         private void TryMoveScrollBar(float distance)
         {  
+            if (display_height >= total_height)
+            {
+                return;
+            }
+
             // The thumb moves between 3 units below the top and 3 units above the bottom, in
             // negative y.
             float minimum_y = -1 * (Size.Y - scroll_bar.Size.Y - 3);
