@@ -89,7 +89,7 @@ public class RegisterMenu : SpriteNode
         _passwordVerify.Origin = new Vector2(0, 1);
         _passwordVerify.SecureText = true;
         _passwordVerify.Position = new Vector3(0, -boxSize.Y * 1.4f * 2, 0);
-        _passwordVerify.OnEnter = Register;
+        _passwordVerify.OnEnter = () => RegisterTouched(null, default, true);
         frameContent.AddChild(_passwordVerify);
 
         FocusableGroup = new IFocusable[]
