@@ -451,6 +451,8 @@ namespace FensaLia.Darza.Game.UI.Menus {
             for (int i = 0; i < _playerItemObjects.Length; i++) {
                 if (_playerItemObjects[i] != n)
                     continue;
+                if (!_canSelect[i])
+                    break;
                 _playerSelects[i].Hidden = !_playerSelects[i].Hidden;
                 PersonalTradeChanged();
                 break;
@@ -474,7 +476,7 @@ namespace FensaLia.Darza.Game.UI.Menus {
 
             byte b = 0;
             for (int i = 0; i < 8; i++) {
-                if (_playerSelects[i].Hidden == false) {
+                if (_playerSelects[i].Hidden == false && _canSelect[i]) {
                     // Bit i of the mask marks own slot i as offered, so slot 0 is 0x01 and slot 7
                     // is 0x80; eight slots fit exactly in one byte.
                     b |= (byte) (1 << i);
@@ -552,6 +554,8 @@ namespace FensaLia.Darza.Game.UI.Menus {
 
             // open new stuff
             _otherItemObjects = CreateItems(_personalDrawLayer, items.Items, _otherSelects, _otherCanSelect, true, out _otherOpenSlots);
+            _otherItems = items.Items;
+            SetupAnimations();
         }
 
         private void UpdateInvalid() {
