@@ -74,10 +74,9 @@ namespace FensaLia.Darza.Game.UI {
 
             Vector3 v = GetWorldPosition(mouse, GetExactPosition(), GetScale());
             // Ordinary NPCs can be picked only if whitelisted or able to teleport; players always
-            // qualify. Reversing and taking one picks the last element of the sorted list.
+            // qualify. The list is sorted nearest first, so the first element is the closest.
             Entity closestNPC = World.Shared.CreateSortedCharacters(new Vector2(v.X, v.Y), Scale.X).Where(
-                npc => !npc.Npc || World.WhiteListed_NPCs.Contains(npc.Name) || npc.CanTeleport).ToArray().
-                Reverse().Take(1).FirstOrDefault();
+                npc => !npc.Npc || World.WhiteListed_NPCs.Contains(npc.Name) || npc.CanTeleport).FirstOrDefault();
             if (closestNPC == null) {
                 World.Shared.CloseTooltip();
             } else {
@@ -90,8 +89,8 @@ namespace FensaLia.Darza.Game.UI {
                 return;
             }
 
-            // Rows are flipped, so y = 0 writes the bottom texture row. ClearPoint below does not
-            // flip, so the same (x, y) in each method reaches different pixels.
+            // Rows are flipped, so y = 0 writes the bottom texture row. ClearPoint below flips the
+            // same way, so the same (x, y) in each method reaches the same pixel.
             if (_colors[(Height - y - 1) * Width + x] == color) {
                 return;
             }
@@ -100,7 +99,7 @@ namespace FensaLia.Darza.Game.UI {
         }
 
         public void ClearPoint(int x, int y) {
-            _colors[y * Width + x] = Color.Transparent; 
+            _colors[(Height - y - 1) * Width + x] = Color.Transparent; 
             _changed = true;
         }
 
