@@ -83,6 +83,7 @@ namespace FensaLia.Darza.Game.UI.Mobile
             // leave null gaps in the array.
             _emoteBubbles = new QuickChatBubble[8];
             int realI = 0;
+            int lastI = 0;
             for (int i = 0; i < 8; i++)
             {
                 float x = ScaledSize.X + Scale.X * 4;
@@ -91,7 +92,7 @@ namespace FensaLia.Darza.Game.UI.Mobile
                 // hole in the row.
                 if (i != 0 && realI != 0)
                 {
-                    QuickChatBubble setter = _emoteBubbles[realI - 1];
+                    QuickChatBubble setter = _emoteBubbles[lastI];
                     x = setter.Position.X + setter.ScaledSize.X;
                 }
                 // Emote preferences are numbered from 1; -1 marks an unset slot.
@@ -107,6 +108,7 @@ namespace FensaLia.Darza.Game.UI.Mobile
             
                     AddChild(b);
                     _emoteBubbles[i] = b;
+                    lastI = i;
                 }
             }
 
@@ -206,7 +208,7 @@ namespace FensaLia.Darza.Game.UI.Mobile
             bool used = false;
             if (!Contains(FromSceneParent(XNAUtils.Vector3(touch.Position))))
             {
-                for (int i = 0; i < _bubbles.Length; i++)
+                for (int i = 0; _bubbles != null && i < _bubbles.Length; i++)
                 {
                     QuickChatBubble bubble = _bubbles[i];
                     if (bubble.Contains(bubble.FromSceneParent(XNAUtils.Vector3(touch.Position))))
@@ -225,6 +227,7 @@ namespace FensaLia.Darza.Game.UI.Mobile
                                 }
                             }
                             base.TouchEnded(touch, true);
+                            used = true;
                         }
                         else
                         {
@@ -269,7 +272,8 @@ namespace FensaLia.Darza.Game.UI.Mobile
 
                 UpdateInteractiveColor();
             }
-            HideBubbles();
+            if (_bubbles != null)
+                HideBubbles();
             _bubbles = null;
         }
     }
