@@ -257,8 +257,8 @@ namespace FensaLia.Darza.Game.UI.Mobile
 
             if (!Contains(FromSceneParent(XNAUtils.Vector3(touch.Position))))
             {
-                // This loop expects the bubbles from the matching TouchBegan to still exist.
-                for (int i = 0; i < _bubbles.Length; i++)
+                // This loop is skipped when another touch has already cleared the bubbles.
+                for (int i = 0; _bubbles != null && i < _bubbles.Length; i++)
                 {
                     var bubble = _bubbles[i];
                     if (bubble.Contains(bubble.FromSceneParent(XNAUtils.Vector3(touch.Position))))
@@ -275,6 +275,7 @@ namespace FensaLia.Darza.Game.UI.Mobile
                                 }
                             }
                             base.TouchEnded(touch, true);
+                            ownClick = true;
                         }
                         else
                         {
@@ -296,7 +297,8 @@ namespace FensaLia.Darza.Game.UI.Mobile
                 _pressed = _touchCount > 0;
                 UpdateInteractiveColor();
             }
-            HideBubbles();
+            if (_bubbles != null)
+                HideBubbles();
             // Cleared so the next TouchMoved ignores bubbles that are already fading out.
             _bubbles = null;
         }
