@@ -980,8 +980,8 @@ namespace FensaLia.Darza.Game.UI.Mobile
 					highestShield = value;
 				}
 				shieldText.Text = string.Format("{0} / {1}", value, highestShield);
-				// When the value equals the recorded maximum, the bar is not set again.
-				if (highestShield != 0 && highestShield != value)
+				// The bar is set on every positive update, including when the value equals the recorded maximum.
+				if (highestShield != 0)
 				{
 					shieldBar.SetValue(highestShield, value);
 				}
@@ -992,9 +992,9 @@ namespace FensaLia.Darza.Game.UI.Mobile
 			}
 			if (flag)
 			{
-				// The fade-in only starts when the bar is hidden, so repeated positive updates do
-				// not restart the animation.
-				if (shieldBar.Hidden)
+				// The fade-in only starts when the bar is hidden or fading out, so repeated positive
+				// updates do not restart the animation.
+				if (shieldBar.Hidden || shield_bar_fading)
 				{
 					shield_bar_fading = false;
 					shieldBar.Hidden = false;
