@@ -584,14 +584,12 @@ namespace FensaLia.Darza.Game.UI.Mobile.Tooltips
 
                     foreach (var lng in equip.Lingers)
                     {
-                        // The base time is LingerTime, while the bonus added below is computed
-                        // from lng.Time.
                         var time = lng.LingerTime;
                         var area = lng.Area;
 
                         if (World.Shared?.Player != null)
                         {
-                            time += lng.Time * World.Shared.Player.StatusDuration;
+                            time += lng.LingerTime * World.Shared.Player.StatusDuration;
                             area += lng.Area * World.Shared.Player.EffectRadius;
                         }
 
@@ -1695,7 +1693,7 @@ namespace FensaLia.Darza.Game.UI.Mobile.Tooltips
                 var manaCost = equip.ManaCost;
                 // Refreshed every frame from the current abilityCost. When no player exists,
                 // abilityCost is 1.
-                manaCost = (short)(manaCost + (manaCost * abilityCost));
+                manaCost = World.Shared?.Player != null ? (short)(manaCost - (manaCost * abilityCost)) : manaCost;
                 var text = $"{CreateSubTitle("Mana Cost:")} <c#965285>{manaCost}<c/>";
                 _manaCost.Text = text;
             }
@@ -1703,7 +1701,7 @@ namespace FensaLia.Darza.Game.UI.Mobile.Tooltips
             if (_healthCost != null)
             {
                 var healthCost = equip.HealthCost;
-                healthCost = (short)(healthCost + (healthCost * abilityCost));
+                healthCost = (short)(healthCost - (healthCost * abilityCost));
                 if (healthCost > 0)
                 {
                     var text = $"{CreateSubTitle("Health Cost:")} <c#B2334D>{healthCost}<c/>";
@@ -1723,7 +1721,7 @@ namespace FensaLia.Darza.Game.UI.Mobile.Tooltips
             if (_healthCostPercent != null)
             {
                 var healthCostPercent = equip.HealthCostPercent;
-                healthCostPercent = healthCostPercent + (healthCostPercent * abilityCost);
+                healthCostPercent = healthCostPercent - (healthCostPercent * abilityCost);
                 if (healthCostPercent > 0)
                 {
                     var text = $"{CreateSubTitle("Health Cost Percent:")} <c#B2334D>{healthCostPercent * 100f:###}%<c/>";
