@@ -80,7 +80,7 @@ public class PlayerTitle : Node {
 
 		TitleData td = GameData.Shared.Titles[title];
 
-		_shield.SetSprite(TextureManager.GetPcSprite(), false);
+		_shield.SetSprite(TextureManager.GetSprite(td.Icon), false);
 
 		_type = title;
 		_name.Text = td.Id;
