@@ -784,6 +784,7 @@ public partial class Slot : SpriteNode
 		_itemA = Item;
 		_lastSlotB = other;
 		_itemB = other.Item;
+		Item originalA = _itemA, originalB = _itemB;
 
 		// Stacking merges A into B. Example: MaxStack 10, A has 7 and B has 6. The sum is 13, so B
 		// keeps the overflow of 3 and A becomes 10. A full stack then lands in the other slot, and
@@ -826,6 +827,8 @@ public partial class Slot : SpriteNode
 		// other slot.
 		_lastSlotA.SetItem(_itemB);
 		_lastSlotB.SetItem(_itemA);
+		_itemA = originalA;
+		_itemB = originalB;
 
 		SoundManager.PlaySfx(SoundEffects.uiInventory, SoundManager.InventoryVolume, SoundManager.InventoryPitch);
 
