@@ -509,8 +509,8 @@ namespace FensaLia.Darza.Game
                     return;
                 default:
                     CurrentTooltip = CreateTooltip(_nextTooltip);
-                    CurrentTooltip.TouchEndOnNextTap = _nextCloseOnNextTouch;
-                    if (_nextCloseOnNextTouch)
+                    if (CurrentTooltip != null) CurrentTooltip.TouchEndOnNextTap = _nextCloseOnNextTouch;
+                    if (_nextCloseOnNextTouch && CurrentTooltip != null)
                     {
                         CurrentTooltip.OnTouchEnd = (n, t, c) =>
                         {
@@ -564,8 +564,11 @@ namespace FensaLia.Darza.Game
                 tt = DesktopTooltip<object>.CreateTooltip(GameScene.Size, value);
                 // Only the desktop fallback is pinned to the given position and ignores the mouse;
                 // a mobile tooltip is returned unchanged.
-                tt.IgnoreMouse = true;
-                tt.MoveToMouse(Scene, position);
+                if (tt != null)
+                {
+                    tt.IgnoreMouse = true;
+                    tt.MoveToMouse(Scene, position);
+                }
             }
 
             return tt;
