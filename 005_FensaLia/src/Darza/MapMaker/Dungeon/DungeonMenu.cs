@@ -180,19 +180,15 @@ namespace FensaLia.Darza.MapMaker.Dungeon
                 _duplicate = CreateBoolOption("Duplicate", Size.Y * m);
                 _duplicate.Position = new Vector3(_delete.Position.X + _delete.ScaledSize.X + 12f, 12f, 0);
 
-                // The weight field is created only at construction time, from the flags the
-                // RoomInfo had then. Toggling Boss or Starting later does not add or remove it.
-                if(info.Starting || info.Boss)
-                {
-                    _weight = CreateTextOption("Weight", 82f, Size.Y * 0.18f, 170f, 16f, info.Weight.ToString(), TextInputFlags.Numbers);
-                    AddChild(_weight);
-                }
+                // The weight field is created for every room, so a room toggled to Boss or
+                // Starting later can still have its weight set.
+                _weight = CreateTextOption("Weight", 82f, Size.Y * 0.18f, 170f, 16f, info.Weight.ToString(), TextInputFlags.Numbers);
+                AddChild(_weight);
             }
 
             /// <summary>
             /// Weight is kept only for starting or boss rooms and is forced to 0 otherwise. Its
-            /// field exists only if the room was starting or boss when the cell was built, so a
-            /// room toggled to one of these later saves weight 0.
+            /// field is read only while the room is starting or boss.
             /// </summary>
             public RoomInfo GetInfo()
             {
@@ -205,8 +201,12 @@ namespace FensaLia.Darza.MapMaker.Dungeon
                         Info.Weight = 0;
                     } else
                     {
-                        // The field accepts digits only, but its text is parsed as is.
-                        Info.Weight = int.Parse(_weight.Text);
+                        // The field accepts digits only. Text that does not parse keeps the
+                        // current weight.
+                        if (int.TryParse(_weight.Text, out var weight))
+                        {
+                            Info.Weight = weight;
+                        }
                     }
                 } else
                 {
@@ -501,8 +501,13 @@ namespace FensaLia.Darza.MapMaker.Dungeon
             _hallMax.Text = file.HallHeight_Max.ToString();
             _tileFillStyle.Value = file.TileFillStyle;
 
-            // Only the list is cleared here. Cells already added as children are not removed by
-            // this line.
+            // Cells already added as children are removed along with the list, and the selection
+            // is cleared.
+            foreach (var oldRoom in _rooms)
+            {
+                oldRoom.RemoveFromParent();
+            }
+            _selectedRoom = null;
             _rooms.Clear();
             for(int i = 0; i < file.Rooms.Length; ++i)
             {
@@ -626,6 +631,12 @@ namespace FensaLia.Darza.MapMaker.Dungeon
 
         private void DuplicateRoom(RoomCell cell)
         {
+            // The open room's editor edits are written back before it is copied.
+            if (cell == _selectedRoom)
+            {
+                _mapMaker.ExportTo(cell.Info);
+            }
+
             // A fresh RoomInfo is built so that the copy shares no arrays with the source. Enemy
             // groups, wrap mode and shape are reset rather than copied.
             var info = new RoomInfo(5)
