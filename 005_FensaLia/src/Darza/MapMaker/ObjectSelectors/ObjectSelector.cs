@@ -72,6 +72,7 @@ public abstract class ObjectSelector : Sprite9SliceNode
         _selected.Origin = new Vector2(0, 0);
         _selected.ParentAnchor = new Vector2(0, 0);
         _selected.Color = Color.Gray;
+        AddChild(_selected);
     }
 
     private void MakeScroll()
