@@ -494,11 +494,16 @@ namespace FensaLia.Darza.Networking
             var content = response.Content;
 
             // Any non-200 body is read as an ErrorResponse; a timeout from GetAsync has no body,
-            // so this path expects the server to have answered.
+            // so it returns a generic error instead.
             if (response.StatusCode != System.Net.HttpStatusCode.OK)
             {
+                if (string.IsNullOrEmpty(content))
+                {
+                    return ApiRequest<AuthInfo>.Error("Request failed");
+                }
+
                 var errorResponse = JsonConvert.DeserializeObject<ErrorResponse>(content);
-                return ApiRequest<AuthInfo>.Error(errorResponse.Message);
+                return ApiRequest<AuthInfo>.Error(errorResponse?.Message ?? "Request failed");
             }
 
             return ApiRequest<AuthInfo>.Create(JsonConvert.DeserializeObject<AuthInfo>(content), null);
