@@ -93,8 +93,9 @@ public class Client
         _onConnect = callback;
         // Each attempt replaces _onConnect and _connectingSocket, so only the latest attempt's
         // callback is kept.
-        _connectingSocket = new ProgramConnection<GmPacket>(host, port, 5000);
-        _connectingSocket.Connect(connected => ConnectionCallback(_connectingSocket, connected));
+        var socket = new ProgramConnection<GmPacket>(host, port, 5000);
+        _connectingSocket = socket;
+        socket.Connect(connected => ConnectionCallback(socket, connected));
     }
 
     public static void Connect(string host, Action<bool> callback)
@@ -108,10 +109,11 @@ public class Client
         _onConnect = callback;
         // Fixed game port 6410 with a 5000 timeout; a failure thrown by Connect itself is
         // swallowed and the callback may never run.
-        _connectingSocket = new ProgramConnection<GmPacket>(host, 6410, 5000);
+        var socket = new ProgramConnection<GmPacket>(host, 6410, 5000);
+        _connectingSocket = socket;
         try
         {
-            _connectingSocket.Connect(connected => ConnectionCallback(_connectingSocket, connected));
+            socket.Connect(connected => ConnectionCallback(socket, connected));
         }
         catch (Exception)
         {
@@ -152,6 +154,12 @@ public class Client
 
     private static void ConnectionCallback(ProgramConnection<GmPacket> connection, bool connected)
     {
+        if (connection != _connectingSocket)
+        {
+            connection.Dispose();
+            return;
+        }
+
         // On success the socket becomes the shared client; on failure it is disposed before the
         // caller hears the result.
         if (connected)
