@@ -155,6 +155,7 @@ namespace FensaLia.Darza.Scenes
 			else if (DarzaWindow.IsMobile && Api.OfflineMode)
 			{
 				Alert.PresentCloseGame(this, "Unable to connect to server", "Please check if your internet connection is working and restart the game.");
+				_loading = true;
 			}
 			else
 			{
