@@ -1010,6 +1010,11 @@ namespace FensaLia.Darza.Scenes
             SaveAction?.Invoke((string fileName) =>
             {
                 GetExportInfo(out var startX, out var startY, out var width, out var height);
+                if (startX == int.MaxValue)
+                {
+                    return (callback) => { callback(0, 0, new MapElement[0], new MapElement[0], new MapElement[0]); };
+                }
+
                 List<MapElement> tiles = new List<MapElement>();
                 List<MapElement> objs = new List<MapElement>();
                 List<MapElement> regions = new List<MapElement>();
