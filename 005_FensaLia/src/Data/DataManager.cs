@@ -28,8 +28,8 @@ namespace FensaLia.Data
 
         /// <summary>
         /// Runs tasks one at a time in the order they were queued; the first caller drains the
-        /// queue and later callers only enqueue. async void, so a task that throws ends the loop
-        /// with _running still true, and later tasks will then only queue.
+        /// queue and later callers only enqueue. A task that throws is logged and the loop
+        /// continues with the next queued task.
         /// </summary>
         public static async void IOTask(Action task)
         {
@@ -41,7 +41,11 @@ namespace FensaLia.Data
                 _running = true;
             }
             do {
-                await Task.Run(task);
+                try {
+                    await Task.Run(task);
+                } catch (Exception e) {
+                    Logger.Log("DataManager", $"IO task failed: {e}", ConsoleColor.Red);
+                }
                 lock (_ioLock) {
                     // Dequeue and flag update share the lock so a task added concurrently is
                     // either picked up here or starts its own loop.
