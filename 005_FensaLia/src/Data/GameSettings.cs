@@ -44,13 +44,19 @@ namespace FensaLia.Data
             {
                 unpackData(unloadArray(File.ReadAllBytes(oldPath)));
 
-                File.Delete(oldPath);
-
                 Prefs.access_token = Prefs.old_uuid;
 
-                // _currentPath is still unset at this point, so this flush writes to whatever path
-                // an earlier Load set.
+                // The current file is loaded before this flush so its keys are kept in the saved file.
+                _currentPath = path;
+
+                if (File.Exists(path))
+                {
+                    unpackData(unloadArray(File.ReadAllBytes(path)));
+                }
+
                 Flush();
+
+                File.Delete(oldPath);
             }
 
             _currentPath = path;
@@ -277,7 +283,7 @@ namespace FensaLia.Data
                 switch(p.Value.Type)
                 {
                     case ValueTypes.String:
-                        v = saveString((string)p.Value.Obj);
+                        v = saveString((string)p.Value.Obj ?? string.Empty);
                         break;
 
                     case ValueTypes.Int:
