@@ -210,13 +210,13 @@ namespace FensaLia.Data {
                 if (_sfx.ContainsKey(name)) return;
 
                 try {
-                    // The category is recorded before the asset loads, so a failed load leaves its
-                    // name listed but absent from _sfx.
+                    // The category is recorded only after the asset loads, so a failed load leaves
+                    // its name unlisted.
+                    _sfx[name] = DarzaWindow.Content.Load<SoundEffect>(name);
+                    _sfxTimers[_sfx[name]] = new SFXTimerNode(20);
                     if (_soundEffects.TryGetValue(sfx, out var sounds)) sounds.Add(name);
                     else sounds = new List<string> {name};
                     _soundEffects[sfx] = sounds;
-                    _sfx[name] = DarzaWindow.Content.Load<SoundEffect>(name);
-                    _sfxTimers[_sfx[name]] = new SFXTimerNode(20);
                 } catch {
                     Logger.Log("SoundManager", "Failed to load sfx: " + name,
                         ConsoleColor.Gray);
@@ -309,6 +309,7 @@ namespace FensaLia.Data {
             Logger.Log("Sound Manager", $"Now playing: {asset}, From Map Info: {fromMapInfo}", ConsoleColor.Gray);
             _stopped = false;
             var newList = LoadSongs(asset);
+            if (newList.Length == 0) return;
             // Ignores a request for what is already playing with nothing queued, or for the list
             // already queued.
             if (SongListEquals(_currentSongList, newList) && !SongListEquals(_nextSongList, newList) ||
