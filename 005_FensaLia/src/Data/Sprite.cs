@@ -12,21 +12,25 @@ namespace FensaLia.Data {
         public bool Large;
 
 		/// <summary>
-		/// Keyed by rectangle only, so two textures with the same coords share the colours of
-		/// whichever was read first.
+		/// Pixel colours per texture, then per rectangle within that texture.
 		/// </summary>
-		private static readonly Dictionary<Rectangle, Color[]> ColorsCache = new Dictionary<Rectangle, Color[]>();
+		private static readonly Dictionary<GameTexture, Dictionary<Rectangle, Color[]>> TextureColorsCache = new Dictionary<GameTexture, Dictionary<Rectangle, Color[]>>();
         public GameTexture Texture;
 
         public Sprite(Rectangle coords, GameTexture texture, bool large = false) {
             Coords = coords;
             Texture = texture;
             Large = large;
-			if (!ColorsCache.ContainsKey(coords)) {
+			Dictionary<Rectangle, Color[]> cache;
+			if (!TextureColorsCache.TryGetValue(texture, out cache)) {
+				cache = new Dictionary<Rectangle, Color[]>();
+				TextureColorsCache[texture] = cache;
+			}
+			if (!cache.ContainsKey(coords)) {
 	            var colors = texture.GetColors(coords);
-				ColorsCache[coords] = colors;
+				cache[coords] = colors;
             }
-            Colors = ColorsCache[coords];
+            Colors = cache[coords];
         }
 
         /// <summary>
