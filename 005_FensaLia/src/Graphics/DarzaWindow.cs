@@ -270,7 +270,7 @@ namespace FensaLia.Graphics
                 GetWidthHeight(out int realW, out int realH, out var w, out var h, out var fsType);
                 // A zero-size client area, such as while minimized, would produce zero-sized
                 // render targets, so the previous size is kept.
-                if (w == 0 && h == 0)
+                if (w == 0 || h == 0)
                 {
                     return;
                 }
@@ -427,7 +427,7 @@ namespace FensaLia.Graphics
             //Palette
             PaletteShader = content.Load<Effect>("Effects/Palette");
             // The palette effect's technique is set here before use.
-            PaletteShader.CurrentTechnique = LightsShader.Techniques["Palette"];
+            PaletteShader.CurrentTechnique = PaletteShader.Techniques["Palette"];
 
             //Aoes
             AoeCircleShader = content.Load<Effect>("Effects/Aoes/Circle");
