@@ -642,7 +642,7 @@ namespace FensaLia.Graphics
         public void DrawPallete(GameTexture texture, Rectangle coords, Vector3 position, Vector2 origin, Vector2 size,
             float sin, float cos, Vector2 data)
         {
-            ShouldFlushCropped(texture);
+            ShouldFlushPallete(texture);
 
             var offsetLeftX = origin.X * cos;
             var offsetLeftY = origin.X * sin;
@@ -1719,7 +1719,7 @@ namespace FensaLia.Graphics
             }
 
             _vboGeneric.SetData(GenericVertices, 0, _vertexCount);
-            _graphics.SetVertexBuffer(_vboPallete);
+            _graphics.SetVertexBuffer(_vboGeneric);
             _graphics.Indices = _ibo;
 
             _currentEffect.CurrentTechnique.Passes.First().Apply();
