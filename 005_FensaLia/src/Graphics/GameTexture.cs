@@ -31,8 +31,8 @@ namespace FensaLia.Graphics
 		}
 
 		/// <summary>
-		/// This overload leaves _colors null, so GetColors returns null and GetColors(rect) throws
-		/// for textures built from raw data.
+		/// This overload keeps a copy of the given pixels, so GetColors works for textures built
+		/// from raw data.
 		/// </summary>
 		public GameTexture(string name, int id, int w, int h, Color[] data, GraphicsDevice device, bool allowLin = true)
 		{
@@ -40,6 +40,7 @@ namespace FensaLia.Graphics
 			Id = id;
 			Point = new Texture2D(device, w, h);
 			Point.SetData(data);
+			_colors = (Color[])data.Clone();
 			if (!allowLin)
 				return;
 			Linear = new Texture2D(device, w, h);
