@@ -199,7 +199,12 @@ namespace FensaLia.Main.Engine.Actions
                 }
 
                 return done.Count == actions.Length;
-            }, (n) => done = new List<int>());
+            }, (n) =>
+            {
+                done = new List<int>();
+                foreach (var act in actions)
+                    act.reset(n);
+            });
         }
 
         /// <summary>
