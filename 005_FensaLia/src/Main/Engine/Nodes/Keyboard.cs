@@ -200,6 +200,8 @@ using Microsoft.Xna.Framework.Input.Touch;
 
         public Color touched = Color.LightGray;
 
+        private Vector2 charScale;
+
         public KeyNode(Vector2 size) : base(size)
         {
             anchorPoint = new Vector2(0.5f, 1);
@@ -207,6 +209,7 @@ using Microsoft.Xna.Framework.Input.Touch;
             touchable = true;
             // The label starts as a placeholder until setChar or setImage replaces it.
             character = new LabelNode { textSize = size.Y / 3, text = "T" };
+            charScale = character.scale;
             character.position.Y = -size.Y / 2;
             character.color = Color.Black;
             addChild(character);
@@ -230,6 +233,7 @@ using Microsoft.Xna.Framework.Input.Touch;
             // Icon is scaled to half of the key's height.
             sn.scale = new Vector2(size.Y / 2 / sn.texture.Height);
             character = sn;
+            charScale = character.scale;
             character.position.Y = -size.Y / 2;
             character.color = Color.Black;
             addChild(character);
@@ -242,7 +246,7 @@ using Microsoft.Xna.Framework.Input.Touch;
         {
             base.touchBegan(touch);
             if (resize) { 
-                character.scale = new Vector2(1.5f);
+                character.scale = charScale * 1.5f;
                 // Doubles the height up from the fixed bottom anchor, so the pressed key pops
                 // above its row.
                 size.Y = normSize * 2;
@@ -259,7 +263,7 @@ using Microsoft.Xna.Framework.Input.Touch;
         {
             base.touchEnded(touch, contains);
             if (resize) { 
-                character.scale = new Vector2(1);
+                character.scale = charScale;
                 size.Y = normSize;
                 character.position.Y = -size.Y / 2;
                 anchorPoint = new Vector2(0.5f, 1);
