@@ -456,12 +456,16 @@ namespace FensaLia.Main.Engine.Nodes
 			}
 
 			// Keys are copied so that finished actions can be removed while iterating.
-			string[] keys = key_actions.Keys.ToArray();
+			string[] keys;
+			lock(_actionKeyLock)
+				keys = key_actions.Keys.ToArray();
 			for(int j = 0; j < keys.Length; j++)
 			{
 				lock(_actionKeyLock)
 				{
-					GAction a = key_actions[keys[j]];
+					GAction a;
+					if(!key_actions.TryGetValue(keys[j], out a))
+						continue;
 					if(a.run(this, step))
 						key_actions.Remove(keys[j]);
 				}
