@@ -110,14 +110,14 @@ namespace FensaLia.Main.Engine.Nodes
 	                    {
 		                    int splitIndex = currentLine.Length;
 		                    string lineEnd = currentLine;
-		                    while(measure(lineEnd).X > paragraphWidth)
+		                    while(splitIndex > 1 && measure(lineEnd).X > paragraphWidth)
 		                    {
 			                    splitIndex--;
 			                    lineEnd = currentLine.Substring(0, splitIndex);
 		                    }
 		                    // One more character is moved to the remainder to leave room for the
 		                    // hyphen.
-		                    splitIndex--;
+		                    splitIndex = Math.Max(1, splitIndex - 1);
 		                    words.Insert(0, currentLine.Substring(splitIndex));
 		                    lines.Add(currentLine.Substring(0, splitIndex) + "-");
 		                    currentLine = "";
