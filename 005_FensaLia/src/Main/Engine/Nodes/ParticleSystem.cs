@@ -201,9 +201,9 @@ namespace FensaLia.Main.Engine.Nodes
 
             float full = totalTime / duration;
 
-            // Once the fraction of elapsed time reaches sizeAfter, size shrinks; the particle ends
-            // when size reaches 0.
-            if(full >= sizeAfter)
+            // Once sizeAfter seconds have elapsed, size shrinks; the particle ends when size
+            // reaches 0.
+            if(totalTime >= sizeAfter)
             {
                 float r = duration - sizeAfter;
                 size = 1.0f - ((duration * (full) - sizeAfter) / r);
