@@ -23,8 +23,8 @@ namespace FensaLia.Main.Engine.Textures
 		public Rectangle areaForIndex(int index)
 		{			
 			return new Rectangle (
-				index % x_length,
-				index / x_length,
+				(index % x_length) * width,
+				(index / x_length) * height,
 				width,
 				height
 			);
