@@ -38,7 +38,7 @@ namespace FensaLia.Main.Engine.Textures
 		{			
 			return new Rectangle (
 				(index % x_length) * width,
-				(index / y_length) * height,
+				(index / x_length) * height,
 				width,
 				height
 			);
