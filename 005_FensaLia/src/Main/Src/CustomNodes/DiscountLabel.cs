@@ -87,9 +87,9 @@ namespace FensaLia.Main.Src.CustomNodes
         {
             return new GAction(new RunAction((Node n, float step) =>
             {
-                // The cast is to CurrencyLabel, so running this action on a node of any other type
+                // The cast is to DiscountLabel, so running this action on a node of any other type
                 // leaves l null.
-                CurrencyLabel l = n as CurrencyLabel;
+                DiscountLabel l = n as DiscountLabel;
 
                 float ratio = step / duration;
                 if (step >= duration)
