@@ -93,7 +93,7 @@ namespace FensaLia.Main.Src.CustomNodes
                     color = Color.Gray;
                     alt = TextureLibrary.Placeholders;
                     src = placeholderRect();
-                    scale = scale;
+                    base.scale = _scale * 0.7f;
                     _maskIndex = -1;
                     file = "";
                 }
@@ -101,6 +101,7 @@ namespace FensaLia.Main.Src.CustomNodes
                 {
                     color = Color.White;
                     alt = null;
+                    base.scale = _scale;
                     ItemStruct temp = i.Struct;
                     src = TextureLibrary.GameObjects.sprite(temp.File, temp.Index,
                         out sheetIndex).Item1;
