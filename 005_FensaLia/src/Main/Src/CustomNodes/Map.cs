@@ -146,11 +146,13 @@ namespace FensaLia.Main.Src.CustomNodes
             {
                 // Position zero is treated as "not placed yet", so tiles are not managed before
                 // the first real position arrives.
-                if(player != null && player.position != Vector2.Zero && tiles != null)
+                var t = tiles;
+                var plr = player;
+                if(plr != null && plr.position != Vector2.Zero && t != null)
                 {
                     // World units are 40 per tile, so this converts the player's position to tile
                     // coordinates.
-                    tiles.manage(player.position / 40);
+                    t.manage(plr.position / 40);
                 }
             }
         }
@@ -432,8 +434,7 @@ namespace FensaLia.Main.Src.CustomNodes
             if(obj is Character && !(obj is Player))
             {
                 // This tests the map's own hidden flag, while removeSortedObject tests the
-                // object's; if they differ, the character can be added to one dictionary and
-                // looked for in the other.
+                // object's; if they differ, removeSortedObject falls back to the other dictionary.
                 if(hidden)
                 {
                     farCharacters.TryAdd(obj.gameId, obj as Character);
@@ -487,11 +488,11 @@ namespace FensaLia.Main.Src.CustomNodes
                 Character chr;
                 if (obj.hidden)
                 {
-                    farCharacters.TryRemove(obj.gameId, out chr);
+                    if (!farCharacters.TryRemove(obj.gameId, out chr)) characters.TryRemove(obj.gameId, out chr);
                 }
                 else
                 {
-                    characters.TryRemove(obj.gameId, out chr);
+                    if (!characters.TryRemove(obj.gameId, out chr)) farCharacters.TryRemove(obj.gameId, out chr);
                 }
             }
             if (obj is Enemy)
