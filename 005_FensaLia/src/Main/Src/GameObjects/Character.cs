@@ -377,8 +377,8 @@ namespace FensaLia.Main.Src.GameObjects
         public override void onAdd()
         {
             base.onAdd();
-            // The effect is re-emitted into the parent, and only when it already had a parent.
-            if (effect != null && effect.parent != null)
+            // The effect is emitted into the parent, and only when it does not have a parent yet.
+            if (effect != null && effect.parent == null)
             {
                 parent.addChild(effect);
                 effect.emit();
