@@ -255,7 +255,7 @@ namespace FensaLia.Main.Src.GameObjects
                     message("Not Enough Mana", 0xdd0000);
                     return;
                 }
-                if (str.HealthCost == 0 && (scene as GameScene).playerHealth <= str.HealthCost)
+                if (str.HealthCost != 0 && (scene as GameScene).playerHealth <= str.HealthCost)
                 {
                     message("Not Enough Health", 0xdd0000);
                     return;
