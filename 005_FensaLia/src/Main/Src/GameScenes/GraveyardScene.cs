@@ -146,8 +146,9 @@ namespace FensaLia.Main.Src.GameScenes {
 							MainGame.Message(mi);
 						}
 
-						// This MAPINFO handler is also added after a failed revive, where no load
-						// request was sent, so it waits for whatever MAPINFO comes next.
+						// This MAPINFO handler is only added after a successful revive, where the
+						// load request was sent, so it waits for the map of the revived character.
+						if(rPkt.status == ReviveStatus.Success)
 						PacketHandler.AddHandler(PacketType.MAPINFO, delegate (Packet p) {
 							loading.dismiss();
 							MainGame.FadeTo(new GameScene(p as MapInfoPacket, size));
