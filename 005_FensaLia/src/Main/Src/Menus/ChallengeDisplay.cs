@@ -27,6 +27,7 @@ namespace FensaLia.Main.Src.Menus {
 
         private CurrencyLabel gold;
         private ChallengeDisplay after;
+        private float bottomMargin;
 
         public ChallengeDisplay(ChallengeStruct str, Vector2 size) {
             this.str = str;
@@ -68,6 +69,7 @@ namespace FensaLia.Main.Src.Menus {
             }
 
             float _bot = size.Y * 0.2f;
+            bottomMargin = _bot;
             float bottom = description.position.Y + description.size.Y + _bot;
             // size may grow to fit the wrapped description, so layout built from it must read it
             // after the constructor finishes.
@@ -90,6 +92,10 @@ namespace FensaLia.Main.Src.Menus {
         public void setData(ChallengeData data) {
             if (str.Descriptions.ContainsKey(data.Tier)) {
                 description.text = str.Descriptions[data.Tier];
+                float descBottom = description.position.Y + description.size.Y + bottomMargin;
+                if (descBottom > size.Y) {
+                    size.Y = descBottom;
+                }
                 gold.value = str.Golds[data.Tier];
                 gold.position = new Vector2(size.X * 1.1f - gold.size.X, size.Y * 0.5f);
 
