@@ -126,7 +126,7 @@ public class MainGame
         graphics.IsFullScreen = fullscreen;
         if(!fullscreen)
             ScreenSize = new Vector2(width, height);
-        if(main.Window.ClientBounds.Height > main.Window.ClientBounds.Width)
+        else if(main.Window.ClientBounds.Height > main.Window.ClientBounds.Width)
             ScreenSize = new Vector2(main.Window.ClientBounds.Height, main.Window.ClientBounds.Width);
         else
             ScreenSize = new Vector2(main.Window.ClientBounds.Width, main.Window.ClientBounds.Height);
@@ -185,9 +185,9 @@ public class MainGame
         if(bold)
         {
             if(outline)
-                return Font_bold_clean;
-            else
                 return Font_bold;
+            else
+                return Font_bold_clean;
         }
         else
         {
