@@ -187,6 +187,13 @@ public class Client : IClientHandler
     public static async void GetIP(System.Action<string> callback)
     {
         string ret = "";
+        var original = callback;
+        int done = 0;
+        callback = (s) =>
+        {
+            if(System.Threading.Interlocked.Exchange(ref done, 1) == 0)
+                original(s);
+        };
         MainGame.Log("Get IP started...");
         lastGetIP = System.DateTime.Now;
 
