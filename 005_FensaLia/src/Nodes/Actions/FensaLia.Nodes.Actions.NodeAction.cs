@@ -82,6 +82,7 @@ namespace FensaLia.Nodes.Actions
                     {
                         Scene?.RemoveAction(this);
                         Scene = null;
+                        _running = false;
                     }
                     return;
                 }
@@ -113,6 +114,7 @@ namespace FensaLia.Nodes.Actions
                     nd.Node.RemoveAction(this, nd.Key);
                 }
                 Scene = null;
+                _running = false;
                 return false;
             }
         }
@@ -128,7 +130,7 @@ namespace FensaLia.Nodes.Actions
                 case StepModifier.EaseInOut:
                     // This curve covers a full half-wave, running from 0 at step 0 to 1 at step 1
                     // and passing 0.5 at step 0.5.
-                    return 0.5f + 0.5f * (float)Math.Sin(2 * PI * step - PI * 0.5f);
+                    return 0.5f + 0.5f * (float)Math.Sin(PI * step - PI * 0.5f);
                 case StepModifier.BounceOut:
                     {
                         float n1 = 7.5625f;
@@ -346,16 +348,20 @@ namespace FensaLia.Nodes.Actions
 
         public static NodeAction ScaleBy(float scale, StepModifier modifer, float duration)
         {
-            float lastScaleBy = 1;
+            var lastScaleBy = new Dictionary<Node, float>();
             return new NodeAction(duration, modifer, (step, node) =>
             {
                 // The scale applied so far is divided out before the new factor is applied, so
                 // scale changes from elsewhere are kept. For example, a scale of 2 that lasts to
                 // the end multiplies the node's scale by 2 exactly once.
-                var originalScale = node.Scale / lastScaleBy;
-                lastScaleBy = 1 + (scale - 1) * step;
-                node.Scale = originalScale * lastScaleBy;
-            }, () => lastScaleBy = 1)
+                float last;
+                if (!lastScaleBy.TryGetValue(node, out last))
+                    last = 1;
+                var originalScale = node.Scale / last;
+                var current = 1 + (scale - 1) * step;
+                lastScaleBy[node] = current;
+                node.Scale = originalScale * current;
+            }, () => lastScaleBy.Clear())
             { Name = "ScaleBy" };
         }
 
