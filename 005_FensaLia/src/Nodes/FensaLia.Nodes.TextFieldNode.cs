@@ -406,13 +406,18 @@ namespace FensaLia.Nodes
                 if (ctrlHeld && vPressed)
                 {
                     var clipboard = DarzaWindow.Broker.GetClipboard();
+                    // Tabs are turned into spaces, then the pasted text is filtered and limited
+                    // like typed input.
+                    var pasted = new string(clipboard.Replace("\t", " ").Where(CharacterAllowed).ToArray());
+                    if (MaxLength > 0 && Text.Length + pasted.Length > MaxLength)
+                        pasted = pasted.Substring(0, Math.Max(0, MaxLength - Text.Length));
                     // The label is set to the combined text before TextUpdated so that it is
                     // measured at full line scale rather than at placeholder scale.
-                    _label.Text = Text + clipboard;
+                    _label.Text = Text + pasted;
                     if (!string.IsNullOrEmpty(_label.Text))
                         _label.ScaleTo(_lineHeight);
-                    // Tabs are turned into spaces before the pasted text is committed.
-                    TextUpdated(Text + clipboard.Replace("\t", " "));
+                    // The filtered text is committed.
+                    TextUpdated(Text + pasted);
                 }
                 if (left)
                 {
