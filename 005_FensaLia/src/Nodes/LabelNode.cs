@@ -86,7 +86,7 @@ namespace FensaLia.Nodes
             get => _text;
             set
             {
-                if (string.Equals(_text, value))
+                if (string.Equals(_preformattedText, value))
                     return;
 
                 _preformattedText = value;
@@ -321,7 +321,7 @@ namespace FensaLia.Nodes
                                 applied = true;
                             break;
                         case 'r':
-                            if (i < _preformattedText.Length - 4)
+                            if (i < _preformattedText.Length - 4 && _preformattedText[i + 2] != '/')
                             {
                                 for (int j = i + 2; j < _preformattedText.Length; j++)
                                 {
@@ -651,6 +651,7 @@ namespace FensaLia.Nodes
                 index++;
                 if (index < text.Length)
                     return Char.ConvertToUtf32(text[index - 1], text[index]);
+                index--;
             }
             return text[index];
         }
