@@ -78,8 +78,8 @@ namespace FensaLia.Nodes
                 Alerts.Origin = new Vector2(0);
                 Alerts.ParentAnchor = new Vector2(0);
                 Alerts.SortFunction = SortFunction.Layer;
-                SortFunction = SortFunction.Layer;
             }
+            SortFunction = SortFunction.Layer;
             
             var fps = DarzaWindow.DebugInfo.FPS;
             var drawCalls = DarzaWindow.DebugInfo.DrawCalls;
