@@ -129,10 +129,10 @@ namespace FensaLia.Nodes
             if (touch.Id != _touchId) return;
             if (_touched != null)
             {
-                // Once the finger moves more than 1% of the window height in positive Y, the
-                // child's touch is ended without a hit and the gesture becomes a scroll. Movement
-                // in the other direction keeps going to the child.
-                if (touch.Position.Y - _firstY > DarzaWindow.Height * 0.01f)
+                // Once the finger moves more than 1% of the window height in either direction, the
+                // child's touch is ended without a hit and the gesture becomes a scroll. Smaller
+                // movement keeps going to the child.
+                if (Math.Abs(touch.Position.Y - _firstY) > DarzaWindow.Height * 0.01f)
                 {
                     _touched.TouchEnded(touch, false);
                     _touched = null;
