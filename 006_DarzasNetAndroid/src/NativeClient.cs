@@ -117,9 +117,17 @@ namespace DarzasNetAndroid
                     return;
                 }
 
-                // A graceful close from the peer gives zero bytes, which yields an empty buffer
-                // and another BeginRead rather than a disconnect.
+                // A graceful close from the peer gives zero bytes, which is treated as a
+                // disconnect.
                 var bytesRead = _socket.EndReceive(ar);
+                if (bytesRead == 0)
+                {
+                    if (manualDisconnect == false)
+                        Handler?.LostConnection();
+
+                    Dispose();
+                    return;
+                }
                 // Each receive replaces the buffer the caller reads, so any unread bytes from the
                 // previous chunk are dropped. For example, 300 bytes received with only 100 read
                 // leaves 200 lost when the next chunk arrives.
@@ -182,8 +190,13 @@ namespace DarzasNetAndroid
                 {
                     _socket.Send(bytes, bytes.Length, SocketFlags.None);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    Handler?.Log(ex);
+
+                    if (manualDisconnect == false)
+                        Handler?.LostConnection();
+
                     Dispose();
                 }
             }
