@@ -130,7 +130,7 @@ namespace FensaLia.Darza.Game.UI.Desktop.Tooltips
 
         public override bool ValueEquals(object other)
         {
-            if (!(other is ScoreInfo casted))
+            if (!(other is AttainmentsChroniclePageObject casted))
             {
                 return false;
             }

@@ -131,7 +131,7 @@ namespace FensaLia.Darza.Game.UI.Desktop.Tooltips
 
         public override bool ValueEquals(object other)
         {
-            if (!(other is ScoreInfo casted))
+            if (!(other is AttainmentsDailyGoldObject casted))
             {
                 return false;
             }

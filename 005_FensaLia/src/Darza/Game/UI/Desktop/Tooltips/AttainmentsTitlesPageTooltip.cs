@@ -143,7 +143,7 @@ namespace FensaLia.Darza.Game.UI.Desktop.Tooltips
 
         public override bool ValueEquals(object other)
         {
-            if (!(other is ScoreInfo))
+            if (!(other is AttainmentsTitlesPageObject))
                 return false;
 
             return other.GetHashCode() == (_hash);

@@ -138,7 +138,7 @@ namespace FensaLia.Darza.Game.UI.Desktop.Tooltips
 
         public override bool ValueEquals(object other)
         {
-            if (!(other is Darza.Game.UI.Attainments.TooltipObjects.ScoreInfo))
+            if (!(other is DesktopEssencesCollectPageObject))
                 return false;
 
             return other.GetHashCode() == _hash;

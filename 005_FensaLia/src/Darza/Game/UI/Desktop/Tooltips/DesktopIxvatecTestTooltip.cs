@@ -162,7 +162,7 @@ namespace FensaLia.Darza.Game.UI.Desktop.Tooltips
         /// </summary>
         public override bool ValueEquals(object other)
         {
-            if (!(other is ScoreInfo))
+            if (!(other is IxvatecTestObject))
                 return false;
 
             return other.GetHashCode() == _hash;

@@ -142,11 +142,11 @@ namespace FensaLia.Darza.Game.UI.Desktop.Tooltips
         }
 
         /// <summary>
-        /// Only ScoreInfo values pass, and a match rests on the hash code alone.
+        /// Only DesktopTitlesObject values pass, and a match rests on the hash code alone.
         /// </summary>
         public override bool ValueEquals(object other)
         {
-            if (!(other is ScoreInfo))
+            if (!(other is DesktopTitlesObject))
                 return false;
 
             return other.GetHashCode() == _hash;

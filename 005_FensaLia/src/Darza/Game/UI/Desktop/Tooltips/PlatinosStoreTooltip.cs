@@ -105,9 +105,8 @@ namespace FensaLia.Darza.Game.UI.Desktop.Tooltips {
     }
 
     public override bool ValueEquals(object other) {
-      // Only a ScoreInfo with a matching hash is treated as equal; a PlatinosStoreObject never
-      // matches here.
-      if (!(other is ScoreInfo)) return false;
+      // Only a PlatinosStoreObject with a matching hash is treated as equal.
+      if (!(other is PlatinosStoreObject)) return false;
       return other.GetHashCode() == this._hash;
     }
 
