@@ -130,9 +130,7 @@ namespace JalbeVia.Tools
                 return (float) defaultValue;
             }
 
-            // Parses with the current culture, so the expected decimal separator follows the
-            // machine settings.
-            return float.Parse(element);
+            return float.Parse(element, CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -145,7 +143,7 @@ namespace JalbeVia.Tools
             if (element == null)
                 throw new Exception("Failed to parse element " + value);
 
-            return double.Parse(element);
+            return double.Parse(element, CultureInfo.InvariantCulture);
         }
 
         /// <summary>

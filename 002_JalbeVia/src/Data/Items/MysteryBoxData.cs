@@ -1,5 +1,6 @@
 #region
 
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using JalbeVia.Tools;
@@ -25,7 +26,7 @@ namespace JalbeVia.Data.Items
             // Weights are normalized to sum to 1. For example, weights 1,1,2 become 0.25,0.25,0.5.
             // A zero sum makes every chance NaN.
             var unNormalizedChances =
-                StringUtils.FromElementsSplitByComma(ElementValue(element, "Chances", "1"), double.Parse)
+                StringUtils.FromElementsSplitByComma(ElementValue(element, "Chances", "1"), a => double.Parse(a, CultureInfo.InvariantCulture))
                     .ToArray();
             // Chances is sized from the weights, not from Items, so the lengths can differ if the
             // XML lists do.
