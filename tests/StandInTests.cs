@@ -82,6 +82,19 @@ namespace Tests
             var auth = await Api.AuthAsync(token);
             Assert.True(auth.Success);
             Assert.False((await Api.AuthAsync("made-up-token")).Success);
+
+            var url = Api.Url;
+            Api.Url = "http://127.0.0.1:1";
+            Api.CreateRest();
+            try
+            {
+                Assert.False((await Api.AuthAsync(token)).Success);
+            }
+            finally
+            {
+                Api.Url = url;
+                Api.CreateRest();
+            }
         }
 
         [Fact]
