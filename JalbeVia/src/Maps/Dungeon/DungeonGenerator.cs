@@ -199,25 +199,25 @@ namespace JalbeVia.Maps.Dungeon {
 
             var startFile = File.PickRandomRoom(DgenFile.RoomType.Starting);
             var startRoom = CreateRoom(startFile, true);
-            var lastRoom = PlaceStartingRoom(startRoom);
-            lastRoom.Rect = new DunRectangle(lastRoom.X, lastRoom.Y, lastRoom.Width, lastRoom.Height);
-            _rooms.Add(lastRoom);
+            var rootRoom = PlaceStartingRoom(startRoom);
+            rootRoom.Rect = new DunRectangle(rootRoom.X, rootRoom.Y, rootRoom.Width, rootRoom.Height);
+            _rooms.Add(rootRoom);
 
             // dungeon attempts
             var attempts = 20;
-            var lt = 0;
+            var lastBossCount = 0;
             var ret = 0;
             var prog = 0;
             // Keeps extending one room at a time from the start until every boss room is placed.
             // Each pass that adds nothing uses up an attempt. The prog cap throws after about 100
             // passes, even if passes keep adding rooms, so generation always ends.
             while (_bossCount < File.BossRoomCount && attempts > 0) {
-                if ((ret += ExpandLine(lastRoom, 0, 1, 1f, true)) == 0)
+                if ((ret += ExpandLine(rootRoom, 0, 1, 1f, true)) == 0)
                     attempts--;
                 // When a boss room is placed, every room's direction order is reshuffled, so later
                 // passes grow in different directions instead of repeating the same path.
-                if (_bossCount != lt) {
-                    lt = _bossCount;
+                if (_bossCount != lastBossCount) {
+                    lastBossCount = _bossCount;
                     RemakeRands();
                 }
 
@@ -232,9 +232,9 @@ namespace JalbeVia.Maps.Dungeon {
             // DispersionFactor is a percentage. For example, 40 gives 0.4, the chance of trying
             // each further free direction of a room.
             var dispersion = File.DispersionFactor / 100d;
-            ExpandLine(lastRoom, 0, len, dispersion, false);
-            ExpandLine(lastRoom, 0, len, dispersion, false);
-            ExpandLine(lastRoom, 0, len, dispersion, false);
+            ExpandLine(rootRoom, 0, len, dispersion, false);
+            ExpandLine(rootRoom, 0, len, dispersion, false);
+            ExpandLine(rootRoom, 0, len, dispersion, false);
 
             Rasterize();
             return CompileBuffers();
@@ -469,15 +469,15 @@ namespace JalbeVia.Maps.Dungeon {
         /// appears exactly once.
         /// </summary>
         private int[] Rand4() {
-            var a = new List<int> { 0, 1, 2, 3 };
-            var b = new List<int>();
-            while (a.Count > 0) {
-                var index = dRandom.Next(a.Count);
-                b.Add(a[index]);
-                a.RemoveAt(index);
+            var remaining = new List<int> { 0, 1, 2, 3 };
+            var order = new List<int>();
+            while (remaining.Count > 0) {
+                var index = dRandom.Next(remaining.Count);
+                order.Add(remaining[index]);
+                remaining.RemoveAt(index);
             }
 
-            return b.ToArray();
+            return order.ToArray();
         }
 
         /// <summary>
@@ -486,7 +486,7 @@ namespace JalbeVia.Maps.Dungeon {
         /// is still free. It returns how many rooms were added, stopping once maxRooms is reached.
         /// </summary>
         private int ExpandLine(Room room, int length, int maxRooms, double dispersion, bool boss) {
-            var cr = 0;
+            var added = 0;
 
             Connector excluded = null;
             if (room.HasFrom)
@@ -500,18 +500,18 @@ namespace JalbeVia.Maps.Dungeon {
                 if (cons == excluded && room.HasFrom) continue;
 
                 if (cons == null) {
-                    cr += ExpandRoom(room, length, maxRooms - cr, dispersion, boss);
-                    if (cr >= maxRooms)
+                    added += ExpandRoom(room, length, maxRooms - added, dispersion, boss);
+                    if (added >= maxRooms)
                         break;
                     continue;
                 }
 
-                cr += ExpandLine(cons.To, length + 1, maxRooms - cr, dispersion, boss);
-                if (cr >= maxRooms)
+                added += ExpandLine(cons.To, length + 1, maxRooms - added, dispersion, boss);
+                if (added >= maxRooms)
                     break;
             }
 
-            return cr;
+            return added;
         }
 
         /// <summary>
@@ -527,12 +527,12 @@ namespace JalbeVia.Maps.Dungeon {
             if (bossLine && _bossCount == File.BossRoomCount)
                 return 0;
 
-            var cc = 0;
+            var placed = 0;
             var dirs = room.GetAvailableDirections();
 
             for (var j = 0; j < dirs.Count; j++) {
                 // Connection stopped early at boss room || random dispersion check failed 
-                if ((bossLine && cc > 0) || dRandom.NextDouble() > dispersion) break;
+                if ((bossLine && placed > 0) || dRandom.NextDouble() > dispersion) break;
 
                 var dir = dirs[j];
                 var cons = room.GetConnectionPoints(dir);
@@ -552,52 +552,52 @@ namespace JalbeVia.Maps.Dungeon {
                     }
 
                     var opp = OppositeDirection(dir);
-                    var cr = CreateRoom(bossLine, opp);
+                    var newRoom = CreateRoom(bossLine, opp);
                     // No template can accept a hall from this side, so this direction is dropped
                     // without using tries.
-                    if (cr == null)
+                    if (newRoom == null)
                         break;
                     // The new room is aligned so one of its connection cells on the facing side
                     // lands exactly on the hall's far end cell.
-                    PlaceRoom(cr, hall.GetEndPoint(), dir);
+                    PlaceRoom(newRoom, hall.GetEndPoint(), dir);
 
-                    if (HitTestRoom(cr)) {
+                    if (HitTestRoom(newRoom)) {
                         att--;
                         continue;
                     }
 
                     hall.From = room;
-                    hall.To = cr;
+                    hall.To = newRoom;
 
                     // The hall is linked at both ends. The new room remembers its parent side, so
                     // ExpandLine and GetLength can follow it back.
                     room.Connections[(int) dir] = hall;
-                    cr.Connections[(int) opp] = hall;
-                    cr.FromDirection = opp;
+                    newRoom.Connections[(int) opp] = hall;
+                    newRoom.FromDirection = opp;
 
-                    _rooms.Add(cr);
+                    _rooms.Add(newRoom);
                     _connections.Add(hall);
                     if (bossLine)
                         _bossCount++;
-                    cc++;
-                    if (cc >= maxRooms)
-                        return cc;
+                    placed++;
+                    if (placed >= maxRooms)
+                        return placed;
                     break;
                 }
             }
 
-            return cc;
+            return placed;
         }
 
         private void PlaceRoom(Room room, IntPoint point, Direction dir) {
             var opp = OppositeDirection(dir);
             var cons = room.GetConnectionPoints(opp);
-            var pnt = cons[dRandom.Next(cons.Count)];
+            var connection = cons[dRandom.Next(cons.Count)];
             // Room origin is hall end minus the connection cell's offset inside the room. For
             // example, end (100,50) with connection (3,0) puts the room at (97,50).
-            var a = point - pnt;
-            room.X = a.X;
-            room.Y = a.Y;
+            var origin = point - connection;
+            room.X = origin.X;
+            room.Y = origin.Y;
         }
 
         /// <summary>
@@ -631,10 +631,10 @@ namespace JalbeVia.Maps.Dungeon {
         /// starts from, or any placed hall. Only on success is Rect stored for later tests.
         /// </summary>
         private bool HitTestHall(Connector con, Room skip) {
-            var we = new DunRectangle(con.X, con.Y, con.Width, con.Height);
+            var hallRect = new DunRectangle(con.X, con.Y, con.Width, con.Height);
             // Uses >=, so shapes touching the last row or column are rejected, which keeps one
             // free border line.
-            if (we.X < 0 || we.Y < 0 || we.X + we.Width >= Dungeon_Width || we.Y + we.Height >= Dungeon_Height)
+            if (hallRect.X < 0 || hallRect.Y < 0 || hallRect.X + hallRect.Width >= Dungeon_Width || hallRect.Y + hallRect.Height >= Dungeon_Height)
                 return true;
 
             for (var i = 0; i < _rooms.Count; i++) {
@@ -645,27 +645,27 @@ namespace JalbeVia.Maps.Dungeon {
                 if (room.RoomFile.Shape == RoomShape.Circle) {
                     var radius = Math.Max(room.Width / 2f, room.Height / 2f);
                     var pos = new GamePoint(room.X + room.Width / 2f, room.Y + room.Height / 2f);
-                    var res = new GamePoint(Clamp(pos.X, we.X, we.X + we.Width),
-                        Clamp(pos.Y, we.Y, we.Y + we.Height));
+                    var res = new GamePoint(Clamp(pos.X, hallRect.X, hallRect.X + hallRect.Width),
+                        Clamp(pos.Y, hallRect.Y, hallRect.Y + hallRect.Height));
 
                     if (res.Distance(pos) > radius)
                         continue;
                     return true;
                 }
 
-                if (!we.IntersectsWith(room.Rect))
+                if (!hallRect.IntersectsWith(room.Rect))
                     continue;
                 return true;
             }
 
             for (var i = 0; i < _connections.Count; i++) {
                 var con2 = _connections[i];
-                if (!we.IntersectsWith(con2.Rect))
+                if (!hallRect.IntersectsWith(con2.Rect))
                     continue;
                 return true;
             }
 
-            con.Rect = we;
+            con.Rect = hallRect;
             return false;
         }
 
@@ -714,33 +714,33 @@ namespace JalbeVia.Maps.Dungeon {
                 room.Radius = radius;
             }
             else {
-                var we = new DunRectangle(room.X, room.Y, room.Width, room.Height);
+                var roomRect = new DunRectangle(room.X, room.Y, room.Width, room.Height);
                 for (var i = 0; i < _rooms.Count; i++) {
                     var room2 = _rooms[i];
                     if (room2.RoomFile.Shape == RoomShape.Circle) {
                         var radius = Math.Max(room2.Width / 2f, room2.Height / 2f);
                         var pos = new GamePoint(room2.X + room2.Width / 2f, room2.Y + room2.Height / 2f);
-                        var res = new GamePoint(Clamp(pos.X, we.X, we.X + we.Width),
-                            Clamp(pos.Y, we.Y, we.Y + we.Height));
+                        var res = new GamePoint(Clamp(pos.X, roomRect.X, roomRect.X + roomRect.Width),
+                            Clamp(pos.Y, roomRect.Y, roomRect.Y + roomRect.Height));
 
                         if (res.Distance(pos) > radius)
                             continue;
                         return true;
                     }
 
-                    if (!we.IntersectsWith(room2.Rect))
+                    if (!roomRect.IntersectsWith(room2.Rect))
                         continue;
                     return true;
                 }
 
                 for (var i = 0; i < _connections.Count; i++) {
                     var conn = _connections[i];
-                    if (!we.IntersectsWith(conn.Rect))
+                    if (!roomRect.IntersectsWith(conn.Rect))
                         continue;
                     return true;
                 }
 
-                room.Rect = we;
+                room.Rect = roomRect;
             }
 
             return false;
