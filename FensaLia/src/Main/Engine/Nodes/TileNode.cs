@@ -187,8 +187,7 @@ namespace FensaLia.Main.Engine.Nodes
         private float roundScale(float scale, int texSize)
         {
             float texScale = 1f / (texSize);
-            var scaled = (int)(scale / texScale + 0.9f) * texScale;
-            return scaled;
+            return (int)(scale / texScale + 0.9f) * texScale;
         }
 
 

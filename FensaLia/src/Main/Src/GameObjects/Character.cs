@@ -501,12 +501,12 @@ namespace FensaLia.Main.Src.GameObjects
                                  effects.hasEffect(Effects.Fury)) * item.RateOfFire) + 0.5);
                     // Each attack frame takes half the cooldown, so both frames play once per
                     // shot.
-                    frameSpeed[0] = attackCd / 2;
+                    frameSpeed[Dirty.Attack] = attackCd / 2;
 
                     // The attack animation restarts only on a fresh attack, so rapid shots don't
                     // reset it.
                     if (!wasAttacking)
-                        animation.set(0, 0);
+                        animation.set(Dirty.Attack, 0);
 
                     setDirection(angle.position);
                     // Only the first projectile of a volley is fired from the centre; the rest

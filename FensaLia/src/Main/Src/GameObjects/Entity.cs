@@ -169,9 +169,9 @@ namespace FensaLia.Main.Src.GameObjects
             if (map != null) {
                 var projInfo = getPInfo(data.index);
                 if (projInfo == null) return;
-                var dputs = DataLibrary.projectilesId[projInfo.Id];
+                var projDesc = DataLibrary.projectilesId[projInfo.Id];
 				var proj = new Projectile();
-				proj.proccessDesc(dputs);
+				proj.proccessDesc(projDesc);
 				proj.data = data;
                 proj.info = projInfo;
                 proj.owner = this;
@@ -179,7 +179,7 @@ namespace FensaLia.Main.Src.GameObjects
                 proj.start = position + new Vector2(offset.X * 40, - offset.Y * 40);
                 proj.height = 40;
                 proj.angle = Angle.toRadians(data.angle);
-                proj.rotation = proj.angle - Angle.toRadians(dputs.angleFix);
+                proj.rotation = proj.angle - Angle.toRadians(projDesc.angleFix);
                 proj.scale = new Vector2((float)projInfo.Size);
                 map.addProjectile(proj);
 			}

@@ -178,7 +178,6 @@ namespace FensaLia.Main.Src.GameScenes
 			potion.hidden = true;
 			addChild(potion);
 		
-			Item nxs = Item.Blank;
 			SlotType nxsType = SlotType.nexus;
 			// In the Nexus the nexus button slot shows settings instead, which matches
 			// nexusButtonTouched.
@@ -187,7 +186,7 @@ namespace FensaLia.Main.Src.GameScenes
 				nxsType = SlotType.settings;
 			}
 			
-			nexusImg = new ItemNode(nxs, nxsType);
+			nexusImg = new ItemNode(Item.Blank, nxsType);
 			nexusImg.layer = 11;
 			nexus.addChild(nexusImg);
 			

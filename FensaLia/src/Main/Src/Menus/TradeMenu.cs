@@ -87,14 +87,14 @@ namespace FensaLia.Main.Src.Menus {
                     }
                 };
 
-                var spos = new SquareNode(new Vector2(pad));
-                spos.color = Color.LightGray;
-                spos.alpha = 0.8f;
-                spos.hidden = true;
-                spos.position = p.position;
-                spos.layer = -1;
-                addChild(spos);
-                playerSelected[i] = spos;
+                var playerHighlight = new SquareNode(new Vector2(pad));
+                playerHighlight.color = Color.LightGray;
+                playerHighlight.alpha = 0.8f;
+                playerHighlight.hidden = true;
+                playerHighlight.position = p.position;
+                playerHighlight.layer = -1;
+                addChild(playerHighlight);
+                playerSelected[i] = playerHighlight;
 
                 var o = new ItemNode(Item.Blank, SlotType.generic);
                 o.scale = new Vector2(pad / o.src.Height);
@@ -116,14 +116,14 @@ namespace FensaLia.Main.Src.Menus {
                     }
                 };
 
-                var sneg = new SquareNode(new Vector2(pad));
-                sneg.color = Color.LightGray;
-                sneg.alpha = 0.8f;
-                sneg.hidden = true;
-                sneg.position = o.position;
-                sneg.layer = -1;
-                addChild(sneg);
-                otherSelected[i] = sneg;
+                var otherHighlight = new SquareNode(new Vector2(pad));
+                otherHighlight.color = Color.LightGray;
+                otherHighlight.alpha = 0.8f;
+                otherHighlight.hidden = true;
+                otherHighlight.position = o.position;
+                otherHighlight.layer = -1;
+                addChild(otherHighlight);
+                otherSelected[i] = otherHighlight;
             }
 
             accept = new RoundedButton(size.Y * 0.1f);
