@@ -295,12 +295,12 @@ namespace JalbeVia.Tools
         public static int LerpColor(int color1, int color2, float step)
         {
             int r1, g1, b1, r2, g2, b2;
-            r1 = (int)(color1 >> 0x10 & 0xff);
-            g1 = (int)(color1 >> 0x08 & 0xff);
-            b1 = (int)(color1 & 0xff);
-            r2 = (int)(color2 >> 0x10 & 0xff);
-            g2 = (int)(color2 >> 0x08 & 0xff);
-            b2 = (int)(color2 & 0xff);
+            r1 = color1 >> 0x10 & 0xff;
+            g1 = color1 >> 0x08 & 0xff;
+            b1 = color1 & 0xff;
+            r2 = color2 >> 0x10 & 0xff;
+            g2 = color2 >> 0x08 & 0xff;
+            b2 = color2 & 0xff;
 
             int r3 = (int)(r1 + (r2 - r1) * step);
             int g3 = (int)(g1 + (g2 - g1) * step);

@@ -72,9 +72,7 @@ namespace JalbeVia.Tools.WeightedRandom
                 _staticBuilder.Add(itemsArray[i], weightsArray[i]);
             }
 
-            var s = _staticBuilder.Build();
-
-            return s;
+            return _staticBuilder.Build();
         }
 
         public static IRandomSelector<T> Build(List<T> itemsList, List<float> weightsList)

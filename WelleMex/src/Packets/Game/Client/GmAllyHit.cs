@@ -13,12 +13,12 @@ namespace WelleMex.Packets.Game.Client
 
         public override GmPacketType Type => GmPacketType.AllyHit;
 
-        public override void Write(ByteWriter wtr)
+        public override void Write(ByteWriter w)
         {
             // Time, projectile id and object id must be read in this same order.
-            wtr.WriteVarint(Time);
-            wtr.WriteVarint(ProjectileId);
-            wtr.WriteVarint(ObjectId);
+            w.WriteVarint(Time);
+            w.WriteVarint(ProjectileId);
+            w.WriteVarint(ObjectId);
         }
 
         public override void Read(ByteReader reader)
