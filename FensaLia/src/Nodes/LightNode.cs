@@ -15,8 +15,8 @@ namespace FensaLia.Nodes
         /// The falloffs are divided by the light-map quality when the light is queued.
         /// </summary>
         public float QuadraticFalloff { get; set; } = 1.0f;
-        public float Angle { get; set; } = (float)MathHelper.PiOver2;
-        public float AngleArc { get; set; } = (float)MathHelper.TwoPi;
+        public float Angle { get; set; } = MathHelper.PiOver2;
+        public float AngleArc { get; set; } = MathHelper.TwoPi;
 
         private float _intensity;
         private float _radius;

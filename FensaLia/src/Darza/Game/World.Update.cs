@@ -333,8 +333,7 @@ namespace FensaLia.Darza.Game
                         
                         if (scene != null)
                         {
-                            bool temp = scene.GameUI.Hidden;
-                            Player.Hidden = temp;
+                            Player.Hidden = scene.GameUI.Hidden;
                         }
                         Scene.FadeIn();
                         UpdateUIHidden(false);

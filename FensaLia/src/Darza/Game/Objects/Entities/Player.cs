@@ -1044,8 +1044,7 @@ namespace FensaLia.Darza.Game.Objects.Entities
 
             foreach (LightNode light in ChildrenLights)
             {
-                float lightAngle = dir;
-                light.Angle = lightAngle;
+                light.Angle = dir;
             }
         }
 

@@ -217,8 +217,7 @@ public class IxvatecEssenceExchangePage : Node
         
         foreach (var e in equippedEssences)
         {
-            // Each reward entry is cast to its game object data to get the type the node displays.
-            var essenceExchangeNode = new Essences.EssenceWithItem(((GameObjectData)e).Type, Size.Y * 0.13f, _iconLayer, _textLayer);
+            var essenceExchangeNode = new Essences.EssenceWithItem(e.Type, Size.Y * 0.13f, _iconLayer, _textLayer);
             _scrollPage.AddChild(essenceExchangeNode);
             _essenceNodes.Add(essenceExchangeNode);
         }
