@@ -161,14 +161,14 @@ namespace FensaLia.Nodes
         /// </summary>
         public override void Draw(GameRenderer renderer, float alpha)
         {
-            float droootnalpha = alpha * Alpha;
+            float combinedAlpha = alpha * Alpha;
             if (Hidden)
                 return;
 
             // With nothing laid out, the children still draw.
             if (_glyphs == null || _glyphs.Length == 0)
             {
-                DrawChildren(renderer, droootnalpha);
+                DrawChildren(renderer, combinedAlpha);
                 return;
             }
 
@@ -196,19 +196,19 @@ namespace FensaLia.Nodes
                 if (ForceGameObjectDraw ||
                     Parent is GameObjectLayer || Parent is ObjectMessage || Parent is EssenceNode)
                 {
-                    renderer.DrawGameObject(t.Region.Texture, t.Region.Coords, ExactPosition, Vec2((orig + line) * _exactScale), size, _sin, _cos, c * droootnalpha, GlowColor * droootnalpha, false, 0f, -1, -1,
+                    renderer.DrawGameObject(t.Region.Texture, t.Region.Coords, ExactPosition, Vec2((orig + line) * _exactScale), size, _sin, _cos, c * combinedAlpha, GlowColor * combinedAlpha, false, 0f, -1, -1,
                         sampleState: SampleState
                     );
                 }
                 else
                 {
-                    renderer.Draw(t.Region.Texture, t.Region.Coords, ExactPosition, Vec2((orig + line) * _exactScale), size, _sin, _cos, c * droootnalpha, false, 0f,
+                    renderer.Draw(t.Region.Texture, t.Region.Coords, ExactPosition, Vec2((orig + line) * _exactScale), size, _sin, _cos, c * combinedAlpha, false, 0f,
                         sampleState: SampleState
                     );
                 }
             }
 
-            DrawChildren(renderer, droootnalpha);
+            DrawChildren(renderer, combinedAlpha);
         }
 
         /// <summary>

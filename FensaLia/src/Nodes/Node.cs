@@ -40,7 +40,7 @@ namespace FensaLia.Nodes
         public Color HoveredColorShift = new Color(170, 170, 170);
         public Color NormalColorShift = Color.White;
 
-        protected bool mk;
+        protected bool _mouseOver;
 
         protected bool _pressed;
         protected int _textureId;
@@ -261,7 +261,7 @@ namespace FensaLia.Nodes
                 if (!string.IsNullOrEmpty(_hoverText)) MouseInfo.RemoveText(_hoverText);
                 // While the node is hovered, the new text is shown at once; the old text is
                 // removed first whenever it was set.
-                if (mk) MouseInfo.AddText(value);
+                if (_mouseOver) MouseInfo.AddText(value);
 
                 _hoverText = value;
             }
@@ -928,7 +928,7 @@ namespace FensaLia.Nodes
         public virtual void MouseEntered()
         {
             OnMouseEntered?.Invoke(this);
-            mk = true;
+            _mouseOver = true;
             UpdateInteractiveColor();
 
             if (!string.IsNullOrWhiteSpace(HoverText)) MouseInfo.AddText(HoverText);
@@ -940,7 +940,7 @@ namespace FensaLia.Nodes
         public virtual void MouseExited()
         {
             OnMouseExited?.Invoke(this);
-            mk = false;
+            _mouseOver = false;
             UpdateInteractiveColor();
 
             if (!string.IsNullOrWhiteSpace(HoverText)) MouseInfo.RemoveText(HoverText);
@@ -956,7 +956,7 @@ namespace FensaLia.Nodes
             {
                 // Pressed takes priority over hovered, and hovered over normal.
                 if (_pressed) CurrentColor = ShiftColor(_defaultColor, PressedColorShift);
-                else if (mk) CurrentColor = ShiftColor(_defaultColor, HoveredColorShift);
+                else if (_mouseOver) CurrentColor = ShiftColor(_defaultColor, HoveredColorShift);
                 else CurrentColor = ShiftColor(_defaultColor, NormalColorShift);
             }
 

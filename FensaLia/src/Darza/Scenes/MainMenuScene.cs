@@ -141,14 +141,14 @@ namespace FensaLia.Darza.Scenes
             {
                 _pingsFinished = false;
 
-                var tasToken = Prefs.access_token;
+                var accessToken = Prefs.access_token;
 
-                if (string.IsNullOrWhiteSpace(tasToken))
+                if (string.IsNullOrWhiteSpace(accessToken))
                 {
                     _removeDots = true;
                     LoadUI();
                 }
-                else AuthenticateToken(tasToken);
+                else AuthenticateToken(accessToken);
             }
 
             // The scene switch happens here on the update loop rather than in ConnectCallback,
@@ -464,10 +464,10 @@ namespace FensaLia.Darza.Scenes
                 AddChild(_dots);
             }
 
-            var rac = await Api.AuthAsync(token);
+            var authResult = await Api.AuthAsync(token);
             // On failure, flags are set so Update builds the UI logged out, and
             // UpdateLoggedInStatus then clears the stored token.
-            if (!rac.Success)
+            if (!authResult.Success)
             {
                 _tokenAuthenticated           = false;
                 _tokenAuthenticationFinished = true;
@@ -475,7 +475,7 @@ namespace FensaLia.Darza.Scenes
                 return;
             }
 
-            var auth           = rac.Data;
+            var auth           = authResult.Data;
             _tokenAuthenticated = true;
             _auth              = auth;
 
@@ -636,18 +636,18 @@ namespace FensaLia.Darza.Scenes
             // Mobile sizes scale with screen height; desktop uses a fixed 35.
             var fontSize = DarzaWindow.IsMobile ? Size.Y * 0.06f : 35;
 
-            var doom = new LabelNode();
-            doom.Font           = GameFont.Jaunt32;
-            doom.ScaleTo(fontSize);
-            doom.Alignment      = Alignment.Right;
-            doom.Origin         = new Vector2(1, 1);
-            doom.Color          = Color.White;
-            doom.Touchable      = true;
-            doom.TouchColorShift = true;
-            doom.ParentAnchor   = new Vector2(1f, 1f);
-            _gol.AddChild(doom);
+            var label = new LabelNode();
+            label.Font           = GameFont.Jaunt32;
+            label.ScaleTo(fontSize);
+            label.Alignment      = Alignment.Right;
+            label.Origin         = new Vector2(1, 1);
+            label.Color          = Color.White;
+            label.Touchable      = true;
+            label.TouchColorShift = true;
+            label.ParentAnchor   = new Vector2(1f, 1f);
+            _gol.AddChild(label);
 
-            return doom;
+            return label;
         }
 
         private LabelNode MakeOption(int index, string text)
@@ -655,19 +655,19 @@ namespace FensaLia.Darza.Scenes
             var offset    = DarzaWindow.IsMobile ? Size.Y * 0.02f : 20;
             var fontSize  = DarzaWindow.IsMobile ? Size.Y * 0.12f : 80;
 
-            var foobar = new LabelNode();
-            foobar.Font                  = GameFont.Jaunt;
-            foobar.Origin                = new Vector2(0, 0);
-            foobar.ParentAnchor          = new Vector2(0, 0);
-            foobar.ParagraphWidth        = 400;
-            foobar.Touchable             = true;
-            foobar.TouchColorShift       = true;
-            foobar.Position              = new Vector3(offset + DarzaWindow.WidthOffset, offset + fontSize * 1.1f * index, 0);
-            foobar.ScaleTo(fontSize);
-            foobar.Text                  = text;
-            AddChild(foobar);
+            var label = new LabelNode();
+            label.Font                  = GameFont.Jaunt;
+            label.Origin                = new Vector2(0, 0);
+            label.ParentAnchor          = new Vector2(0, 0);
+            label.ParagraphWidth        = 400;
+            label.Touchable             = true;
+            label.TouchColorShift       = true;
+            label.Position              = new Vector3(offset + DarzaWindow.WidthOffset, offset + fontSize * 1.1f * index, 0);
+            label.ScaleTo(fontSize);
+            label.Text                  = text;
+            AddChild(label);
 
-            return foobar;
+            return label;
         }
 
         public void OnServersTouched(Node n, TouchLocation t, bool c) {

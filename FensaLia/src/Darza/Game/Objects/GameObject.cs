@@ -145,7 +145,7 @@ namespace FensaLia.Darza.Game.Objects
         public Shadow Shadow;
         public bool UseParentAnchor;
         public World World;
-        protected Vector3 ava;
+        protected Vector3 _moveOrigin;
         protected Vector3 _targetPosition;
         public float BehaviorZHeight;
         public Color GlowColor = Color.Black;
@@ -488,10 +488,10 @@ namespace FensaLia.Darza.Game.Objects
 
             // The extrapolation origin is the current drawn position, not the previous target, so
             // a new packet bends the path smoothly instead of jumping.
-            ava = Position;
+            _moveOrigin = Position;
             // dt is in milliseconds, so dividing by dt/1000 gives a velocity in world units per
             // second. A dt of 0 yields an infinite or NaN vector.
-            _moveVector = (_targetPosition - ava) / (dt / 1000f);
+            _moveVector = (_targetPosition - _moveOrigin) / (dt / 1000f);
 
             if (World != null)
                 _lastMoveTime = World.LastClientTime;
@@ -702,8 +702,8 @@ namespace FensaLia.Darza.Game.Objects
     
                     // Position is extrapolated linearly from the position held when the packet
                     // arrived. For example, moving 2 tiles over dt=200 ms gives a _moveVector of
-                    // 10 tiles/s, so 0.1 s later the object is 1 tile past ava.
-                    Position = ava + _moveVector * dt;
+                    // 10 tiles/s, so 0.1 s later the object is 1 tile past _moveOrigin.
+                    Position = _moveOrigin + _moveVector * dt;
                 }
             }
         }

@@ -82,15 +82,15 @@ namespace FensaLia.Darza.Game.UI
             };
 
             // Both bars are children of this cropped layer rather than of the widget itself.
-            CroppedObjectLayer swatcher = new CroppedObjectLayer();
-            swatcher.Origin = new Vector2(0, 0);
-            swatcher.ParentAnchor = new Vector2(0, 0.5f);
-            AddChild(swatcher);
+            CroppedObjectLayer barLayer = new CroppedObjectLayer();
+            barLayer.Origin = new Vector2(0, 0);
+            barLayer.ParentAnchor = new Vector2(0, 0.5f);
+            AddChild(barLayer);
 
             HealthBar = new StatBar(_spriteCoords[0], _spriteCoords[1], _spriteCoords[2], _spriteCoords[3], _spriteCoords[4], true);
             HealthBar.Origin = new Vector2(0, 0);
             HealthBar.ParentAnchor = new Vector2(0, 0.5f);
-            swatcher.AddChild(HealthBar);
+            barLayer.AddChild(HealthBar);
 
             // The timer reuses the bar sprite for the fill and hit slots and the invisible sprite
             // for the white and frame slots, since it only has three images.
@@ -98,7 +98,7 @@ namespace FensaLia.Darza.Game.UI
             ActionTimer.Origin = new Vector2(0, 1f);
             ActionTimer.ParentAnchor = new Vector2(0, 0.5f);
             ActionTimer.Alpha = 0;
-            swatcher.AddChild(ActionTimer);
+            barLayer.AddChild(ActionTimer);
 
             Name = new LabelNode();
             Name.Font = GameFont.Jaunt32;

@@ -23,14 +23,14 @@ namespace FensaLia.Darza.Game.UI
 
         public BuyGoldNode(float height)
         {
-            GameObjectLayer swatcher = new GameObjectLayer();
-            AddChild(swatcher);
+            GameObjectLayer layer = new GameObjectLayer();
+            AddChild(layer);
 
             _icon = new ItemObject(TextureManager.GetSprite("Buy Gold"));
             _icon.ScaleAspectHeight(height);
             _icon.Origin = new Vector2(0, 0.5f);
             _icon.ParentAnchor = new Vector2(0, 0.5f);
-            swatcher.AddChild(_icon);
+            layer.AddChild(_icon);
 
             _label = new LabelNode();
             _label.Font = GameFont.Jaunt32;
@@ -39,13 +39,13 @@ namespace FensaLia.Darza.Game.UI
             _label.Origin = new Vector2(0, 0.5f);
             _label.ParentAnchor = new Vector2(0, 0.5f);
             _label.ScaleAspectHeight(height * 0.5f);
-            swatcher.AddChild(_label);
+            layer.AddChild(_label);
 
             // Layout is measured with the longer "Buy Platinum" text, so the size fits that width.
             _label.Position = new Vector3(_icon.ScaledSize.X + 10, 0, 0);
 
             Size = new Vector2(_label.Position.X + _label.ScaledSize.X, _icon.ScaledSize.Y);
-            swatcher.Size = Size;
+            layer.Size = Size;
 
             // Swapped to the shown text only after Size is fixed, so the node keeps the wider
             // measured size.

@@ -34,12 +34,12 @@ namespace FensaLia.Darza.Game.UI
             _label.Text = "Discovered\n" + Utils.GetEssenceName(essenceType) + " Essence";
             _label.ScaleTo(scene.Size.Y * 0.075f);
 
-            var glol = new GameObjectLayer();
-            glol.ParentAnchor = new Vector2(0.5f, 0f);
-            glol.Size = scene.Size;
-            AddChild(glol);
+            var layer = new GameObjectLayer();
+            layer.ParentAnchor = new Vector2(0.5f, 0f);
+            layer.Size = scene.Size;
+            AddChild(layer);
 
-            glol.AddChild(_label);
+            layer.AddChild(_label);
 
             _essence = new ItemObject();
             _essence.ParentAnchor = new Vector2(0.5f, 0.95f);
@@ -47,7 +47,7 @@ namespace FensaLia.Darza.Game.UI
             _essence.ScaleAspectHeight(200);
             _essence.Alpha = 0;
             _essence.AlphaOutline = true;
-            glol.AddChild(_essence);
+            layer.AddChild(_essence);
 
             // Caption shows for 0.4 s delay, 0.4 s fade in, 1.8 s hold and 0.4 s fade out, 3 s
             // total, then leaves its parent.

@@ -425,7 +425,7 @@ public partial class Slot : SpriteNode
 				_count.Hidden = true;
 			}
 
-			if (mk)
+			if (_mouseOver)
 			{
 				ShowTooltip();
 			}

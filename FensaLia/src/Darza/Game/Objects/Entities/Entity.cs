@@ -252,9 +252,9 @@ public class Entity : GameObject
         }
 
         _targetPosition = new Vector3(point.X, point.Y, 0);
-        ava = Position;
+        _moveOrigin = Position;
 
-        _moveVector = (_targetPosition - ava) / (dt / 1000f);
+        _moveVector = (_targetPosition - _moveOrigin) / (dt / 1000f);
         if (World != null)
             _lastMoveTime = World.LastClientTime;
 

@@ -254,10 +254,10 @@ namespace FensaLia.Darza.Game.UI.Desktop
                 Position = pos;
                 MousePos = mousePos;
 
-                GameObjectLayer chox = new GameObjectLayer();
-                chox.ParentAnchor = new Vector2(0.5f, 1);
-                chox.Position = new Vector3(0, -15, 0);
-                AddChild(chox);
+                GameObjectLayer teleportLayer = new GameObjectLayer();
+                teleportLayer.ParentAnchor = new Vector2(0.5f, 1);
+                teleportLayer.Position = new Vector3(0, -15, 0);
+                AddChild(teleportLayer);
 
                 LabelNode teleport = new LabelNode
                 {
@@ -300,7 +300,7 @@ namespace FensaLia.Darza.Game.UI.Desktop
                                           CharacterActions.SendCommand("teleport", _closestAtTime);
                                       };
 
-                chox.AddChild(teleport);
+                teleportLayer.AddChild(teleport);
 
                 DesktopCharactersList list = new DesktopCharactersList(20, MAX_NEARBY, false, Color.White)
                 {

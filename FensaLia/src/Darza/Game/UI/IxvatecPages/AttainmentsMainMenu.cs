@@ -72,7 +72,7 @@ namespace FensaLia.Darza.Game.UI.IxvatecPages
             SetupBack(Size);
             SetupTitle(Size);
             SetupInfoButton(Size);
-            TestShit(Size);
+            SetupPageIcons(Size);
         }
 
         private void SetupClose(Vector2 size)
@@ -153,7 +153,7 @@ namespace FensaLia.Darza.Game.UI.IxvatecPages
         /// Builds the five page icons. If the scene is not a GameScene it returns and no icons
         /// appear. Icon scale is three times the UI scale for the scene height.
         /// </summary>
-        private void TestShit(Vector2 size)
+        private void SetupPageIcons(Vector2 size)
         {
             var gs = _scene as Darza.Scenes.GameScene;
             if (gs == null) return;

@@ -69,7 +69,7 @@ namespace FensaLia.Darza.Game.UI.IxvatecPages
             SetupBack(Size);
             SetupTitle(Size);
             SetupInfoButton(Size);
-            TestShit(Size);
+            SetupPageIcons(Size);
 
             // Paired with the decrement in OnRemoveFromScene, so the scene's open-menu count stays
             // balanced while this menu is attached.
@@ -163,7 +163,7 @@ namespace FensaLia.Darza.Game.UI.IxvatecPages
             _gol.AddChild(invItInfo);
         }
 
-        private void TestShit(Vector2 size)
+        private void SetupPageIcons(Vector2 size)
         {
             // Page icons are only built inside a GameScene, since their scale comes from the game
             // UI; in any other scene the main page stays without them.
@@ -173,19 +173,19 @@ namespace FensaLia.Darza.Game.UI.IxvatecPages
 
             // Three times the UI scale for the current scene height, applied to every icon so they
             // grow with the screen.
-            var veryLargeText = gameScene.GameUI.GetUIScale(gameScene.Size.Y) * 3;
+            var iconScale = gameScene.GameUI.GetUIScale(gameScene.Size.Y) * 3;
 
 
             _essenceCollectPageSprite = new SpriteWithName(TextureManager.GetSprite("Mock Essence"), "Collect")
             {
                 Size = new Vector2(40),
-                Scale = veryLargeText
+                Scale = iconScale
             };
 
             _essenceExchangePageSprite = new SpriteWithName(TextureManager.GetSprite("Mock Item"), "Exchange")
             {
                 Size = new Vector2(40),
-                Scale = veryLargeText
+                Scale = iconScale
             };
 
             // Origin equals ParentAnchor, so each icon sits exactly at 40% or 60% of the width,

@@ -69,7 +69,7 @@ namespace FensaLia.Darza.Game.UI.IxvatecPages
             SetupBack(Size);
             SetupTitle(Size);
             SetupInfoButton(Size);
-            TestShit(Size);
+            SetupPageIcons(Size);
 
             // Paired with the decrement in OnRemoveFromScene so the scene's open-menu count stays
             // balanced.
@@ -160,7 +160,7 @@ namespace FensaLia.Darza.Game.UI.IxvatecPages
             _gol.AddChild(invItInfo);
         }
 
-        private void TestShit(Vector2 size)
+        private void SetupPageIcons(Vector2 size)
         {
             // Icons are only built inside a GameScene, since their scale comes from the game UI.
             if (!(_scene is Darza.Scenes.GameScene gameScene))
@@ -168,49 +168,49 @@ namespace FensaLia.Darza.Game.UI.IxvatecPages
        
 
             // Three times the UI scale for the scene height, shared by every option icon.
-            var veryLargeText = gameScene.GameUI.GetUIScale(gameScene.Size.Y) * 3;
+            var iconScale = gameScene.GameUI.GetUIScale(gameScene.Size.Y) * 3;
 
             _spriteToOpenPage = new SpriteWithName(TextureManager.GetSprite("You Icon"), "Titles")
             {
                 Size = new Vector2(40),
-                Scale = veryLargeText
+                Scale = iconScale
             };
 
 
             _titlesPageSprite = new SpriteWithName(TextureManager.GetSprite("Mock Title"), "Titles")
             {
                 Size = new Vector2(40),
-                Scale = veryLargeText
+                Scale = iconScale
             };
 
             _emotesPageSprite = new SpriteWithName(TextureManager.GetSprite("NOOOOOO Emote"), "Emotes")
             {
                 Size = new Vector2(40),
-                Scale = veryLargeText
+                Scale = iconScale
             };
 
             _bagsPageSprite = new SpriteWithName(TextureManager.GetSprite("UT Bag"), "Containers")
             {
                 Size = new Vector2(40),
-                Scale = veryLargeText
+                Scale = iconScale
             };
 
             _playerCardPageSprite = new SpriteWithName(TextureManager.GetSprite("Mock Card"), "Card")
             {
                 Size = new Vector2(40),
-                Scale = veryLargeText
+                Scale = iconScale
             };
 
             _gravesPageSprite = new SpriteWithName(TextureManager.GetSprite("Mock Grave"), "Graves")
             {
                 Size = new Vector2(40),
-                Scale = veryLargeText
+                Scale = iconScale
             };
 
             _shieldsPageSprite = new SpriteWithName(TextureManager.GetSprite("Mock Shield"), "Shields")
             {
                 Size = new Vector2(40),
-                Scale = veryLargeText
+                Scale = iconScale
             };
 
             // Each icon's Origin equals its ParentAnchor, giving a 3 by 2 grid at x 0.35, 0.5 and

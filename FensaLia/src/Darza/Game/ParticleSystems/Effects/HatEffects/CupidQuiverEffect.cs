@@ -123,9 +123,9 @@ namespace FensaLia.Darza.Game.ParticleSystems.Effects.HatEffects
             }
 
 
-            var planning = data.State.Split(":");
-            var state = planning[0];
-            var suffix = planning[1];
+            var stateParts = data.State.Split(":");
+            var state = stateParts[0];
+            var suffix = stateParts[1];
 
             switch (state)
             {
