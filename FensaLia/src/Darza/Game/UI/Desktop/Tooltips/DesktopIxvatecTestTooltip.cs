@@ -157,7 +157,7 @@ namespace FensaLia.Darza.Game.UI.Desktop.Tooltips
         }
 
         /// <summary>
-        /// This accepts only ScoreInfo, even though the tooltip's value is a IxvatecTestObject.
+        /// This accepts only the tooltip's own IxvatecTestObject values.
         /// Equality rests only on matching hash codes.
         /// </summary>
         public override bool ValueEquals(object other)
