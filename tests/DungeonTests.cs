@@ -61,6 +61,25 @@ namespace Tests
         }
 
         [Fact]
+        public void EnemyRegionsOfARoomGetItsEnemyGroupPlaced()
+        {
+            var file = File();
+            var room = file.Rooms[0];
+            room.Regions = room.Regions.Concat(new[]
+            {
+                new MapElement { Type = (short)RegionType.Enemy, X = 2, Y = 2, Width = 1, Height = 1 },
+                new MapElement { Type = (short)RegionType.Enemy, X = 6, Y = 6, Width = 1, Height = 1 }
+            }).ToArray();
+            room.EnemyGroups.Add(new EnemyGroup { Types = { 0x0601, 0x0602 } });
+            dRandom.SetSeed(1234);
+
+            var objects = DungeonGenerator.Generate(file).GetObjects().Select(o => o.Type).ToList();
+
+            Assert.Contains((short)0x0601, objects);
+            Assert.Contains((short)0x0602, objects);
+        }
+
+        [Fact]
         public void FileWithoutStartingRoomGivesNoDungeon()
         {
             var file = File();

@@ -276,6 +276,8 @@ namespace JalbeVia.Maps.Dungeon {
 
                     // Processing region data
                     var region = roomFile.RegionMap[x, y];
+                    if (region == RegionType.Enemy)
+                        enemyPoints.Add(new IntPoint(x, y));
                     switch (region) {
                         case RegionType.HallTop:
                         case RegionType.HallLeft:
