@@ -31,15 +31,16 @@ namespace FensaLia.Darza.Game.Objects.Map.Activatable
 		public Animation HatAnimation;
 
 		private short _maxHp, _maxMp, _attack, _armor, _dexterity, _speed, _vitality, _wisdom;
+		// In the order ProcessStat fills _stats, so Stats[i] is the class maximum of _stats[i].
 		private readonly static PlayerStat[] Stats =
 		{
-			PlayerStat.Dexterity,
-			PlayerStat.Speed,
-			PlayerStat.Attack,
-			PlayerStat.Vitality,
 			PlayerStat.Hp,
 			PlayerStat.Mp,
+			PlayerStat.Attack,
 			PlayerStat.Defence,
+			PlayerStat.Dexterity,
+			PlayerStat.Speed,
+			PlayerStat.Vitality,
 			PlayerStat.Wisdom,
 		};
 		private readonly short[] _stats;
