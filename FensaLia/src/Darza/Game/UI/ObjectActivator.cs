@@ -191,14 +191,10 @@ namespace FensaLia.Darza.Game.UI {
 						_sprite.SetSprite(sprite);
 					}
 				} else if (_sprite != null) {
-					// The layer that holds the label is also detached here, so the text stops
-					// rendering when the sprite is removed; a later sprite would need that layer
-					// again.
+					// Only the sprite goes: its layer also holds the label, and takes a later
+					// sprite.
 					_sprite.RemoveFromParent();
 					_sprite = null;
-
-					_objLayer.RemoveFromParent();
-					_objLayer = null;
 				}
 				UpdateSize();
 			}
