@@ -1,10 +1,14 @@
+using System.Collections.Generic;
 using System.Globalization;
+using System.Text;
 using System.Xml.Linq;
+using FensaLia.Data;
 using JalbeVia.Data;
 using Xunit;
 
 namespace Tests
 {
+    [Collection(ClientStatics.Name)]
     public class GameDataTests
     {
         [Fact]
@@ -27,6 +31,33 @@ namespace Tests
             finally
             {
                 CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void AFileThatFailsToParseIsSkippedAndTheOthersStillLoad()
+        {
+            var files = new Dictionary<string, FileDesc>(FileVersions.FileDictionary);
+            var shared = GameData.Shared;
+            FileVersions.FileDictionary.Clear();
+            FileVersions.FileDictionary["Broken"] = new FileDesc { AssetName = "Broken", IsXml = true, Buffer = Encoding.UTF8.GetBytes("<Objects><Object") };
+            FileVersions.FileDictionary["Items"] = new FileDesc
+            {
+                AssetName = "Items", IsXml = true,
+                Buffer = Encoding.UTF8.GetBytes("<Objects><Object type=\"0x1110\" id=\"Health Potion\"><Class>Item</Class><File>Items</File><Index>10</Index></Object></Objects>")
+            };
+            try
+            {
+                DataManager.LoadGameData();
+
+                Assert.True(DataManager.Data.Items.ContainsKey(0x1110));
+            }
+            finally
+            {
+                FileVersions.FileDictionary.Clear();
+                foreach (var file in files)
+                    FileVersions.FileDictionary[file.Key] = file.Value;
+                DataManager.Data = GameData.Shared = shared;
             }
         }
     }

@@ -74,16 +74,18 @@ namespace FensaLia.Data
                     continue;
 
                 var file = FileVersions.LoadFile(fd.AssetName, out var bad);
-                // A bad file or a parse failure stops loading the remaining files, but the data
-                // parsed so far is still published.
-                if (bad)
-                    break;
+                // A bad file or a parse failure is logged and skipped; the remaining files still
+                // load.
+                if (bad) {
+                    Logger.Log("DataManager", $"{fd.AssetName} could not be loaded", ConsoleColor.Red);
+                    continue;
+                }
 
                 try {
                     using var ms = new MemoryStream(file);
                     data.ParseXml(XElement.Load(ms));
-                } catch {
-                    break;
+                } catch (Exception e) {
+                    Logger.Log("DataManager", $"{fd.AssetName} could not be parsed: {e}", ConsoleColor.Red);
                 }
             }
 
