@@ -121,7 +121,9 @@ public abstract class ObjectSelector : Sprite9SliceNode
     {
         if (!CanSelect(index))
             return;
-        _selected.Position = node.Position - new Vector3(10, 10, 0);
+        // A game object sits in a slot node of its own, and the highlight frames the slot.
+        var slot = node.Parent == _selected.Parent ? node : node.Parent;
+        _selected.Position = slot.Position - new Vector3(10, 10, 0);
         SelectedType = FilterList[index];
     }
 
