@@ -23,5 +23,16 @@ namespace Tests
             Assert.Equal(new Vector3(2), second.Scale);
             Assert.True(NodeAction.ModifyStep(0.25f, StepModifier.EaseInOut) < NodeAction.ModifyStep(0.75f, StepModifier.EaseInOut));
         }
+
+        [Fact]
+        public void AnimatedValueIsEasedOnce()
+        {
+            var value = 0f;
+            var action = NodeAction.AnimateValue(0, 8, StepModifier.EaseSquared, 1, v => value = v);
+            action.AddToNode(new Node());
+            action.Update(0.5f);
+
+            Assert.Equal(2f, value);
+        }
     }
 }

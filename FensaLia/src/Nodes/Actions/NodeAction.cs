@@ -485,9 +485,9 @@ namespace FensaLia.Nodes.Actions
         {
             return new NodeAction(duration, modifer, (step, node) =>
             {
-                // The callback applies the modifier once more, on top of the step the action has
-                // already shaped, and then sends exactly the end value at completion.
-                callback.Invoke(from + (to - from) * ModifyStep(step, modifer));
+                // The step comes already shaped by the modifier; exactly the end value is sent at
+                // completion.
+                callback.Invoke(from + (to - from) * step);
                 if (step >= 1)
                 {
                     callback.Invoke(to);
