@@ -276,16 +276,16 @@ namespace FensaLia.Main.Src.GameObjects
                     case SlotType.staff:
                         // Without aiming, the staff shot starts 4 tiles out along the last weapon
                         // angle.
-                        shootItem(str, angle, false, aimed ? delta : new Angle(lastShoot, false).position * new Vector2(4, -4));
-                        targetPos = delta;
+                        targetPos = aimed ? delta : new Angle(lastShoot, false).position * new Vector2(4, -4);
+                        shootItem(str, angle, false, targetPos);
                         break;
                     case SlotType.quiver:
                         shootItem(str, aimed ? angle : lastShoot, false, Vector2.Zero);
-                        targetPos.X = angle;
+                        targetPos.X = aimed ? angle : lastShoot;
                         break;
                     case SlotType.whip:
                         shootItem(str, aimed ? angle : lastShoot, false, Vector2.Zero);
-                        targetPos.X = angle;
+                        targetPos.X = aimed ? angle : lastShoot;
                         break;
                     case SlotType.mask:
                         foreach (AddEffect effect in str.Effects)
